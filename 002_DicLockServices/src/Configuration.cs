@@ -184,10 +184,11 @@ namespace DicLockServices
                 {
                     uncOrLocal = Path.Combine(mRootDataPath, "UserDic");
                 }
-                // The path handed back must start with a drive letter, colon and backslash, such
-                // as "D:\dic"; anything else is rejected below.
+                // On Windows the path handed back must start with a drive letter, colon and
+                // backslash, such as "D:\dic"; anything else is rejected below.
                 uncOrLocal = NetworkDrive.Instance.Connect(uncOrLocal);
-                if (uncOrLocal.Length < 3 ||
+                if (IsLinux() ? !uncOrLocal.StartsWith("/") :
+                    uncOrLocal.Length < 3 ||
                     !Char.IsLetter(uncOrLocal[0]) ||
                     uncOrLocal[1] != ':' ||
                     uncOrLocal[2] != '\\')
@@ -197,7 +198,8 @@ namespace DicLockServices
 
                 // Only fixed or network drives are allowed for the repository.
                 DriveInfo drive = new DriveInfo(uncOrLocal.Substring(0, 1));
-                if (drive.DriveType != DriveType.Fixed &&
+                if (!IsLinux() &&
+                    drive.DriveType != DriveType.Fixed &&
                     drive.DriveType != DriveType.Network)
                 {
                     throw new FatalException("Invalid drive type: " + uncOrLocal);

@@ -166,7 +166,7 @@ namespace DicLockServices
 				{
 					string lText = string.Format("{0} CreateDirectory failed, DID {1}, {2} parent '{3}'. {4}", mClient.RequestId, mDID, aToType, lToDir, lExc.Message);
 					Trace(2, lText);
-					DebugTraceService.WriteEventLog(System.Diagnostics.EventLogEntryType.Warning, lText);
+					DebugTraceService.WriteEventLog(DebugTrace.CLWARN, lText);
 					return false;
 				}
 
@@ -179,7 +179,7 @@ namespace DicLockServices
 				{
 					string lText = string.Format("{0} MoveDirectory failed, DID {1}, from {2} '{3}' to {4} '{5}'. {6}", mClient.RequestId, mDID, aFromType, aFromDir, aToType, aToDir, lExc.Message);
 					Trace(2, lText);
-					DebugTraceService.WriteEventLog(System.Diagnostics.EventLogEntryType.Warning, lText);
+					DebugTraceService.WriteEventLog(DebugTrace.CLWARN, lText);
 					return false;
 				}
 
@@ -203,7 +203,7 @@ namespace DicLockServices
 				{
 					string lText = string.Format("{0} RemoveDir failed, DID {1}, {2} '{3}'. {4}", mClient.RequestId, mDID, aType, aPath, lExc.Message);
 					Trace(2, lText);
-					DebugTraceService.WriteEventLog(System.Diagnostics.EventLogEntryType.Warning, lText);
+					DebugTraceService.WriteEventLog(DebugTrace.CLWARN, lText);
 				}
 			}
 

@@ -341,9 +341,9 @@ namespace DicLockServices
             {
                 try
                 {
-                    // With no backslash, i is -1 and the stamp goes in front of the whole name,
-                    // which suits a relative file name.
-                    int i = aFile.LastIndexOf('\\');
+                    // With no directory separator, i is -1 and the stamp goes in front of the whole
+                    // name, which suits a relative file name.
+                    int i = aFile.LastIndexOf(Path.DirectorySeparatorChar);
                     // create string of format: dir\yyyyMMdd-HHmmss.file (should be about 16+file.Lenght long)
                     string newName = aFile.Insert(i + 1, aNow.ToString("yyyyMMdd'-'HHmmss'.'"));
                     File.Move(aFile, newName);
@@ -547,6 +547,10 @@ namespace DicLockServices
             public const int CLWARN  = 3;
             public const int CLINFO  = 4;
             public const int CLDEBUG = 5;
+            // the same levels under the names LockManager traces with
+            public const int TRACE_ERROR = CLERROR;
+            public const int TRACE_INFO  = CLINFO;
+            public const int TRACE_DEBUG = CLDEBUG;
         #endregion
 
         /// <summary>

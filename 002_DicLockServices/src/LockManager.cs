@@ -283,11 +283,13 @@ namespace DicLockServices
         {
             lock (mLock)
             {
-                if (aAction == UpdateType.PREPARE)
+                if (aAction == UpdateType.Prepare)
                 {
                     // The first PREPARE for a DID stores a CREATE lock. Dictionary.Add throws on
-                    // an existing key, which is how a second PREPARE is detected. That includes a
-                    // DID that only has an empty list left by an earlier lock attempt.
+                    // an existing key, which is how a second PREPARE is detected. An empty list
+                    // left by an earlier lock holds no lock, so it is dropped first.
+                    List<DicLock> held;
+                    if (mLocksByDID.TryGetValue(aDID, out held) && held.Count == 0) mLocksByDID.Remove(aDID);
                     try
                     { // this is the first Prepare for a dictionary
                         List<DicLock> dlist = new List<DicLock>();
@@ -782,13 +784,14 @@ namespace DicLockServices
         }
 
         /// <summary>
-        /// Called for release, abort and rollback of a partial grant. It always returns true, so
-        /// ReleaseLocks never falls through to the queued-request search. An InvalidClientException
-        /// from deregistration is ignored so that removing locks still proceeds.
+        /// Called for release, abort and rollback of a partial grant. It returns true only when the
+        /// client held a lock; otherwise ReleaseLocks goes on to the queued-request search. An
+        /// InvalidClientException from deregistration is ignored so that removing locks still proceeds.
         /// </summary>
         private bool ReleaseLocksByClient(IClient aClient, bool aNormalExit)
         {
             // aNormalExit is true for release but false for abort
+            bool found = false;
 
             try
             {
@@ -806,6 +809,7 @@ namespace DicLockServices
                 int cc = kvpair.Value.RemoveAll(new ClientMatch(aClient).Equals);
                 if (cc != 0)
                 {
+                    found = true;
                     if (aNormalExit)
                     {
                         Trace(TRACE_DEBUG, "{0} {1} Removed client lock on DID {2}",
@@ -821,7 +825,7 @@ namespace DicLockServices
                     }
                 }
             }
-            return true;
+            return found;
         }
 
         // Register one or more ResetCache requests

@@ -35,7 +35,7 @@ namespace Interop.SxSSupport
         {
             // Dispose runs the finalizer logic directly, then suppresses finalization so the
             // cleanup is not repeated later.
-            Finalize();
+            ReleaseSinks();
             GC.SuppressFinalize(this);
         }
     }

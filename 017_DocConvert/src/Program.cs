@@ -394,16 +394,18 @@ namespace DocConvert
             //Get all text frames using Util and add them in TextFrameCollectionEx.
             Aspose.Slides.Pptx.TextFrameEx[] textframes = SlideUtil.GetAllTextFrames(pptxPresent, false);
 
-            // Entries are matched by index only. Frames past the end of the list keep their text.
+            // Entries are matched in order over the translatable frames, as ExtractPptx lists them.
+            // Frames past the end of the list keep their text.
+            int entry = 0;
             for (int text = 0; text < textframes.Length; text++)
             {
-                if (text >= texts.Count)
+                if (entry >= texts.Count)
                 {
                     break;
                 }
                 if (IsTranslatable(textframes[text].Text))
                 {
-                    textframes[text].Text = texts[text].txn;
+                    textframes[text].Text = texts[entry++].txn;
                 }
             }
 

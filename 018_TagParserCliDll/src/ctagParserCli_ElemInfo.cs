@@ -75,7 +75,7 @@ namespace TagParserCliDll
             pcTmp = m_pElemInfo->Get(uiItemType, tmp2);
             // A null native result yields null rather than an empty wrapper. Any wrapper built
             // here does not free the item when disposed.
-            if (0 != (int)pcTmp)
+            if (0 != (long)pcTmp)
             {
                 cRet = new CTagParserCli_ItemInfo(pcTmp);
             }
@@ -92,7 +92,7 @@ namespace TagParserCliDll
             // Passes flag 0, the same value Get sends when bCreate is false.
             pcTmp = m_pElemInfo->Get(uiItemType, 0);
 
-            if (0 != (int)pcTmp)
+            if (0 != (long)pcTmp)
             {
                 cRet = new CTagParserCli_ItemInfo(pcTmp);
             }
@@ -111,7 +111,7 @@ namespace TagParserCliDll
             get
             {
                 CTagParserCli_PartInfo cTmp = null;
-                uint uiPointer = (uint)m_pElemInfo->Parent;
+                ulong uiPointer = (ulong)m_pElemInfo->Parent;
 
                 if (0 != uiPointer)
                 {

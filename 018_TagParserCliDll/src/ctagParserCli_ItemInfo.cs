@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Microsoft.VisualC;
 
@@ -95,11 +96,30 @@ namespace TagParserCliDll
             // The native result is cast to a part record. Zero gives null; otherwise a new wrapper
             // is built that does not free the record when disposed.
             pcTmp = (CTAGPARSER_PartInfo*)m_pItemInfo->GetStructData();
-            if (0 != (int)pcTmp)
+            if (0 != (long)pcTmp)
             {
                 cRet = new CTagParserCli_PartInfo(pcTmp);
             }
             return cRet;
+        }
+
+        /// <summary>
+        /// 文字列データ取得: the item's first string, or "" when it holds none.
+        /// </summary>
+        unsafe public void GetStringData(ref string strData)
+        {
+            strData = (0 < m_pItemInfo->Value.Count) ? m_pItemInfo->Value.Get(0) : string.Empty;
+        }
+
+        /// <summary>
+        /// 文字列データ取得: adds all the item's strings to the list, in file order.
+        /// </summary>
+        unsafe public void GetStringData(List<string> strDataList)
+        {
+            for (int i = 0; i < m_pItemInfo->Value.Count; i++)
+            {
+                strDataList.Add(m_pItemInfo->Value.Get(i));
+            }
         }
 
         public unsafe uint ItemType
@@ -122,7 +142,7 @@ namespace TagParserCliDll
             get
             {
                 CTagParserCli_ElemInfo cTmp = null;
-                uint uiPointer = (uint)m_pItemInfo->Parent;
+                ulong uiPointer = (ulong)m_pItemInfo->Parent;
 
                 if (0 != uiPointer)
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Runtime.InteropServices;
 using Microsoft.VisualC;
@@ -59,6 +60,33 @@ namespace TagParserCliDll
             }
         }
 
+        /// <summary>
+        /// エレメント情報取得: the element of the given label, or null.
+        /// </summary>
+        unsafe public CTagParserCli_ElemInfo Get(string strElemLabel)
+        {
+            CTAGPARSER_ElemInfo* pcTmp;
+            CTagParserCli_ElemInfo cRet = null;
+
+            pcTmp = m_pPartInfo->Get(strElemLabel);
+            if (null != pcTmp)
+            {
+                cRet = new CTagParserCli_ElemInfo(pcTmp);
+            }
+            return cRet;
+        }
+
+        /// <summary>
+        /// エレメント情報一覧取得: adds every element of the part to the list, in file order.
+        /// </summary>
+        unsafe public void Get(List<CTagParserCli_ElemInfo> cElemInfoList)
+        {
+            for (int i = 0; i < m_pPartInfo->m_Elems.Count; i++)
+            {
+                cElemInfoList.Add(new CTagParserCli_ElemInfo((CTAGPARSER_ElemInfo*)m_pPartInfo->m_Elems.Get(i)));
+            }
+        }
+
         unsafe public string Label
         {
             get { return new string(m_pPartInfo->Label.GetString()); }
@@ -84,7 +112,7 @@ namespace TagParserCliDll
             get
             {
                 CTagParserCli_SectionInfo cTmp = null;
-                uint uiPointer = (uint)m_pPartInfo->Parent;
+                ulong uiPointer = (ulong)m_pPartInfo->Parent;
 
                 if (0 != uiPointer)
                 {

@@ -55,6 +55,22 @@ namespace TagParserCliDll
             }
         }
 
+        /// <summary>
+        /// Part情報取得: the part of the given label, or null.
+        /// </summary>
+        unsafe public CTagParserCli_PartInfo Get(string strPartLabel)
+        {
+            CTAGPARSER_PartInfo* pcTmp;
+            CTagParserCli_PartInfo cRet = null;
+
+            pcTmp = m_pSectionInfo->Get(strPartLabel);
+            if (null != pcTmp)
+            {
+                cRet = new CTagParserCli_PartInfo(pcTmp);
+            }
+            return cRet;
+        }
+
         public unsafe string Label
         {
             // Copies the native label into a new managed string, so later native changes are not
@@ -82,7 +98,7 @@ namespace TagParserCliDll
             get
             {
                 CTagParserCli_TagFileInfo cTmp = null;
-                uint uiPointer = (uint)m_pSectionInfo->Parent;
+                ulong uiPointer = (ulong)m_pSectionInfo->Parent;
 
                 if (0 != uiPointer)
                 {

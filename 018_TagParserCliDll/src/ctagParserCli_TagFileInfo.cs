@@ -122,6 +122,22 @@ namespace TagParserCliDll
             return m_pTagFileInfo;
         }
 
+        /// <summary>
+        /// セクション情報取得: the section of the given label, or null.
+        /// </summary>
+        unsafe public CTagParserCli_SectionInfo Get(string strSectionLabel)
+        {
+            CTAGPARSER_SectionInfo* pcTmp;
+            CTagParserCli_SectionInfo cRet = null;
+
+            pcTmp = m_pTagFileInfo->Get(strSectionLabel);
+            if (null != pcTmp)
+            {
+                cRet = new CTagParserCli_SectionInfo(pcTmp);
+            }
+            return cRet;
+        }
+
         unsafe public void DestroyCppPointer()
         {
             CTAGPARSER_TagFileInfo* pcTmp;

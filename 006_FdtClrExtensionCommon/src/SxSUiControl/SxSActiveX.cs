@@ -6,7 +6,6 @@ using System.Windows.Forms.Integration;
 using System.Runtime.InteropServices;
 
 using Fdt;
-using Fdt.Datatypes;
 using Fdt.ClrExtension.Common.Common;
 using Fdt.Interfaces;
 using Fdt.ClrExtension.Common.Messages;
@@ -77,6 +76,15 @@ namespace Fdt.ClrExtension.Common.SxSUiControl
             return winFormsControl;
          }
 
+         return CreateWpfContainer(dtmUiControl);
+      }
+
+      /// <summary>
+      /// Names WPF types, so it is a method of its own: the Windows Forms path loads where WPF is
+      /// missing.
+      /// </summary>
+      private Control CreateWpfContainer(Object dtmUiControl)
+      {
          var wpfControl = dtmUiControl as UIElement;
          if (wpfControl != null)
          {

@@ -161,6 +161,54 @@ namespace Fdt.ClrExtension.Common.SxSUiControl
       #endregion
 
 
+      #region IHostWindowManager
+
+      private readonly Dictionary<Guid, Form> _hostWindows = new Dictionary<Guid, Form>();
+
+      /// <summary>
+      /// The window embeds the DTM user interface through an SxSActiveX and takes its size. When
+      /// the user closes it, the frame's close request handler is called instead.
+      /// </summary>
+      public HostWindowReference CreateHostWindow(HostWindowConfiguration windowConfiguration, ObjectReference closeRequestHandler, ObjectReference dtmUiFunction, ObjectReference uiStatus)
+      {
+         var reference = new HostWindowReference { Reference = Guid.NewGuid() };
+         var activeX = new SxSActiveX();
+         activeX.LoadUiControl(DataContractHelper.Serialize(dtmUiFunction));
+         var window = new Form { Text = windowConfiguration.Title, ClientSize = activeX.Size };
+         activeX.Dock = DockStyle.Fill;
+         window.Controls.Add(activeX);
+         window.FormClosing += (sender, e) =>
+         {
+            if (closeRequestHandler != null && e.CloseReason == CloseReason.UserClosing)
+            {
+               e.Cancel = true;
+               var method = new Fdt.ClrExtension.Common.Messages.MethodReference(MethodType.Delegate, null, new[] { typeof(HostWindowReference).AssemblyQualifiedName });
+               _remoteInvocation.InvokeMethod(closeRequestHandler, method, new[] { ParameterCarrier.Create(reference) });
+            }
+         };
+         _hostWindows.Add(reference.Reference, window);
+         return reference;
+      }
+
+
+      public IntPtr ShowHostWindow(HostWindowReference windowReference)
+      {
+         Form window = _hostWindows[windowReference.Reference];
+         window.Show();
+         return window.Handle;
+      }
+
+
+      public void CloseDtmUserInterface(HostWindowReference windowReference)
+      {
+         Form window = _hostWindows[windowReference.Reference];
+         _hostWindows.Remove(windowReference.Reference);
+         window.Dispose();
+      }
+
+      #endregion
+
+
 
       /// <summary>
       /// Given a DTM UI function return the remote reference

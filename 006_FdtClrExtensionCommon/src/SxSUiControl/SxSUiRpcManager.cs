@@ -1,11 +1,8 @@
 using System;
 using Fdt.ClrExtension.Common.Common;
-using Fdt.ClrExtension.Common.Exception;
-using Fdt.ClrExtension.Common.FrameProxy;
 using Fdt.ClrExtension.Common.Messages;
 using Fdt.ClrExtension.Common.ObjectManagement;
 using Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies;
-using Fdt.Exceptions;
 
 namespace Fdt.ClrExtension.Common.SxSUiControl
 {

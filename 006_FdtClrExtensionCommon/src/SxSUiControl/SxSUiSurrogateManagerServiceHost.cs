@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using Fdt.ClrExtension.Common.Common;
-using Fdt.ClrExtension.Common.Common.DataExchangeHandling;
-using Fdt.ClrExtension.Common.Common.Descriptors;
-using Fdt.ClrExtension.Common.Common.ValueWrapper;
-using Fdt.ClrExtension.Common.FrameProxy;
 using Fdt.ClrExtension.Common.Messages;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
 using Fdt.Dtm.Functions;
 using Fdt.ClrExtension.Common.ObjectManagement.PassThroughInvocation;
-using Fdt.Exceptions;
 
 namespace Fdt.ClrExtension.Common.SxSUiControl
 {

@@ -15,7 +15,7 @@ namespace MiroMex.Utility
         /// <typeparam name="T">チェック値型</typeparam>
         /// <param name="value">チェック値</param>
         /// <param name="executeAction">実行処理</param>
-        public static void HasValueAction<T>(T value, Action<T> executeAction)
+        public static void HasValueAction<T>(this T value, Action<T> executeAction)
         {
             // The check compares against default(T). A value type at its default, such as 0 or
             // false, is skipped just like null.
@@ -31,7 +31,7 @@ namespace MiroMex.Utility
         /// <typeparam name="T">チェック値型</typeparam>
         /// <param name="values">チェック値</param>
         /// <param name="exrcuteAction">実行処理</param>
-        public static void HasValuesAction<T>(IEnumerable<T> values, Action<IEnumerable<T>> exrcuteAction)
+        public static void HasValuesAction<T>(this IEnumerable<T> values, Action<IEnumerable<T>> exrcuteAction)
         {
             // Any() starts enumerating, so a lazy sequence is enumerated once here and again by
             // the action.

@@ -9,6 +9,7 @@ using System.Linq;
 using MiroMex.Utility;
 using IQAPDBService.DBContext;
 using IQAPDBService.DataModel;
+using IQAPDBService.Util;
 
 #endregion
 
@@ -600,26 +601,26 @@ namespace IQAPDBService.Repository
                     }).Select(t => new
                     {
                         t,
-                        itemObjectSupportModel = t.targetData.ObjectSupportModel.ToString()
+                        itemObjectSupportModel = t.t.targetData.ObjectSupportModel.ToString()
                     }).Select(t => new
                     {
                         t,
-                        itemObjectFileName = t.targetData.ObjectFileName.ToString()
+                        itemObjectFileName = t.t.t.targetData.ObjectFileName.ToString()
                     }).Select(t => new
                     {
                         t,
-                        itemCreator = t.targetData.Creator.ToString()
+                        itemCreator = t.t.t.t.targetData.Creator.ToString()
                     }).Select(t => new
                     {
                         t,
-                        itemRemarks = t.targetData.Remarks.ToString()
-                    }).Where(t => t.t.t.t.t.itemObjectName.Contains(strKey)
-                                  || (("Folder" != t.t.t.t.itemObjectType
-                                       && "MISC" != t.t.t.t.itemObjectType
-                                       && t.t.t.t.itemObjectType.Contains(strKey))
-                                      || t.t.t.itemObjectSupportModel.Contains(strKey)
-                                      || t.t.itemObjectFileName.Contains(strKey)
-                                      || t.itemCreator.Contains(strKey)
+                        itemRemarks = t.t.t.t.t.targetData.Remarks.ToString()
+                    }).Where(t => t.t.t.t.t.t.itemObjectName.Contains(strKey)
+                                  || (("Folder" != t.t.t.t.t.itemObjectType
+                                       && "MISC" != t.t.t.t.t.itemObjectType
+                                       && t.t.t.t.t.itemObjectType.Contains(strKey))
+                                      || t.t.t.t.itemObjectSupportModel.Contains(strKey)
+                                      || t.t.t.itemObjectFileName.Contains(strKey)
+                                      || t.t.itemCreator.Contains(strKey)
                                       || t.itemRemarks.Contains(strKey))).Select(t => t.t.t.t.t.t.targetData);
 
                     foreach (ObjectModel targetData in obj_list_model)
@@ -748,6 +749,30 @@ namespace IQAPDBService.Repository
             }
 
             return balance;
+        }
+
+        /// <summary>
+        /// 2.0新規変換対象(相対パスの先頭階層が「名称##」のままのオブジェクト)を、追跡しない複製で取得する。
+        /// </summary>
+        public bool FindConvertDBDataTo2(out List<ObjectModel> objConvertInfoList, out uint uiReturnCode)
+        {
+            uiReturnCode = (uint) (ReturnCode.OK);
+            objConvertInfoList = new List<ObjectModel>();
+
+            try
+            {
+                objConvertInfoList = context.ObjectModels.AsNoTracking().AsEnumerable()
+                    .Where(c => !String.IsNullOrEmpty(c.ObjectRelativePath) && c.ObjectRelativePath.Split('\\')[0].EndsWith("##"))
+                    .ToList();
+            }
+            catch
+            {
+                uiReturnCode = (uint)(ReturnCode.DBAccessCommandError);
+
+                return false;
+            }
+
+            return true;
         }
 
         /// <summary>
@@ -1134,7 +1159,7 @@ namespace IQAPDBService.Repository
             try
             {
                 // 完全一致した文字列をフォルダ名称の検索対象とする。
-                if (context.ObjectModels.Any(x => x.DelFlg == 0 && ObjectUtility.IsFolder(x.ObjectType) == true && x.ObjectFileName.ToLower() == folderName.ToLower()))
+                if (context.ObjectModels.Any(x => x.DelFlg == 0 && MiroMex.Def.TagDataDef.FolderTypes.Contains(x.ObjectType) && x.ObjectFileName.ToLower() == folderName.ToLower()))
                 {
                     isExisted = true;
                 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using NDesk.Options;
 using GemBox.Spreadsheet;
+using DocConvert;
 
 namespace xlconvert
 {
@@ -713,7 +714,7 @@ namespace xlconvert
                 string requested = requestedLanguages[i];
                 // Until the first copy is made, a column that is already in place is kept without
                 // copying.
-                if (n == 0 && i < actualLanguages.Length && actualLanguages[i] == requested)
+                if (n == 0 && v < actualLanguages.Length && actualLanguages[v] == requested)
                 {
                     v += 1;
                 }

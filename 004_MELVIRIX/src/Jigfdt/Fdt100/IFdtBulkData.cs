@@ -2,10 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Resources;
 using System.Runtime.InteropServices;
-using Fdt.Interfaces;
-using Fdt.Datatypes;
 using MELVIRIX.FDConfigurator;
-using RuntimeFrame;
 using System.Windows.Forms;
 
 

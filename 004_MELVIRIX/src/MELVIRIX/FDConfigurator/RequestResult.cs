@@ -1,5 +1,4 @@
 using System;
-using FDConfigurator.DbAdapter;
 
 namespace MELVIRIX.FDConfigurator
 {

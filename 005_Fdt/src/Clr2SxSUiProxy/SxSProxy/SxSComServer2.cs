@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 using Fdt.ClrExtension;
-using Fdt.ClrExtension.Clr2Messages.Contract;
-using Fdt.ClrExtension.Clr2Messages.Contract.CallWrapping;
 using Fdt.ClrExtension.Common.Messages;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
 

@@ -8,7 +8,6 @@ using Fdt.ClrExtension.Common.Messages;
 using Fdt.ClrExtension.Common.Common;
 using Fdt.Dtm.Ui;
 using Fdt.Deployment;
-using Fdt.Dtm.WinFormsUi;
 
 namespace Clr2SxSUiProxy.SxSProxy
 {

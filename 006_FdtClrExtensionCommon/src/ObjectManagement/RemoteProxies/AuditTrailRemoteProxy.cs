@@ -1,6 +1,5 @@
 using Fdt.ClrExtension.Common.Messages;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
-using Fdt.Datatypes;
 using Fdt.Frame;
 using Fdt.Frame.AuditTrail;
 

@@ -1,7 +1,4 @@
 using System;
-using Fdt.ClrExtension.Common.Common.DataExchangeHandling;
-using Fdt.ClrExtension.Common.Common.Descriptors;
-using Fdt.ClrExtension.Common.Common.ValueWrapper;
 using Fdt.ClrExtension.Common.Messages;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
 

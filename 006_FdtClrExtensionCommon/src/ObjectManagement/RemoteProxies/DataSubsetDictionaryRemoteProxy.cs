@@ -1,8 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Fdt.ClrExtension.Common.Common.DataExchangeHandling;
-using Fdt.ClrExtension.Common.Common.Descriptors;
-using Fdt.ClrExtension.Common.Common.ValueWrapper;
 using Fdt.ClrExtension.Common.Messages;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
 using Fdt.Frame.Storage;

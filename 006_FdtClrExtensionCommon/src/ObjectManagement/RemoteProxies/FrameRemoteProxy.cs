@@ -1,5 +1,3 @@
-using Fdt.ClrExtension.Common.Common.DataExchangeHandling;
-using Fdt.ClrExtension.Common.Common.Descriptors;
 using Fdt.ClrExtension.Common.Messages;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
 using Fdt.Frame;

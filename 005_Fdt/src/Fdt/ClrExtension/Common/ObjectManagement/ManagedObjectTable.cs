@@ -17,7 +17,6 @@ using Fdt.ClrExtension.Common.Messages.PassThroughInvocation;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
 using Fdt.ClrExtension.Common.ObjectManagement.PassThroughInvocation;
 using Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies;
-using Fdt.Datatypes;
 
 namespace Fdt.ClrExtension.Common.ObjectManagement
 {
@@ -624,7 +623,7 @@ namespace Fdt.ClrExtension.Common.ObjectManagement
 
 					carrier = ParameterCarrier.Create(kvpc);
 				}
-				else if (parameterValue is System.Windows.Forms.Control || parameterValue is UIElement)
+				else if (parameterValue is System.Windows.Forms.Control || IsWpfElement(parameterValue))
 				{
 					// Change the type of a UI control to the allowed types.
 					ManagedObject managedObject = AddLocalObject(parameterValue, typeof(IUiControl));
@@ -822,34 +821,59 @@ namespace Fdt.ClrExtension.Common.ObjectManagement
 						size = c.Size;
 					}
 				}
-				else if (o is UIElement)
+				else if (IsWpfElement(o))
 				{
-					UIElement uiElement = (UIElement)o;
-					// Measuring with unbounded space gives the element's natural size; both sides
-					// must be positive, and fractions are cut off, so 120.7 x 80.2 becomes 120 x
-					// 80.
-					uiElement.Measure(new System.Windows.Size(double.PositiveInfinity, double.PositiveInfinity));
-					if (uiElement.DesiredSize.Height > 0 && uiElement.DesiredSize.Width > 0)
-					{
-						System.Windows.Size desiredSize = uiElement.DesiredSize;
-						size = new System.Drawing.Size((int)desiredSize.Width, (int)desiredSize.Height);
-					}
-					else if (uiElement is System.Windows.Controls.UserControl)
-					{
-						System.Windows.Controls.UserControl userControl = (System.Windows.Controls.UserControl)uiElement;
-						// An unset WPF Width or Height is NaN, so explicit sizes are used only
-						// when both are set and positive; otherwise the empty size is returned.
-						if (!double.IsNaN(userControl.Width) && !double.IsNaN(userControl.Height) &&
-							userControl.Width > 0 && userControl.Height > 0)
-						{
-							int width = (int)userControl.Width;
-							int height = (int)userControl.Height;
-							size = new System.Drawing.Size(width, height);
-						}
-					}
+					size = GetWpfElementSize(o);
 				}
 			}
 			return CreateInvokeResult(size, typeof(System.Drawing.Size), null, null);
+		}
+
+		/// <summary>
+		/// Names WPF types, so it is a method of its own: the other paths load where WPF is missing.
+		/// </summary>
+		private static System.Drawing.Size GetWpfElementSize(object o)
+		{
+			System.Drawing.Size size = System.Drawing.Size.Empty;
+			UIElement uiElement = (UIElement)o;
+			// Measuring with unbounded space gives the element's natural size; both sides
+			// must be positive, and fractions are cut off, so 120.7 x 80.2 becomes 120 x
+			// 80.
+			uiElement.Measure(new System.Windows.Size(double.PositiveInfinity, double.PositiveInfinity));
+			if (uiElement.DesiredSize.Height > 0 && uiElement.DesiredSize.Width > 0)
+			{
+				System.Windows.Size desiredSize = uiElement.DesiredSize;
+				size = new System.Drawing.Size((int)desiredSize.Width, (int)desiredSize.Height);
+			}
+			else if (uiElement is System.Windows.Controls.UserControl)
+			{
+				System.Windows.Controls.UserControl userControl = (System.Windows.Controls.UserControl)uiElement;
+				// An unset WPF Width or Height is NaN, so explicit sizes are used only
+				// when both are set and positive; otherwise the empty size is returned.
+				if (!double.IsNaN(userControl.Width) && !double.IsNaN(userControl.Height) &&
+					userControl.Width > 0 && userControl.Height > 0)
+				{
+					int width = (int)userControl.Width;
+					int height = (int)userControl.Height;
+					size = new System.Drawing.Size(width, height);
+				}
+			}
+			return size;
+		}
+
+		/// <summary>
+		/// Tells a WPF element by its type names, so that nothing here needs WPF to load.
+		/// </summary>
+		private static bool IsWpfElement(object o)
+		{
+			for (Type type = o.GetType(); type != null; type = type.BaseType)
+			{
+				if (type.FullName == "System.Windows.UIElement")
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		private InvokeResult RegistReverseInvokeProxy(ManagedLocalObject target, ObjectReference reverseInvokeProxyRef)

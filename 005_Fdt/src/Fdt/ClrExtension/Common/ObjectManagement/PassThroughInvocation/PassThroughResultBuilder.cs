@@ -2,8 +2,6 @@ using System.Collections.Generic;
 
 using Fdt.ClrExtension.Common.ObjectManagement.PassThroughInvocation;
 using Fdt.ClrExtension.Common.Messages;
-using Fdt.ClrExtension.Common.Messages.HandShakeMessages;
-using Fdt.ClrExtension.Common.Messages.RequestMessages;
 using Fdt.ClrExtension.Common.Messages.PassThroughInvocation;
 
 using Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies;

@@ -3,14 +3,10 @@ using System;
 using System.Reflection.Emit;
 
 using Fdt.ClrExtension.Common.Messages;
-using Fdt.ClrExtension.Common.Messages.RequestMessages;
-using Fdt.ClrExtension.Common.Messages.HandShakeMessages;
-using Fdt.ClrExtension.Common.NetPipeCommunication;
 
 using Fdt.Dtm.DataAccess;
 using Fdt.ClrExtension.Common.ObjectManagement;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
-using Fdt.ClrExtension.Common.KeepAliveManagement;
 
 
 namespace Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies

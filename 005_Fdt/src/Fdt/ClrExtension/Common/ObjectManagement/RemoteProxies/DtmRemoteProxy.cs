@@ -3,7 +3,6 @@ using System;
 using Fdt;
 using Fdt.ClrExtension.Common.Messages;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
-using Fdt.ClrExtension.Common.ReverseSerialization;
 using Fdt.Dtm;
 using Fdt.Dtm.Channels;
 using Fdt.Dtm.DataAccess;

@@ -89,7 +89,7 @@ namespace Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies
 
     #endregion
 
-    internal override Common.Messages.InvokeResult RaiseEvent(string eventName, object[] parameters)
+    internal override InvokeResult RaiseEvent(string eventName, object[] parameters)
     {
       MulticastDelegate ev;
 

@@ -119,7 +119,7 @@ namespace Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies
         /// rest, and the exception leaves this method wrapped in TargetInvocationException by
         /// DynamicInvoke.
         /// </summary>
-        protected static InvokeResult DoRaiseEvent(MulticastDelegate handler, object[] parameters)
+        protected static InvokeResult DoRaiseEvent(Delegate handler, object[] parameters)
         {
             // No subscribers is not an error; an empty result is returned just as after a
             // successful raise.

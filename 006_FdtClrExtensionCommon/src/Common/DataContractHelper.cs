@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Xml;
+
+namespace Fdt.ClrExtension.Common.Common
+{
+   /// <summary>
+   /// Writes an object as data-contract XML under its own type, and reads it back.
+   /// </summary>
+   public static class DataContractHelper
+   {
+      public static String Serialize(object value)
+      {
+         var writer = new StringWriter();
+         using (var xmlWriter = XmlWriter.Create(writer))
+         {
+            new DataContractSerializer(value.GetType()).WriteObject(xmlWriter, value);
+         }
+         return writer.ToString();
+      }
+
+      /// <summary>
+      /// XML written for a class derived from T is read as that class.
+      /// </summary>
+      public static T Deserialize<T>(String xml)
+      {
+         using (var reader = XmlReader.Create(new StringReader(xml)))
+         {
+            var type = typeof(T).Assembly.GetTypes().Where(t => typeof(T).IsAssignableFrom(t) && !t.IsAbstract)
+               .FirstOrDefault(t => new DataContractSerializer(t).IsStartObject(reader)) ?? typeof(T);
+            return (T)new DataContractSerializer(type).ReadObject(reader);
+         }
+      }
+
+      public static T Deserialize<T>(Type type, String xml)
+      {
+         using (var reader = XmlReader.Create(new StringReader(xml)))
+         {
+            return (T)new DataContractSerializer(type).ReadObject(reader);
+         }
+      }
+   }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using IQAPDBService.Migrations;
+using Xunit;
+
+namespace DBService.Tests
+{
+    /// <summary>
+    /// Creates db_fenrevia from the shipped script on the local PostgreSQL (psql as a superuser role of
+    /// the current OS user; PGPORT picks the port), writes the password file the code reads, and migrates
+    /// the database to version 3 through MAPDBMigrator as the server does at start.
+    /// </summary>
+    public class DatabaseFixture
+    {
+        public const string Password = "Ab3dEf7h";
+        public readonly uint Port = uint.Parse(Environment.GetEnvironmentVariable("PGPORT") ?? "5432");
+        public readonly uint MigrateTo2;
+        public readonly uint MigrateTo3;
+
+        public static string PasswordFile
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ELVIVIA\iQAppPortal\Data\Server\iQAppPortal.txt"); }
+        }
+
+        public DatabaseFixture()
+        {
+            string registry = Path.Combine(Path.GetTempPath(), "dbservice-tests-registry");
+            Directory.CreateDirectory(registry);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+            WritePassword(Password);
+
+            Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia\" -c \"DROP ROLE IF EXISTS \\\"MAPUSER\\\"\"");
+            Psql("-d postgres -v password=" + Password + " -f \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "create_db_fenrevia.sql") + "\"");
+
+            var migrator = new MAPDBMigrator(Port, 1);
+            MigrateTo2 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion2);
+            MigrateTo3 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion3);
+        }
+
+        public static void WritePassword(string password)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(PasswordFile));
+            File.WriteAllLines(PasswordFile, new[] { "0", "1", "2", "3", "svn:" + password, "db:" + password });
+        }
+
+        public static string Psql(string arguments)
+        {
+            var start = new ProcessStartInfo("psql", "-X -q -t -A -v ON_ERROR_STOP=1 " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using (var process = Process.Start(start))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                    throw new InvalidOperationException("psql " + arguments + ": " + error.Result);
+                return output.Trim();
+            }
+        }
+
+        public static string Query(string sql)
+        {
+            return Psql("-d db_fenrevia -c \"" + sql.Replace("\"", "\\\"") + "\"");
+        }
+    }
+
+    [CollectionDefinition("db")]
+    public class DatabaseCollection : ICollectionFixture<DatabaseFixture>
+    {
+    }
+}
