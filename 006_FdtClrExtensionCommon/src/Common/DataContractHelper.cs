@@ -22,14 +22,14 @@ namespace Fdt.ClrExtension.Common.Common
       }
 
       /// <summary>
-      /// XML written for a class derived from T is read as that class.
+      /// XML written for one of T's known types is read as that type.
       /// </summary>
       public static T Deserialize<T>(String xml)
       {
          using (var reader = XmlReader.Create(new StringReader(xml)))
          {
-            var type = typeof(T).Assembly.GetTypes().Where(t => typeof(T).IsAssignableFrom(t) && !t.IsAbstract)
-               .FirstOrDefault(t => new DataContractSerializer(t).IsStartObject(reader)) ?? typeof(T);
+            var type = typeof(T).GetCustomAttributes(typeof(KnownTypeAttribute), true).Cast<KnownTypeAttribute>()
+               .Select(k => k.Type).FirstOrDefault(t => new DataContractSerializer(t).IsStartObject(reader)) ?? typeof(T);
             return (T)new DataContractSerializer(type).ReadObject(reader);
          }
       }

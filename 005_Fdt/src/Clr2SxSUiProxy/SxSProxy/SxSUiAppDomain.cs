@@ -139,7 +139,7 @@ namespace Clr2SxSUiProxy.SxSProxy
         {
             // A ProgID that is not registered gives a null type and is reported as an
             // ApplicationException.
-            var t = Type.GetTypeFromProgID(_serverProgId);
+            var t = GetTypeFromProgID(_serverProgId);
             if (t == null)
             {
                 var msg = string.Format("Type of ProgID[{0}] could not be found.", _serverProgId);
@@ -162,6 +162,46 @@ namespace Clr2SxSUiProxy.SxSProxy
             _managedObjectTable = new ManagedObjectTable(_serviceChannel);
 
             _remoteComServer.Start(_interactionManagerConfiguration, _serviceChannel);
+        }
+
+        /// <summary>
+        /// Without COM (under Mono GetTypeFromProgID is not implemented) the class that carries
+        /// the ProgId among the loaded assemblies is created instead.
+        /// </summary>
+        static Type GetTypeFromProgID(string progId)
+        {
+            try
+            {
+                var t = Type.GetTypeFromProgID(progId);
+                if (t != null)
+                {
+                    return t;
+                }
+            }
+            catch (NotImplementedException)
+            {
+            }
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = e.Types;
+                }
+                foreach (var type in types)
+                {
+                    var attribute = type == null ? null : (System.Runtime.InteropServices.ProgIdAttribute)Attribute.GetCustomAttribute(type, typeof(System.Runtime.InteropServices.ProgIdAttribute));
+                    if (attribute != null && attribute.Value == progId)
+                    {
+                        return type;
+                    }
+                }
+            }
+            return null;
         }
 
     }
