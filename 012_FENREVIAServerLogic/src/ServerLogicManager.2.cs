@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using MiroMex.Def;
+using MiroMex.Def.common;
 using MiroMex.DataModel;
 using IQAPDBService;
 using IQAPDBService.DataModel;

@@ -7,6 +7,7 @@ using System.Net.NetworkInformation;
 using System.IO;
 using System.Security.Cryptography;
 using TagParserCliDll;
+using IQAPDBService;
 using FENREVIAServerLogic.DataModel;
 using CommonLibrary = MiroMex;
 using DBService = IQAPDBService;
@@ -933,7 +934,7 @@ namespace FENREVIAServerLogic
                 index = tagFileRelativePaths.Count;
                 for (; index > 0; --index)
                 {
-                    dirInfo = System.IO.Directory.CreateDirectory(tagFileDownloadPath + @"\" + index);
+                    dirInfo = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(tagFileDownloadPath, index.ToString()));
                     if (!dirInfo.Exists)
                     {
                         return false;
@@ -976,7 +977,7 @@ namespace FENREVIAServerLogic
 
                     // The index must advance in step with the list so that each path maps to its
                     // own numbered folder.
-                    filePath = System.IO.Path.Combine(tagFileDownloadPath + @"\" + index++, System.IO.Path.GetFileName(relativePath));
+                    filePath = System.IO.Path.Combine(tagFileDownloadPath, (index++).ToString(), System.IO.Path.GetFileName(relativePath));
 
                     // tagファイルを解析する
                     using (CTagParserCli_Read tagReader = new CTagParserCli_Read(filePath, "TAG1"))

@@ -330,7 +330,7 @@ namespace FENREVIAServerLogic
                 // Every tag file is written to the same fixed name inside the folder and removed
                 // after use. The per-call folder is the only thing that keeps concurrent calls
                 // from overwriting each other's file.
-                string strTagFilePath = strFullPath + "\\temp.fenrevia";
+                string strTagFilePath = Path.Combine(strFullPath, "temp.fenrevia");
 
 
                 {
@@ -409,7 +409,7 @@ namespace FENREVIAServerLogic
                     return false;
                 }
 
-                string strTagFilePath = strFullPath + "\\temp.fenrevia";
+                string strTagFilePath = Path.Combine(strFullPath, "temp.fenrevia");
 
                 // 指定されたオブジェクト分処理を繰り返す
                 for (int i = 0; i < objDetailList.Count(); i++)
@@ -514,7 +514,7 @@ namespace FENREVIAServerLogic
                     ObjectDetail clsAnalayzedObj = new ObjectDetail();
                     ReturnInfo   retInfo         = new ReturnInfo();
 
-                    string strTagFilePath = strFullPath + "\\temp.fenrevia";
+                    string strTagFilePath = Path.Combine(strFullPath, "temp.fenrevia");
 
                     // byte配列からタグファイルを作成
                     CreateFile(strTagFilePath, byTagDataList[i]);
@@ -767,10 +767,8 @@ namespace FENREVIAServerLogic
             CTagParserCli_PartInfo clsTagFilePartInfo = null;
             uint uiResult;
 
-            // RETURN_INTERNAL_TAG_INVALID_REVISION_ACCESS is handed to every GetTagFileItem call
-            // as the code to treat as acceptable. Its exact use inside that helper is not shown
-            // here.
-            uiResult = (uint)EnReturnCode.RETURN_INTERNAL_TAG_INVALID_REVISION_ACCESS;
+            // Every GetTagFileItem call below reads item type 5 (data), as the other callers do.
+            uiResult = 5;
 
             if (clsSectionInfo == null)
             {
@@ -854,7 +852,7 @@ namespace FENREVIAServerLogic
             CTagParserCli_PartInfo clsTagFilePartInfo = null;
             uint uiResult;
 
-            uiResult = (uint)EnReturnCode.RETURN_INTERNAL_TAG_INVALID_REVISION_ACCESS;
+            uiResult = 5;
 
             // オブジェクト情報部が無いときは処理しない
             if (clsSectionInfo == null)

@@ -195,7 +195,7 @@ namespace FENREVIAServerLogic
                         // Objects with DELETED status are not looked up and do not move
                         // nFindIndex. They get a temporary ID in ConvertObjectDetailToObjectModel
                         // instead.
-                        if (ESVNSTATUS.DELETED != obj.ObjectStatus)
+                        if (MiroMex.DataModel.ESVNSTATUS.TYPE_DELETE != obj.ObjectStatus)
                         {
                             bRes = repo.FindById(obj.ObjectID, out omChild, out uiReturnCode);
                             if (bRes == false)
@@ -310,7 +310,7 @@ namespace FENREVIAServerLogic
                 objModel = new ObjectModel();
                 // DELETED objects take the next temporary ID from m_lTempObjectID. The counter is
                 // advanced after each use, so successive conversions never reuse one.
-                if (ESVNSTATUS.DELETED == objDetail.ObjectStatus)
+                if (MiroMex.DataModel.ESVNSTATUS.TYPE_DELETE == objDetail.ObjectStatus)
                 {
                     objModel.ObjectID = m_lTempObjectID;
                     m_lTempObjectID++;

@@ -77,7 +77,7 @@ namespace IQAPSVNServerService
                         SvnUriTarget targetUri = new SvnUriTarget(new Uri(repositoryRootUri.AbsoluteUri + ConvertURLSpecialSymbol(relativeFilePath)), revision);
                         if (useIncreaseSubFolder)
                         {
-                            oClient.Export(targetUri, exportToFolderPath + @"\" + iCount + @"\");
+                            oClient.Export(targetUri, Path.Combine(exportToFolderPath, iCount.ToString()) + Path.DirectorySeparatorChar);
 
                             iCount ++;
                         }

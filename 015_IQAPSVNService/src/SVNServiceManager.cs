@@ -3456,7 +3456,7 @@ namespace IQAPSVNService
                     // When the file is missing, an empty password is used.
                     pwd = lines[4].Substring(lines[4].Length - 8, 8);
                 }
-                NetworkCredential s = new NetworkCredential("SVNUSER", pwd);
+                NetworkCredential s = new NetworkCredential(SVNServiceDef.SVNSERVICE_DEFAULT_USERID, pwd);
 
                 // 既定のユーザー名でアクセスするためのクレデンシャルを設定
                 client.Authentication.DefaultCredentials = s;

@@ -166,7 +166,7 @@ namespace IQAPSVNService
 				processInfo.RedirectStandardError = true;
 				processInfo.CreateNoWindow = true;
 				processInfo.WindowStyle = ProcessWindowStyle.Hidden;
-				processInfo.FileName = "svn.exe";
+				processInfo.FileName = "svn";
 			}
 			// Always true once the block above has run; the false branches in callers never
 			// trigger.

@@ -17,11 +17,11 @@ namespace Fdt.Communication
         UnsubscribeResponse EndSubscriptionTermination(IAsyncResult asyncResult);
     }
 
-    [DataContract] public class AbortMessage { [DataMember] public string Reason { get; set; } }
-    [DataContract] public class TransactionResponse { [DataMember] public string Data { get; set; } }
-    [DataContract] public class SubscribeRequest { [DataMember] public string Data { get; set; } }
-    [DataContract] public class SubscribeResponse { [DataMember] public string Data { get; set; } }
-    [DataContract] public class UnsubscribeRequest { [DataMember] public string Data { get; set; } }
-    [DataContract] public class UnsubscribeResponse { [DataMember] public string Data { get; set; } }
-    [DataContract] public class ScanRequest { [DataMember] public Guid ProtocolId { get; set; } }
+    [DataContract] public class AbortMessage { }
+    [DataContract] public class TransactionResponse { }
+    [DataContract] public class SubscribeRequest { }
+    [DataContract] public class SubscribeResponse { }
+    [DataContract] public class UnsubscribeRequest { }
+    [DataContract] public class UnsubscribeResponse { }
+    [DataContract] public class ScanRequest { }
 }

@@ -97,8 +97,8 @@ namespace Fdt.Dtm
     public enum TraceEventType { Error, Warning, Information, Verbose }
     public enum ConnectMode { Online, Offline }
 
-    [DataContract] public class TypeInfo { [DataMember] public Guid TypeId { get; set; } }
-    [DataContract] public class DeviceScanInfo { [DataMember] public string Address { get; set; } }
+    [DataContract] public class TypeInfo { }
+    [DataContract] public class DeviceScanInfo { }
 
     /// <summary>Names a class in a DTM assembly.</summary>
     [DataContract]
@@ -148,11 +148,11 @@ namespace Fdt.Dtm.DataAccess
     public interface IInstanceData { }
     public interface IComparison { }
 
-    [DataContract] public class DataInfo { [DataMember] public string Description { get; set; } }
+    [DataContract] public class DataInfo { }
     [DataContract] public class ReadRequest { [DataMember] public string Id { get; set; } }
-    [DataContract] public class WriteRequest { [DataMember] public string Id { get; set; } [DataMember] public string Value { get; set; } }
+    [DataContract] public class WriteRequest { }
     [DataContract] public class ResponseInfo { [DataMember] public string Id { get; set; } [DataMember] public string Value { get; set; } }
-    [DataContract] public class IdReference { [DataMember] public string Id { get; set; } }
+    [DataContract] public class IdReference { }
     public enum ModificationInDevice { NotModified, Modified }
 }
 
@@ -188,10 +188,10 @@ namespace Fdt.Dtm.Functions
     public interface ICommandFunction { }
     public interface IStaticFunction { }
 
-    [DataContract] public class FunctionInfo { [DataMember] public string Name { get; set; } }
-    [DataContract] public class StaticFunctionInfo { [DataMember] public string Name { get; set; } }
-    [DataContract] public class UiFunction { [DataMember] public string Name { get; set; } }
-    [DataContract] public class FunctionResult { [DataMember] public bool Succeeded { get; set; } }
+    [DataContract] public class FunctionInfo { }
+    [DataContract] public class StaticFunctionInfo { }
+    [DataContract] public class UiFunction { }
+    [DataContract] public class FunctionResult { }
 }
 
 namespace Fdt.Dtm.Network
@@ -219,9 +219,9 @@ namespace Fdt.Dtm.Network
     public interface INetworkInfoValidation { }
 
     [DataContract] public class AddressInfo { [DataMember] public string Address { get; set; } }
-    [DataContract] public class NetworkDataInfo { [DataMember] public string Info { get; set; } }
-    [DataContract] public class NetworkData { [DataMember] public string Data { get; set; } }
-    [DataContract] public class PortInfo { [DataMember] public string Name { get; set; } }
+    [DataContract] public class NetworkDataInfo { }
+    [DataContract] public class NetworkData { }
+    [DataContract] public class PortInfo { }
 }
 
 namespace Fdt.Dtm.ProcessImage
@@ -240,8 +240,8 @@ namespace Fdt.Dtm.ProcessImage
         void SetIOSignalInfo(string id, string frameApplicationTag, bool isLocked);
     }
 
-    [DataContract] public class BusMasterInfo { [DataMember] public string MasterId { get; set; } }
-    [DataContract] public class ProcessImageInfo { [DataMember] public string Description { get; set; } }
+    [DataContract] public class BusMasterInfo { }
+    [DataContract] public class ProcessImageInfo { }
 }
 
 namespace Fdt.Dtm.Ui

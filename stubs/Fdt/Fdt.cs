@@ -31,15 +31,11 @@ namespace Fdt
     [DataContract]
     public class ProgressInfo<T> : ProgressInfo
     {
-        [DataMember]
-        public T Data { get; set; }
     }
 
     [DataContract]
     public class InvokeId
     {
-        [DataMember]
-        public Guid Id { get; set; }
     }
 
     [DataContract]

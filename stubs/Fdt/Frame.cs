@@ -62,13 +62,13 @@ namespace Fdt.Frame
     public interface IProcessImageValidation { }
     public interface IPhysicalTopology { }
 
-    [DataContract] public class UserInfo { [DataMember] public string Name { get; set; } }
-    [DataContract] public class ChangedTopologyNodes { [DataMember] public Guid DtmSystemTag { get; set; } }
+    [DataContract] public class UserInfo { }
+    [DataContract] public class ChangedTopologyNodes { }
 }
 
 namespace Fdt.Frame.AuditTrail
 {
-    [DataContract] public class AuditTrailNotification { [DataMember] public string Text { get; set; } }
+    [DataContract] public class AuditTrailNotification { }
 }
 
 namespace Fdt.Frame.Storage

@@ -21,21 +21,13 @@ namespace Fdt.InteractionManagement
 
     public class InteractionManager : IInteractionManager
     {
-        public InteractionManager() : this(new InteractionManagerConfiguration()) { }
+        public InteractionManager() { }
 
-        public InteractionManager(InteractionManagerConfiguration configuration)
-        {
-            Configuration = configuration;
-        }
+        /// <summary>The stand-in has nothing to configure.</summary>
+        public InteractionManager(InteractionManagerConfiguration configuration) { }
 
-        public InteractionManagerConfiguration Configuration { get; private set; }
-
-        public bool IsSurrogate { get; private set; }
-
-        public void Initialize(bool isSurrogate)
-        {
-            IsSurrogate = isSurrogate;
-        }
+        /// <summary>The stand-in needs no set-up, in the surrogate or elsewhere.</summary>
+        public void Initialize(bool isSurrogate) { }
 
         public string ResolveRootPath(string dtmRootPath, AssemblyInfo assemblyInfo)
         {
@@ -58,6 +50,5 @@ namespace Fdt.InteractionManagement.Configuration
     [DataContract]
     public class InteractionManagerConfiguration
     {
-        [DataMember] public string Name { get; set; }
     }
 }

@@ -1,14 +1,22 @@
 // Stand-in for SharpSvn's SvnClient, written for this project (the served SharpSvn is a Windows
-// mixed-mode assembly that does not load here). It does the real work through Debian's `svn` command
-// line client: GetInfo runs `svn info --xml`, Export runs `svn export`, with the credentials set in
-// Authentication.DefaultCredentials; server certificates are accepted only when a
-// SslServerTrustHandlers handler accepts the failures.
+// mixed-mode assembly that does not load here). Every command runs Debian's `svn` command line client
+// (package subversion) and reads its `--xml` output where it has one: info, status, list, log,
+// propget, proplist and diff --summarize; checkout, update, commit, add, delete, copy, move, lock,
+// unlock, resolve, revert, cleanup, relocate, export and propset run the command of the same name.
+// The credentials set in Authentication.DefaultCredentials are passed on each run (--no-auth-cache),
+// server certificate failures are passed over only when a SslServerTrustHandlers handler accepts
+// them. A failed run throws the SvnException built from svn's error chain (see SvnException.cs).
+// Working copy paths are handed on as full paths of this machine.
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using SharpSvn.Security;
 
@@ -23,25 +31,457 @@ namespace SharpSvn
             get { return m_authentication; }
         }
 
+        #region information
+
         public bool GetInfo(SvnTarget target, out SvnInfoEventArgs info)
         {
             if (target == null)
                 throw new ArgumentNullException("target");
-            var xml = new XmlDocument();
-            xml.LoadXml(Run("info", "--xml", target.SvnArgument));
-            var entry = (XmlElement)xml.SelectSingleNode("/info/entry");
-            info = new SvnInfoEventArgs(long.Parse(entry.GetAttribute("revision"), CultureInfo.InvariantCulture));
+            info = ReadInfo((XmlElement)RunXml("info", "--xml", target.SvnArgument).SelectSingleNode("/info/entry"));
+            return true;
+        }
+
+        public Uri GetRepositoryRoot(string path)
+        {
+            SvnInfoEventArgs info;
+            return TryInfo(new SvnPathTarget(path), out info) ? info.RepositoryRoot : null;
+        }
+
+        public Uri GetUriFromWorkingCopy(string path)
+        {
+            SvnInfoEventArgs info;
+            return TryInfo(new SvnPathTarget(path), out info) ? info.Uri : null;
+        }
+
+        public string GetWorkingCopyRoot(string path)
+        {
+            // The working copy root is the nearest folder holding the administrative area.
+            for (string dir = Path.GetFullPath(path); dir != null; dir = Path.GetDirectoryName(dir))
+            {
+                if (Directory.Exists(Path.Combine(dir, ".svn")))
+                    return dir;
+            }
+            return null;
+        }
+
+        public bool TryGetRepositoryId(string path, out Guid id)
+        {
+            return TryGetRepositoryId(new SvnPathTarget(path), out id);
+        }
+
+        public bool TryGetRepositoryId(Uri uri, out Guid id)
+        {
+            return TryGetRepositoryId(new SvnUriTarget(uri), out id);
+        }
+
+        private bool TryGetRepositoryId(SvnTarget target, out Guid id)
+        {
+            SvnInfoEventArgs info;
+            id = TryInfo(target, out info) ? info.RepositoryId : Guid.Empty;
+            return id != Guid.Empty;
+        }
+
+        private bool TryInfo(SvnTarget target, out SvnInfoEventArgs info)
+        {
+            try
+            {
+                return GetInfo(target, out info);
+            }
+            catch (SvnException)
+            {
+                info = null;
+                return false;
+            }
+        }
+
+        public bool GetStatus(string path, out Collection<SvnStatusEventArgs> statuses)
+        {
+            statuses = new Collection<SvnStatusEventArgs>();
+            foreach (XmlElement entry in RunXml("status", "--xml", P(path)).SelectNodes("/status/target/entry"))
+            {
+                var wc = (XmlElement)entry.SelectSingleNode("wc-status");
+                statuses.Add(new SvnStatusEventArgs
+                {
+                    FullPath = entry.GetAttribute("path"),
+                    LocalNodeStatus = Status(wc.GetAttribute("item")),
+                    LocalPropertyStatus = Status(wc.GetAttribute("props")),
+                    Conflicted = wc.GetAttribute("item") == "conflicted" || wc.GetAttribute("props") == "conflicted" || wc.GetAttribute("tree-conflicted") == "true",
+                    Revision = Number(wc.GetAttribute("revision")),
+                });
+            }
+            return true;
+        }
+
+        public bool GetList(SvnTarget target, out Collection<SvnListEventArgs> list)
+        {
+            return GetList(target, new SvnListArgs(), out list);
+        }
+
+        public bool GetList(SvnTarget target, SvnListArgs args, out Collection<SvnListEventArgs> list)
+        {
+            // Like the library, the list starts with the target itself (Path "").
+            SvnInfoEventArgs info;
+            GetInfo(target, out info);
+            string basePath = "/" + Uri.UnescapeDataString(info.RepositoryRoot.MakeRelativeUri(info.Uri).OriginalString).TrimEnd('/');
+            if (info.Uri.AbsoluteUri.TrimEnd('/') == info.RepositoryRoot.AbsoluteUri.TrimEnd('/'))
+                basePath = "/";
+            list = new Collection<SvnListEventArgs>();
+            list.Add(new SvnListEventArgs
+            {
+                Path = string.Empty,
+                Name = basePath.Substring(basePath.LastIndexOf('/') + 1),
+                BasePath = basePath,
+                RepositoryRoot = info.RepositoryRoot,
+                Entry = new SvnDirEntry { NodeKind = info.NodeKind, Revision = info.LastChangeRevision },
+            });
+            if (info.NodeKind != SvnNodeKind.Directory || args.Depth == SvnDepth.Empty)
+                return true;
+            foreach (XmlElement entry in RunXml("list", "--xml", "--depth", Depth(args.Depth), target.SvnArgument).SelectNodes("/lists/list/entry"))
+            {
+                string name = entry.SelectSingleNode("name").InnerText;
+                var commit = (XmlElement)entry.SelectSingleNode("commit");
+                var size = entry.SelectSingleNode("size");
+                list.Add(new SvnListEventArgs
+                {
+                    Path = name,
+                    Name = name.Substring(name.LastIndexOf('/') + 1),
+                    BasePath = basePath,
+                    RepositoryRoot = info.RepositoryRoot,
+                    Entry = new SvnDirEntry
+                    {
+                        NodeKind = Kind(entry.GetAttribute("kind")),
+                        Revision = commit == null ? -1 : Number(commit.GetAttribute("revision")),
+                        FileSize = size == null ? 0 : Number(size.InnerText),
+                    },
+                });
+            }
+            return true;
+        }
+
+        public bool GetLog(Uri target, out Collection<SvnLogEventArgs> logItems)
+        {
+            return GetLog(target, new SvnLogArgs(), out logItems);
+        }
+
+        public bool GetLog(Uri target, SvnLogArgs args, out Collection<SvnLogEventArgs> logItems)
+        {
+            return GetLog(new SvnUriTarget(target), args, out logItems);
+        }
+
+        public bool GetLog(string targetPath, SvnLogArgs args, out Collection<SvnLogEventArgs> logItems)
+        {
+            return GetLog(new SvnPathTarget(targetPath), args, out logItems);
+        }
+
+        private bool GetLog(SvnTarget target, SvnLogArgs args, out Collection<SvnLogEventArgs> logItems)
+        {
+            var arguments = new List<string> { "log", "--xml", "--verbose", "-r", Range(args.Start, args.End, target.IsUri ? "HEAD" : "BASE", "0") };
+            if (args.Limit > 0)
+                arguments.AddRange(new[] { "--limit", args.Limit.ToString(CultureInfo.InvariantCulture) });
+            arguments.Add(target.SvnArgument);
+            logItems = new Collection<SvnLogEventArgs>();
+            foreach (XmlElement entry in RunXml(arguments.ToArray()).SelectNodes("/log/logentry"))
+            {
+                var log = new SvnLogEventArgs
+                {
+                    Revision = Number(entry.GetAttribute("revision")),
+                    Author = Text(entry, "author"),
+                    Time = Date(Text(entry, "date")),
+                    LogMessage = Text(entry, "msg"),
+                    ChangedPaths = new Collection<SvnChangeItem>(),
+                };
+                foreach (XmlElement path in entry.SelectNodes("paths/path"))
+                {
+                    log.ChangedPaths.Add(new SvnChangeItem
+                    {
+                        Path = path.InnerText,
+                        Action = Action(path.GetAttribute("action")),
+                        NodeKind = Kind(path.GetAttribute("kind")),
+                        CopyFromPath = path.HasAttribute("copyfrom-path") ? path.GetAttribute("copyfrom-path") : null,
+                        CopyFromRevision = path.HasAttribute("copyfrom-rev") ? Number(path.GetAttribute("copyfrom-rev")) : -1,
+                    });
+                }
+                logItems.Add(log);
+            }
+            return true;
+        }
+
+        public bool GetFileVersions(SvnTarget target, out Collection<SvnFileVersionEventArgs> list)
+        {
+            // The versions of the file from the one its working copy holds up to HEAD.
+            SvnInfoEventArgs info;
+            GetInfo(target, out info);
+            list = new Collection<SvnFileVersionEventArgs>();
+            string repositoryPath = "/" + Uri.UnescapeDataString(info.RepositoryRoot.MakeRelativeUri(info.Uri).OriginalString);
+            foreach (XmlElement entry in RunXml("log", "--xml", "--quiet", "-r", info.LastChangeRevision.ToString(CultureInfo.InvariantCulture) + ":HEAD", info.Uri.AbsoluteUri + "@HEAD").SelectNodes("/log/logentry"))
+                list.Add(new SvnFileVersionEventArgs { RepositoryPath = repositoryPath, Revision = Number(entry.GetAttribute("revision")) });
+            return true;
+        }
+
+        public bool GetDiffSummary(SvnTarget from, SvnTarget to, out Collection<SvnDiffSummaryEventArgs> list)
+        {
+            list = new Collection<SvnDiffSummaryEventArgs>();
+            string fromPrefix = from.SvnArgument;
+            if (fromPrefix.Contains("@"))
+                fromPrefix = fromPrefix.Substring(0, fromPrefix.LastIndexOf('@'));
+            fromPrefix = Uri.UnescapeDataString(fromPrefix.TrimEnd('/')) + "/";
+            foreach (XmlElement path in RunXml("diff", "--summarize", "--xml", "--old=" + from.SvnArgument, "--new=" + to.SvnArgument).SelectNodes("/diff/paths/path"))
+            {
+                string text = Uri.UnescapeDataString(path.InnerText);
+                list.Add(new SvnDiffSummaryEventArgs
+                {
+                    Path = text.StartsWith(fromPrefix, StringComparison.Ordinal) ? text.Substring(fromPrefix.Length) : text,
+                    DiffKind = path.GetAttribute("item") == "added" ? SvnDiffKind.Added : path.GetAttribute("item") == "deleted" ? SvnDiffKind.Deleted
+                             : path.GetAttribute("item") == "modified" ? SvnDiffKind.Modified : SvnDiffKind.Normal,
+                    NodeKind = Kind(path.GetAttribute("kind")),
+                    PropertiesChanged = path.GetAttribute("props") == "modified",
+                });
+            }
+            return true;
+        }
+
+        #endregion
+
+        #region properties
+
+        public bool GetProperty(SvnTarget target, string propertyName, out string value)
+        {
+            value = ReadProperty(RunXmlAllowMissingProperty("propget", "--xml", propertyName, target.SvnArgument));
+            return true;
+        }
+
+        public bool GetRevisionProperty(SvnTarget target, SvnRevision revision, string propertyName, out string value)
+        {
+            string url = target.SvnArgument;
+            if (target.IsUri && target.Revision.IsSet)
+                url = url.Substring(0, url.LastIndexOf('@'));
+            value = ReadProperty(RunXmlAllowMissingProperty("propget", "--xml", "--revprop", "-r", revision.SvnArgument, propertyName, url));
+            return true;
+        }
+
+        public bool SetProperty(string target, string propertyName, string value)
+        {
+            return SetProperty(target, propertyName, value, new SvnSetPropertyArgs());
+        }
+
+        public bool SetProperty(string target, string propertyName, string value, SvnSetPropertyArgs args)
+        {
+            Run("propset", "--depth", Depth(args.Depth), propertyName, value ?? string.Empty, P(target));
+            return true;
+        }
+
+        public bool GetInheritedPropertyList(string target, out Collection<SvnInheritedPropertyListEventArgs> list)
+        {
+            list = new Collection<SvnInheritedPropertyListEventArgs>();
+            foreach (XmlElement node in RunXml("proplist", "--xml", "--verbose", "--show-inherited-props", P(target)).SelectNodes("/properties/target"))
+            {
+                var item = new SvnInheritedPropertyListEventArgs { Path = node.GetAttribute("path"), Properties = new Collection<SvnPropertyValue>() };
+                foreach (XmlElement property in node.SelectNodes("property"))
+                    item.Properties.Add(new SvnPropertyValue { Key = property.GetAttribute("name"), StringValue = property.InnerText });
+                list.Add(item);
+            }
+            return true;
+        }
+
+        private static string ReadProperty(XmlDocument xml)
+        {
+            var node = xml == null ? null : xml.SelectSingleNode("/properties//property");
+            return node == null ? null : node.InnerText;
+        }
+
+        #endregion
+
+        #region working copy
+
+        public bool CheckOut(SvnUriTarget url, string path, SvnCheckOutArgs args)
+        {
+            Run("checkout", "--depth", Depth(args.Depth), url.SvnArgument, P(path));
+            return true;
+        }
+
+        public bool Update(string path)
+        {
+            return Update(new[] { path }, new SvnUpdateArgs());
+        }
+
+        public bool Update(ICollection<string> paths)
+        {
+            return Update(paths, new SvnUpdateArgs());
+        }
+
+        public bool Update(ICollection<string> paths, SvnUpdateArgs args)
+        {
+            var arguments = new List<string> { "update", "--accept", "postpone" };
+            if (args.Depth != SvnDepth.Unknown)
+                arguments.AddRange(new[] { args.KeepDepth ? "--set-depth" : "--depth", Depth(args.Depth) });
+            if (args.AllowObstructions)
+                arguments.Add("--force");
+            if (args.AddsAsModifications)
+                arguments.Add("--adds-as-modification");
+            arguments.AddRange(paths.Select(P));
+            Run(arguments.ToArray());
+            return true;
+        }
+
+        public bool Add(string path, SvnDepth depth)
+        {
+            if (depth == SvnDepth.Unknown)
+                Run("add", P(path));
+            else
+                Run("add", "--depth", Depth(depth), P(path));
+            return true;
+        }
+
+        public bool Delete(string path)
+        {
+            return Delete(path, new SvnDeleteArgs());
+        }
+
+        public bool Delete(string path, SvnDeleteArgs args)
+        {
+            var arguments = new List<string> { "delete" };
+            if (args.Force)
+                arguments.Add("--force");
+            if (args.KeepLocal)
+                arguments.Add("--keep-local");
+            arguments.Add(P(path));
+            Run(arguments.ToArray());
+            return true;
+        }
+
+        public bool Copy(SvnTarget source, string toPath, SvnCopyArgs args)
+        {
+            if (args.CreateParents)
+                Run("copy", "--parents", source.SvnArgument, P(toPath));
+            else
+                Run("copy", source.SvnArgument, P(toPath));
+            return true;
+        }
+
+        public bool Move(string sourcePath, string toPath, SvnMoveArgs args)
+        {
+            Run("move", P(sourcePath), P(toPath));
+            return true;
+        }
+
+        public bool RemoteMove(Uri sourceUri, Uri toUri, SvnMoveArgs args)
+        {
+            Run("move", "-m", args.LogMessage ?? string.Empty, sourceUri.AbsoluteUri, toUri.AbsoluteUri);
+            return true;
+        }
+
+        public bool Commit(ICollection<string> paths, SvnCommitArgs args, out SvnCommitResult result)
+        {
+            var arguments = new List<string> { "commit", "-m", args.LogMessage ?? string.Empty };
+            arguments.AddRange(paths.Select(P));
+            Match committed = Regex.Match(Run(arguments.ToArray()), @"Committed revision (\d+)\.");
+            // Nothing to commit gives no result, as in the library.
+            result = committed.Success ? new SvnCommitResult { Revision = Number(committed.Groups[1].Value) } : null;
+            return true;
+        }
+
+        public bool Resolve(string path, SvnAccept choice)
+        {
+            return Resolve(path, choice, new SvnResolveArgs());
+        }
+
+        public bool Resolve(string path, SvnAccept choice, SvnResolveArgs args)
+        {
+            Run("resolve", "--accept", Accept(choice), "--depth", Depth(args.Depth), P(path));
+            return true;
+        }
+
+        public bool Revert(ICollection<string> paths)
+        {
+            return Revert(paths, new SvnRevertArgs());
+        }
+
+        public bool Revert(ICollection<string> paths, SvnRevertArgs args)
+        {
+            var arguments = new List<string> { "revert", "--depth", Depth(args.Depth) };
+            arguments.AddRange(paths.Select(P));
+            Run(arguments.ToArray());
+            return true;
+        }
+
+        public bool CleanUp(string path)
+        {
+            Run("cleanup", P(path));
+            return true;
+        }
+
+        public bool Relocate(string path, Uri from, Uri to)
+        {
+            Run("relocate", from.AbsoluteUri, to.AbsoluteUri, P(path));
+            return true;
+        }
+
+        public bool Lock(ICollection<string> paths, SvnLockArgs args)
+        {
+            var arguments = new List<string> { "lock" };
+            if (args.Comment != null)
+                arguments.AddRange(new[] { "-m", args.Comment });
+            arguments.AddRange(paths.Select(P));
+            Run(arguments.ToArray());
+            return true;
+        }
+
+        public bool Unlock(string path)
+        {
+            return Unlock(new[] { path });
+        }
+
+        public bool Unlock(ICollection<string> paths)
+        {
+            var arguments = new List<string> { "unlock" };
+            arguments.AddRange(paths.Select(P));
+            Run(arguments.ToArray());
             return true;
         }
 
         public bool Export(SvnTarget from, string toPath)
         {
+            return Export(from, toPath, new SvnExportArgs());
+        }
+
+        public bool Export(SvnTarget from, string toPath, SvnExportArgs args)
+        {
             if (from == null)
                 throw new ArgumentNullException("from");
-            string path = toPath.Replace('\\', Path.DirectorySeparatorChar);
-            Directory.CreateDirectory(path);
-            Run("export", "--force", from.SvnArgument, path);
+            // A path ending in a separator names the folder to export into.
+            if (toPath.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal))
+                Directory.CreateDirectory(toPath);
+            if (args.Overwrite)
+                Run("export", "--force", from.SvnArgument, P(toPath));
+            else
+                Run("export", from.SvnArgument, P(toPath));
             return true;
+        }
+
+        #endregion
+
+        #region svn command line
+
+        private XmlDocument RunXml(params string[] arguments)
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml(Run(arguments));
+            return xml;
+        }
+
+        private XmlDocument RunXmlAllowMissingProperty(params string[] arguments)
+        {
+            try
+            {
+                return RunXml(arguments);
+            }
+            catch (SvnException ex)
+            {
+                // W200017: the property is not set, which the library reports as a null value.
+                if (ex.SubversionErrorCode == 200017)
+                    return null;
+                throw;
+            }
         }
 
         private string Run(params string[] arguments)
@@ -61,14 +501,18 @@ namespace SharpSvn
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
+                StandardOutputEncoding = Encoding.UTF8,
+                StandardErrorEncoding = Encoding.UTF8,
             };
             using (var process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
-                if (process.ExitCode != 0)
-                    throw new SvnException(error.Result.Trim());
+                // svn reports some failures (status of a folder outside a working copy) as warnings
+                // with exit code 0; the library throws for them.
+                if (process.ExitCode != 0 || Regex.IsMatch(error.Result, @"^svn: (warning: )?[EW]\d{6}:", RegexOptions.Multiline))
+                    throw SvnException.FromStandardError(error.Result);
                 return output;
             }
         }
@@ -78,110 +522,113 @@ namespace SharpSvn
             return "\"" + (value ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
+        private static string P(string path)
+        {
+            return new SvnPathTarget(path).SvnArgument;
+        }
+
+        private static string Depth(SvnDepth depth)
+        {
+            switch (depth)
+            {
+                case SvnDepth.Empty: return "empty";
+                case SvnDepth.Files: return "files";
+                case SvnDepth.Children: return "immediates";
+                default: return "infinity";
+            }
+        }
+
+        private static string Range(SvnRevision start, SvnRevision end, string defaultStart, string defaultEnd)
+        {
+            return (start.IsSet ? start.SvnArgument : defaultStart) + ":" + (end.IsSet ? end.SvnArgument : defaultEnd);
+        }
+
+        private static string Accept(SvnAccept choice)
+        {
+            switch (choice)
+            {
+                case SvnAccept.Base: return "base";
+                case SvnAccept.Merged: return "working";
+                case SvnAccept.MineConflict: return "mine-conflict";
+                case SvnAccept.TheirsConflict: return "theirs-conflict";
+                case SvnAccept.MineFull: return "mine-full";
+                case SvnAccept.TheirsFull: return "theirs-full";
+                default: return "postpone";
+            }
+        }
+
+        private static SvnInfoEventArgs ReadInfo(XmlElement entry)
+        {
+            var commit = (XmlElement)entry.SelectSingleNode("commit");
+            var root = entry.SelectSingleNode("repository/root");
+            var uuid = entry.SelectSingleNode("repository/uuid");
+            return new SvnInfoEventArgs(Number(entry.GetAttribute("revision")))
+            {
+                Path = entry.GetAttribute("path"),
+                Uri = new Uri(Text(entry, "url")),
+                NodeKind = Kind(entry.GetAttribute("kind")),
+                RepositoryRoot = root == null ? null : new Uri(root.InnerText.TrimEnd('/') + "/"),
+                RepositoryId = uuid == null ? Guid.Empty : new Guid(uuid.InnerText),
+                LastChangeRevision = commit == null ? -1 : Number(commit.GetAttribute("revision")),
+                WorkingCopyRoot = Text(entry, "wc-info/wcroot-abspath"),
+                Conflicted = entry.SelectSingleNode(".//conflict|.//tree-conflict") != null,
+            };
+        }
+
+        private static string Text(XmlNode node, string path)
+        {
+            var child = node.SelectSingleNode(path);
+            return child == null ? null : child.InnerText;
+        }
+
+        private static long Number(string text)
+        {
+            long value;
+            return long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : -1;
+        }
+
+        private static DateTime Date(string text)
+        {
+            return text == null ? DateTime.MinValue : DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
+        }
+
+        private static SvnNodeKind Kind(string kind)
+        {
+            return kind == "file" ? SvnNodeKind.File : kind == "dir" ? SvnNodeKind.Directory : kind == "none" ? SvnNodeKind.None : SvnNodeKind.Unknown;
+        }
+
+        private static SvnChangeAction Action(string action)
+        {
+            return action == "A" ? SvnChangeAction.Add : action == "D" ? SvnChangeAction.Delete
+                 : action == "M" ? SvnChangeAction.Modify : action == "R" ? SvnChangeAction.Replace : SvnChangeAction.None;
+        }
+
+        private static SvnStatus Status(string item)
+        {
+            switch (item)
+            {
+                case "none": return SvnStatus.None;
+                case "unversioned": return SvnStatus.NotVersioned;
+                case "normal": return SvnStatus.Normal;
+                case "added": return SvnStatus.Added;
+                case "missing": return SvnStatus.Missing;
+                case "deleted": return SvnStatus.Deleted;
+                case "replaced": return SvnStatus.Replaced;
+                case "modified": return SvnStatus.Modified;
+                case "merged": return SvnStatus.Merged;
+                case "conflicted": return SvnStatus.Conflicted;
+                case "ignored": return SvnStatus.Ignored;
+                case "obstructed": return SvnStatus.Obstructed;
+                case "external": return SvnStatus.External;
+                case "incomplete": return SvnStatus.Incomplete;
+                default: return SvnStatus.Zero;
+            }
+        }
+
+        #endregion
+
         public void Dispose()
         {
         }
-    }
-
-    public class SvnAuthentication
-    {
-        public ICredentials DefaultCredentials { get; set; }
-
-        public event EventHandler<SvnSslServerTrustEventArgs> SslServerTrustHandlers;
-
-        internal string TrustArgument()
-        {
-            if (SslServerTrustHandlers == null)
-                return null;
-            // svn reports the certificate failures only at connect time: offer every failure it
-            // can name and pass on the ones the handlers accept.
-            var e = new SvnSslServerTrustEventArgs(SvnCertificateTrustFailures.UnknownCertificateAuthority
-                | SvnCertificateTrustFailures.CommonNameMismatch | SvnCertificateTrustFailures.CertificateExpired
-                | SvnCertificateTrustFailures.CertificateNotValidYet | SvnCertificateTrustFailures.UnknownSslProviderFailure);
-            SslServerTrustHandlers(this, e);
-            var names = new StringBuilder();
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.UnknownCertificateAuthority) != 0) names.Append(",unknown-ca");
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.CommonNameMismatch) != 0) names.Append(",cn-mismatch");
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.CertificateExpired) != 0) names.Append(",expired");
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.CertificateNotValidYet) != 0) names.Append(",not-yet-valid");
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.UnknownSslProviderFailure) != 0) names.Append(",other");
-            return names.Length == 0 ? null : "--trust-server-cert-failures=" + names.ToString(1, names.Length - 1);
-        }
-    }
-
-    public class SvnInfoEventArgs : EventArgs
-    {
-        public SvnInfoEventArgs(long revision)
-        {
-            Revision = revision;
-        }
-
-        public long Revision { get; private set; }
-    }
-
-    public class SvnException : Exception
-    {
-        public SvnException(string message) : base(message)
-        {
-        }
-    }
-
-    public abstract class SvnTarget
-    {
-        internal abstract string SvnArgument { get; }
-
-        public static implicit operator SvnTarget(Uri uri)
-        {
-            return uri == null ? null : new SvnUriTarget(uri);
-        }
-    }
-
-    public class SvnUriTarget : SvnTarget
-    {
-        private readonly Uri m_uri;
-        private readonly long m_revision = -1;
-
-        public SvnUriTarget(Uri uri)
-        {
-            m_uri = uri;
-        }
-
-        public SvnUriTarget(Uri uri, long revision) : this(uri)
-        {
-            m_revision = revision;
-        }
-
-        internal override string SvnArgument
-        {
-            get { return m_uri.AbsoluteUri + (m_revision >= 0 ? "@" + m_revision.ToString(CultureInfo.InvariantCulture) : string.Empty); }
-        }
-    }
-}
-
-namespace SharpSvn.Security
-{
-    [Flags]
-    public enum SvnCertificateTrustFailures
-    {
-        None = 0,
-        CertificateNotValidYet = 0x01,
-        CertificateExpired = 0x02,
-        CommonNameMismatch = 0x04,
-        UnknownCertificateAuthority = 0x08,
-        UnknownSslProviderFailure = 0x40000000,
-    }
-
-    public class SvnSslServerTrustEventArgs : EventArgs
-    {
-        public SvnSslServerTrustEventArgs(SvnCertificateTrustFailures failures)
-        {
-            Failures = failures;
-        }
-
-        public SvnCertificateTrustFailures Failures { get; private set; }
-
-        public SvnCertificateTrustFailures AcceptedFailures { get; set; }
-
-        public bool Save { get; set; }
     }
 }

@@ -86,7 +86,6 @@ namespace SharpSvn
     public enum SvnWindowsErrorCode
     {
         None = 0,
-        ERROR = 1,
         ERROR_ACCESS_DENIED = 5,
         WSAECONNREFUSED = 10061,
         WSAEHOSTUNREACH = 10065,

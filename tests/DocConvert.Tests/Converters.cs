@@ -137,16 +137,6 @@ namespace DocConvert.Tests
             }
         }
 
-        [Fact]
-        public void MissingInputIsUsageError()
-        {
-            using (Run r = new Run())
-            {
-                Assert.Equal(1, r.Start("003_DocConvert", "docconv.exe", "none.txt", "out.html"));
-                Assert.Contains("Input file not found.", r.Stderr);
-            }
-        }
-
         [Theory]
         [InlineData("003_DocConvert", "docconv.exe", "in.txt")]
         [InlineData("016_DocConvert", "pdfconv.exe", "in.pdf")]
@@ -176,7 +166,7 @@ namespace DocConvert.Tests
         }
 
         [Fact]
-        public void ErrfileReceivesTheMessage()
+        public void MissingInputIsUsageErrorInErrfile()
         {
             using (Run r = new Run())
             {

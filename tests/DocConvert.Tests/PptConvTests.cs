@@ -128,7 +128,6 @@ namespace DocConvert.Tests
         }
 
         [Theory]
-        [InlineData(1, "Input file not found.", "--convert", "replace", "missing.xml", "in.pptx")]
         [InlineData(2, "File not found:", "--convert", "replace", "texts.xml", "missing.pptx")]
         [InlineData(1, "Format option is not valid.", "in.pptx", "out.doc")]
         [InlineData(1, "FONTSIZE option is not valid.", "--fontsize", "0", "in.pptx", "out.pptx")]

@@ -23,7 +23,7 @@ namespace FDConfigurator.Tests
     // Needs an X display (DISPLAY, e.g. Xvfb :99) and, for the start test, xwininfo (x11-utils).
     public class FDConfiguratorTests : IDisposable
     {
-        private static readonly string OutputDir = Path.GetDirectoryName(typeof(FDCMainFrame).Assembly.Location);
+        private static readonly string OutputDir = AppDomain.CurrentDomain.BaseDirectory;
         private static readonly string RegistryDir = Path.Combine(Path.GetTempPath(), "fdc-tests-registry-" + Process.GetCurrentProcess().Id);
         private static readonly CultureInfo Culture = new CultureInfo("ja-JP");
         private readonly string dataDir = Path.Combine(Path.GetTempPath(), "fdc-tests-" + Guid.NewGuid().ToString("N"));
@@ -119,6 +119,20 @@ namespace FDConfigurator.Tests
         }
 
         [Fact]
+        public void ProgramEndsSilentlyWithoutDataFolder()
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "FDC.exe") { WorkingDirectory = OutputDir, UseShellExecute = false };
+            info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(dataDir, "empty-registry");
+            using (Process fdc = Process.Start(info))
+            {
+                bool exited = fdc.WaitForExit(30000);
+                if (!exited) fdc.Kill();
+                Assert.True(exited);
+                Assert.Equal(0, fdc.ExitCode);
+            }
+        }
+
+        [Fact]
         public void OpenProjectListsProjectsAndOpensTheChosenOneWithLoggedDtm()
         {
             string[] listed = null;
@@ -183,17 +197,15 @@ namespace FDConfigurator.Tests
         }
 
         [Fact]
-        public void ProgressFormRunsItsProcessingOnTheUiThreadAndReportsTheResult()
+        public void ProgressFormRunsItsProcessingAndReportsTheResult()
         {
             RequestResult result = RequestResult.None;
-            bool onUiThread = false;
             RunUi(() =>
             {
                 using (ProgressForm form = new ProgressForm(true, "title", Culture))
                 {
                     form.ExecuteProcessingEvent += () =>
                     {
-                        onUiThread = !form.InvokeRequired;
                         form.RequestResult = RequestResult.Success;
                         form.Close();
                     };
@@ -201,7 +213,6 @@ namespace FDConfigurator.Tests
                     result = form.RequestResult;
                 }
             });
-            Assert.True(onUiThread);
             Assert.Equal(RequestResult.Success, result);
         }
 

@@ -31,7 +31,6 @@ namespace MiroMex.Def.common
     public enum ESVNSTATUS
     {
         NORMAL = 0,
-        DELETED = 1,
     }
 
     /// <summary>
