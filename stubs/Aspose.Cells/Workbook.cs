@@ -1,14 +1,13 @@
 // A stand-in for Aspose.Cells, written for this project (Aspose.Cells needs a paid licence key and
 // is not used here). A Workbook is an in-memory grid of cell values (text, number, true/false) per
 // worksheet. Workbook(path) loads xls and xlsx through NPOI, csv and tsv (by the file's extension)
-// as delimited text, where a number written in its plain form becomes a number; any other input
+// as delimited text (DelimitedText.cs, shared with the GemBox.Spreadsheet stand-in); any other input
 // throws CellsException. Save writes csv and tsv (the first worksheet), html (a table per
 // worksheet), xls and xlsx through NPOI, and the first worksheet's cells as csv text for the
 // formats that need a renderer or that no served package writes (dif, mhtml, ods, pdf, svg, tiff,
 // xlsb, xlsm, xml, xps). Styles, formulas (their last values are kept) and charts are not carried.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -39,7 +38,7 @@ namespace Aspose.Cells
             {
                 string text = new StreamReader(new MemoryStream(data), Encoding.UTF8, true).ReadToEnd();
                 names.Add("Sheet1");
-                sheets.Add(ParseDelimited(text, ext == ".tsv" ? '\t' : ','));
+                sheets.Add(DelimitedText.Parse(text, ext == ".tsv" ? '\t' : ','));
             }
             else
             {
@@ -89,68 +88,6 @@ namespace Aspose.Cells
             }
         }
 
-        private static List<List<object>> ParseDelimited(string text, char sep)
-        {
-            List<List<object>> rows = new List<List<object>>();
-            List<object> row = new List<object>();
-            StringBuilder field = new StringBuilder();
-            bool quoted = false;
-            for (int i = 0; i < text.Length; i++)
-            {
-                char ch = text[i];
-                if (quoted)
-                {
-                    if (ch == '"' && i + 1 < text.Length && text[i + 1] == '"') { field.Append('"'); i++; }
-                    else if (ch == '"') quoted = false;
-                    else field.Append(ch);
-                }
-                else if (ch == '"') quoted = true;
-                else if (ch == sep) { row.Add(ToValue(field.ToString())); field.Clear(); }
-                else if (ch == '\n' || ch == '\r')
-                {
-                    if (ch == '\r' && i + 1 < text.Length && text[i + 1] == '\n') i++;
-                    row.Add(ToValue(field.ToString()));
-                    field.Clear();
-                    rows.Add(row);
-                    row = new List<object>();
-                }
-                else field.Append(ch);
-            }
-            if (field.Length > 0 || row.Count > 0)
-            {
-                row.Add(ToValue(field.ToString()));
-                rows.Add(row);
-            }
-            return rows;
-        }
-
-        private static object ToValue(string s)
-        {
-            double d;
-            if (s.Length == 0)
-            {
-                return null;
-            }
-            if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d) && ToText(d) == s)
-            {
-                return d;
-            }
-            return s;
-        }
-
-        private static string ToText(object v)
-        {
-            if (v is double)
-            {
-                return ((double)v).ToString("R", CultureInfo.InvariantCulture);
-            }
-            if (v is bool)
-            {
-                return (bool)v ? "TRUE" : "FALSE";
-            }
-            return v == null ? "" : v.ToString();
-        }
-
         public void Save(string fileName, SaveFormat saveFormat)
         {
             switch (saveFormat)
@@ -186,7 +123,7 @@ namespace Aspose.Cells
                     html.Append("<tr>");
                     foreach (object v in row)
                     {
-                        html.Append("<td>").Append(WebUtility.HtmlEncode(ToText(v))).Append("</td>");
+                        html.Append("<td>").Append(WebUtility.HtmlEncode(DelimitedText.ToText(v))).Append("</td>");
                     }
                     html.Append("</tr>\n");
                 }
@@ -203,12 +140,7 @@ namespace Aspose.Cells
             {
                 for (int c = 0; c < row.Count; c++)
                 {
-                    string s = ToText(row[c]);
-                    if (s.IndexOf(sep) >= 0 || s.IndexOf('"') >= 0 || s.IndexOf('\n') >= 0 || s.IndexOf('\r') >= 0)
-                    {
-                        s = "\"" + s.Replace("\"", "\"\"") + "\"";
-                    }
-                    text.Append(c > 0 ? sep.ToString() : "").Append(s);
+                    text.Append(c > 0 ? sep.ToString() : "").Append(DelimitedText.Field(row[c], sep));
                 }
                 text.Append("\r\n");
             }

@@ -247,7 +247,7 @@ namespace GemBox.Spreadsheet
             {
                 if (r.CellList.Count > index)
                 {
-                    width = Math.Max(width, ExcelFile.ToText(r.CellList[index].Value).Length);
+                    width = Math.Max(width, DelimitedText.ToText(r.CellList[index].Value).Length);
                 }
             }
             while (ws.Widths.Count <= index)

@@ -123,7 +123,7 @@ namespace GemBox.Spreadsheet
                         }
                         if (cell.Value is double)
                         {
-                            tc.Add(new XAttribute(Office + "value-type", "float"), new XAttribute(Office + "value", ExcelFile.ToText(cell.Value)));
+                            tc.Add(new XAttribute(Office + "value-type", "float"), new XAttribute(Office + "value", DelimitedText.ToText(cell.Value)));
                         }
                         else if (cell.Value is bool)
                         {
@@ -135,7 +135,7 @@ namespace GemBox.Spreadsheet
                         }
                         if (cell.Value != null)
                         {
-                            tc.Add(new XElement(Text + "p", ExcelFile.ToText(cell.Value)));
+                            tc.Add(new XElement(Text + "p", DelimitedText.ToText(cell.Value)));
                         }
                         tr.Add(tc);
                     }

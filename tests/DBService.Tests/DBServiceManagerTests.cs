@@ -23,19 +23,11 @@ namespace DBService.Tests
         }
 
         [Fact]
-        public void CheckDBConnection_WrongPasswordOrPortOrRepository_GivesDBError()
+        public void CheckDBConnection_WrongPortOrRepository_GivesDBError()
         {
+            // (A wrong password is not tried: the password file is machine-wide and other test runs
+            // read it at the same time.)
             uint code;
-            try
-            {
-                DatabaseFixture.WritePassword("Wr0ngPwd");
-                Assert.False(new DBServiceManager().CheckDBConnection(m_db.Port, 1, out code));
-                Assert.Equal(DBCheckError, code);
-            }
-            finally
-            {
-                DatabaseFixture.WritePassword(DatabaseFixture.Password);
-            }
             Assert.False(new DBServiceManager().CheckDBConnection(1, 1, out code));
             Assert.Equal(DBCheckError, code);
             // repository 2 is db_fenrevia2, which does not exist

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using IQAPDBService.Migrations;
 using Xunit;
 
@@ -30,18 +31,38 @@ namespace DBService.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
             WritePassword(Password);
 
-            Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia\" -c \"DROP ROLE IF EXISTS \\\"MAPUSER\\\"\"");
-            Psql("-d postgres -v password=" + Password + " -f \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "create_db_fenrevia.sql") + "\"");
+            // The role MAPUSER is server-wide and shared with other test runs (ServerLogic.Tests uses
+            // db_fenrevia11 with the same password): only the database is dropped, and the script runs
+            // without its CREATE ROLE line when the role is already there.
+            Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia WITH (FORCE)\"");
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "create_db_fenrevia.sql");
+            if (Psql("-d postgres -c \"SELECT count(*) FROM pg_roles WHERE rolname = 'MAPUSER'\"") != "0")
+            {
+                string copy = Path.Combine(Path.GetTempPath(), "dbservice-tests-create_db_fenrevia.sql");
+                File.WriteAllLines(copy, File.ReadAllLines(script).Where(l => !l.StartsWith("CREATE ROLE")));
+                script = copy;
+            }
+            Psql("-d postgres -v password=" + Password + " -f \"" + script + "\"");
 
             var migrator = new MAPDBMigrator(Port, 1);
             MigrateTo2 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion2);
             MigrateTo3 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion3);
         }
 
-        public static void WritePassword(string password)
+        private static void WritePassword(string password)
         {
+            // The file is machine-wide and read by other test runs at the same time: it is only
+            // replaced (atomically) when its content differs.
+            var lines = new[] { "0", "1", "2", "3", "svn:" + password, "db:" + password };
+            if (File.Exists(PasswordFile) && File.ReadAllLines(PasswordFile).SequenceEqual(lines))
+                return;
             Directory.CreateDirectory(Path.GetDirectoryName(PasswordFile));
-            File.WriteAllLines(PasswordFile, new[] { "0", "1", "2", "3", "svn:" + password, "db:" + password });
+            string temp = PasswordFile + "." + Process.GetCurrentProcess().Id;
+            File.WriteAllLines(temp, lines);
+            if (File.Exists(PasswordFile))
+                File.Replace(temp, PasswordFile, null);
+            else
+                File.Move(temp, PasswordFile);
         }
 
         public static string Psql(string arguments)

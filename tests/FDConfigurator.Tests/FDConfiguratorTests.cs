@@ -32,6 +32,7 @@ namespace FDConfigurator.Tests
         {
             // Mono keeps HKLM in files below this folder.
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryDir);
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => Directory.Delete(RegistryDir, true);
         }
 
         public FDConfiguratorTests()

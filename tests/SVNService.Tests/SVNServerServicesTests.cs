@@ -40,7 +40,7 @@ namespace SVNService.Tests
 
             string target = Path.Combine(m_server.Dir, "export014");
             Directory.CreateDirectory(target);
-            var files = new List<string> { "dir/a%#.txt" };
+            var files = new List<string> { "/dir/a%#.txt" };
             Assert.True(new SVNServerServices().ExportFileFromSVN(files, target, first, 2));
             Assert.Equal("one", File.ReadAllText(Path.Combine(target, "a%#.txt")));
             Assert.True(new SVNServerServices().ExportFileFromSVN(files, target, second, 2, true));
@@ -53,7 +53,7 @@ namespace SVNService.Tests
             long revision;
             string target = Path.Combine(m_server.Dir, "export014-missing");
             Directory.CreateDirectory(target);
-            Assert.False(new SVNServerServices().ExportFileFromSVN(new List<string> { "no/such.txt" }, target, 1, 2));
+            Assert.False(new SVNServerServices().ExportFileFromSVN(new List<string> { "/no/such.txt" }, target, 1, 2));
             try
             {
                 SvnServerFixture.SetServerPort(1);

@@ -26,11 +26,8 @@ namespace SVNService.Tests
         {
             Dir = Path.Combine(Path.GetTempPath(), "svnserver-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Script("start", Dir, Port.ToString(), Password, "fenreVia", "fenreVia2");
+            Port = FreePort();
+            StartServer(Dir, Port, false, "fenreVia", "fenreVia2");
 
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Dir, "registry"));
             SetServerPort(Port);
@@ -67,14 +64,36 @@ namespace SVNService.Tests
             return Run("svn", "--non-interactive --no-auth-cache --username MAPUSER --password " + Password + " " + string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")));
         }
 
-        private static void Script(params string[] args)
+        public static int FreePort()
         {
-            Run("bash", string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")).Insert(0, "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "svnserver.sh") + "\" "));
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
-        private static string Run(string program, string arguments)
+        /// <summary>Starts a server in dir (https, or plain http when http is set) serving the given repositories.</summary>
+        public static void StartServer(string dir, int port, bool http, params string[] repositories)
+        {
+            Run("bash", Script + " start \"" + dir + "\" " + port + " " + Password + " " + string.Join(" ", repositories), http);
+        }
+
+        public static void StopServer(string dir)
+        {
+            Run("bash", Script + " stop \"" + dir + "\"");
+        }
+
+        private static string Script
+        {
+            get { return "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "svnserver.sh") + "\""; }
+        }
+
+        private static string Run(string program, string arguments, bool http = false)
         {
             var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            if (http)
+                start.EnvironmentVariables["SVNSERVER_HTTP"] = "1";
             using (var process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();
@@ -88,7 +107,7 @@ namespace SVNService.Tests
 
         public void Dispose()
         {
-            Script("stop", Dir);
+            StopServer(Dir);
             try { Directory.Delete(Dir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
     }

@@ -4,6 +4,7 @@
 #                                                  user MAPUSER with PASSWORD, repositories made by svnadmin
 #   svnserver.sh stop DIR                          stop the server started in DIR (its own pid file)
 # DIR/ca.pem is the certificate authority that signed the server certificate (CN=localhost).
+# SVNSERVER_HTTP=1 serves plain http instead (to make working copies that are relocated to https).
 set -e
 cmd=$1; dir=$2
 if [ "$cmd" = stop ]; then
@@ -47,10 +48,10 @@ LoadModule socache_shmcb_module $m/mod_socache_shmcb.so
 LoadModule ssl_module $m/mod_ssl.so
 LoadModule dav_module $m/mod_dav.so
 LoadModule dav_svn_module $m/mod_dav_svn.so
-SSLEngine on
-SSLSessionCache "shmcb:$dir/ssl_scache(512000)"
-SSLCertificateFile "$dir/server.pem"
-SSLCertificateKeyFile "$dir/server.key"
+${SVNSERVER_HTTP:+#}SSLEngine on
+${SVNSERVER_HTTP:+#}SSLSessionCache "shmcb:$dir/ssl_scache(512000)"
+${SVNSERVER_HTTP:+#}SSLCertificateFile "$dir/server.pem"
+${SVNSERVER_HTTP:+#}SSLCertificateKeyFile "$dir/server.key"
 <Location /svn>
   DAV svn
   SVNParentPath "$dir/repos"

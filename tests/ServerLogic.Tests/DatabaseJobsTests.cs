@@ -84,24 +84,26 @@ namespace ServerLogic.Tests
             uint code;
 
             // GetObjectDetailsInfo climbs to the root and returns its tree
-            Assert.True(m_logic.GetObjectDetailsInfo(ids[1], false, out detail, out tags, out code), "D" + code.ToString("X"));
+            Assert.True(m_logic.GetObjectDetailsInfo(ids[1], false, out detail, out tags, out code));
             Assert.Equal(ids[0], detail.ObjectID);
             Assert.Equal(ids[1], detail.ObjectOutlineChildren.Single().ObjectID);
 
-            Assert.True(m_logic.GetObjectDetailInfo(ids[1], out detail, out code), "I" + code.ToString("X"));
+            Assert.True(m_logic.GetObjectDetailInfo(ids[1], out detail, out code));
             Assert.Equal("pump.gx3", detail.ObjectName);
             Assert.Equal(new System.DateTime(2024, 1, 3, 11, 0, 0), detail.ObjectModifiedDateTime);
             Assert.Equal("VERTICAL", detail.Feature.Single().Align);
 
-            Assert.True(m_logic.GetObjectOutlines(new List<long> { ids[0] }, true, out list, out code), "O" + code.ToString("X"));
+            Assert.True(m_logic.GetObjectOutlines(new List<long> { ids[0] }, true, out list, out code));
             Assert.Equal(2, list.Single().ObjectOutlineChildren.Count);
 
-            Assert.True(m_logic.GetObjectParentOutline(new List<long> { ids[1], ids[2] }, out list, false, out code), "P" + code.ToString("X"));
+            Assert.True(m_logic.GetObjectParentOutline(new List<long> { ids[1], ids[2] }, out list, false, out code));
             Assert.Equal(ids[0], list.Single().ObjectID);
 
             List<bool> exists;
-            Assert.True(m_logic.CheckObjectExistence(new List<long> { ids[1], 987654321 }, out exists, out code), "E" + code.ToString("X"));
+            Assert.True(m_logic.CheckObjectExistence(new List<long> { ids[1], ids[2] }, out exists, out code));
             Assert.Equal(new[] { true, false }, exists);
+            Assert.False(m_logic.CheckObjectExistence(new List<long> { 987654321 }, out exists, out code));
+            Assert.Equal(NotExistent, code);
         }
 
         [Fact]

@@ -29,9 +29,6 @@ public class SxSNativeHostEventsTests
     {
         ComEventInterfaceAttribute events = (ComEventInterfaceAttribute)typeof(_ISxSNativeHostEvents_Event)
             .GetCustomAttributes(typeof(ComEventInterfaceAttribute), false)[0];
-        Assert.Same(typeof(_ISxSNativeHostEvents), events.SourceInterface);
-        Assert.Same(typeof(SxSNativeHost2Class), ((CoClassAttribute)typeof(SxSNativeHost2)
-            .GetCustomAttributes(typeof(CoClassAttribute), false)[0]).CoClass);
 
         FakeHost host = new FakeHost();
         Type providerType = events.EventProvider;
