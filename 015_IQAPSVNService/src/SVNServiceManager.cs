@@ -1076,8 +1076,8 @@ namespace IQAPSVNService
                         return false;
                     }
 
-                    string[] wcSplitPath = checkPath.Split('\\');
-                    string[] fileSplitPath = file.Split('\\');
+                    string[] wcSplitPath = checkPath.Split(Path.DirectorySeparatorChar);
+                    string[] fileSplitPath = file.Split(Path.DirectorySeparatorChar);
 
                     // 途中までチェックアウトされているフォルダをスキャン
                     foreach (string folder in fileSplitPath.Reverse().Skip(1).Reverse().Skip(wcSplitPath.Length))
@@ -1176,8 +1176,8 @@ namespace IQAPSVNService
                         return false;
                     }
 
-                    string[] wcSplitPath = checkPath.Split('\\');
-                    string[] fileSplitPath = file.Split('\\');
+                    string[] wcSplitPath = checkPath.Split(Path.DirectorySeparatorChar);
+                    string[] fileSplitPath = file.Split(Path.DirectorySeparatorChar);
 
                     // 途中までチェックアウトされているフォルダをスキャン
                     foreach (string folder in fileSplitPath.Reverse().Skip(1).Reverse().Skip(wcSplitPath.Length))
@@ -4854,7 +4854,7 @@ namespace IQAPSVNService
             string strFolderName = string.Empty;
 
             // 指定リビジョンのフォルダパスからフォルダ名取得
-            strFolderName = Path.GetDirectoryName(strPath + "/").TrimStart('\\');
+            strFolderName = Path.GetDirectoryName(strPath + "/").Replace('/', '\\').TrimStart('\\');
 
             // '\'の前がフォルダ名
             if (strFolderName.Contains("\\"))

@@ -32,7 +32,7 @@ namespace FdtClrExtension.Example
                     new UiControlFunctionInfo { ClassName = typeof(DeviceUi).FullName });
                 Console.WriteLine("DTM user interface loaded from {0}: {1}", root, ui.GetType().Name);
 
-                var window = loader.CreateHostWindow(new HostWindowConfiguration { Title = "DTM user interface" },
+                var window = loader.CreateHostWindow(new HostWindowConfiguration(),
                     reference => Console.WriteLine("The user asks to close host window {0}.", reference.Reference), ui, null);
                 loader.ShowHostWindow(window);
                 Pump(seconds);

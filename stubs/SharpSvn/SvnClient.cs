@@ -119,7 +119,9 @@ namespace SharpSvn
 
         public bool GetList(SvnTarget target, SvnListArgs args, out Collection<SvnListEventArgs> list)
         {
+            // svn list first: a missing path fails there as in the library (SVN_ERR_FS_NOT_FOUND).
             // Like the library, the list starts with the target itself (Path "").
+            XmlDocument entries = RunXml("list", "--xml", "--depth", Depth(args.Depth), target.SvnArgument);
             SvnInfoEventArgs info;
             GetInfo(target, out info);
             string basePath = "/" + Uri.UnescapeDataString(info.RepositoryRoot.MakeRelativeUri(info.Uri).OriginalString).TrimEnd('/');
@@ -134,9 +136,9 @@ namespace SharpSvn
                 RepositoryRoot = info.RepositoryRoot,
                 Entry = new SvnDirEntry { NodeKind = info.NodeKind, Revision = info.LastChangeRevision },
             });
-            if (info.NodeKind != SvnNodeKind.Directory || args.Depth == SvnDepth.Empty)
+            if (info.NodeKind != SvnNodeKind.Directory)
                 return true;
-            foreach (XmlElement entry in RunXml("list", "--xml", "--depth", Depth(args.Depth), target.SvnArgument).SelectNodes("/lists/list/entry"))
+            foreach (XmlElement entry in entries.SelectNodes("/lists/list/entry"))
             {
                 string name = entry.SelectSingleNode("name").InnerText;
                 var commit = (XmlElement)entry.SelectSingleNode("commit");

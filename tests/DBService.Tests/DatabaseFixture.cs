@@ -34,15 +34,26 @@ namespace DBService.Tests
             // The role MAPUSER is server-wide and shared with other test runs (ServerLogic.Tests uses
             // db_fenrevia11 with the same password): only the database is dropped, and the script runs
             // without its CREATE ROLE line when the role is already there.
-            Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia WITH (FORCE)\"");
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "create_db_fenrevia.sql");
-            if (Psql("-d postgres -c \"SELECT count(*) FROM pg_roles WHERE rolname = 'MAPUSER'\"") != "0")
+            for (int attempt = 0; ; attempt++)
             {
-                string copy = Path.Combine(Path.GetTempPath(), "dbservice-tests-create_db_fenrevia.sql");
-                File.WriteAllLines(copy, File.ReadAllLines(script).Where(l => !l.StartsWith("CREATE ROLE")));
-                script = copy;
+                Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia WITH (FORCE)\"");
+                if (Psql("-d postgres -c \"SELECT count(*) FROM pg_roles WHERE rolname = 'MAPUSER'\"") != "0")
+                {
+                    string copy = Path.Combine(Path.GetTempPath(), "dbservice-tests-create_db_fenrevia.sql");
+                    File.WriteAllLines(copy, File.ReadAllLines(script).Where(l => !l.StartsWith("CREATE ROLE")));
+                    script = copy;
+                }
+                try
+                {
+                    Psql("-d postgres -v password=" + Password + " -f \"" + script + "\"");
+                    break;
+                }
+                catch (InvalidOperationException) when (attempt == 0)
+                {
+                    // another run created the role in between
+                }
             }
-            Psql("-d postgres -v password=" + Password + " -f \"" + script + "\"");
 
             var migrator = new MAPDBMigrator(Port, 1);
             MigrateTo2 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion2);

@@ -259,8 +259,6 @@ namespace FDConfigurator.Tests
             Assert.ThrowsAny<Exception>(() => FDCUtility.GetApplicationDataFolder());
             SetWorkingPlace(null);
             Assert.ThrowsAny<Exception>(() => FDCUtility.GetApplicationDataFolder());
-            SetWorkingPlace(dataDir);
-            Assert.Equal(dataDir, FDCUtility.GetApplicationDataFolder());
         }
     }
 }

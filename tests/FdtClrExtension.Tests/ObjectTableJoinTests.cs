@@ -13,6 +13,7 @@ using Fdt.Dtm.DataAccess;
 using Fdt.Dtm.Network;
 using Fdt.Dtm.Ui;
 using Fdt.Frame.Storage;
+using Fdt.Frame.Ui;
 using Xunit;
 
 namespace FdtClrExtension.Tests
@@ -170,6 +171,17 @@ namespace FdtClrExtension.Tests
             Assert.IsType<ClrExtensionException>(e.InnerException);
         }
 
+        [Fact]
+        public void DelegateArgumentCallsBackIntoTheCaller()
+        {
+            var frameUi = ProxyOf<IFrameUi>();
+            bool cancelled = false;
+
+            frameUi.ShowProgress("busy", () => cancelled = true);
+
+            Assert.True(cancelled);
+        }
+
         class DisposableUi : IDtmUiFunctionNonModal, IDisposable
         {
             public bool Disposed;
@@ -188,8 +200,21 @@ namespace FdtClrExtension.Tests
         }
 
         /// <summary>A plain DTM object built on the stand-in interfaces.</summary>
-        class Device : INetworkData, IDeviceData, IDataSubsetDictionary
+        class Device : INetworkData, IDeviceData, IDataSubsetDictionary, IFrameUi
         {
+            public IProgressUi ShowProgress(string message, CancelEventHandler cancelCallback) { cancelCallback(); return null; }
+            public MessageBoxResult ShowMessageBox(string messageBoxText) => throw new NotSupportedException();
+            public MessageBoxResult ShowMessageBox(string messageBoxText, string caption) => throw new NotSupportedException();
+            public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button) => throw new NotSupportedException();
+            public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) => throw new NotSupportedException();
+            public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) => throw new NotSupportedException();
+            public IAsyncResult BeginOpenDtmUi(Fdt.Dtm.Functions.UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public void EndOpenDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
+            public IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public void EndCloseDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
+            public IAsyncResult BeginOpenDtmUiModal(Fdt.Dtm.Functions.UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public Fdt.Dtm.Functions.FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult) => throw new NotSupportedException();
+
             public readonly Dictionary<string, IDataSubset> Subsets = new Dictionary<string, IDataSubset> { { "a", new Subset() }, { "b", new Subset() } };
             public FdtList<BusCategory> Protocols;
             FdtList<ReadRequest> _reading;

@@ -75,13 +75,12 @@ namespace FdtClrExtension.Tests
         [Fact]
         public void ShowHostWindowGivesTheWindowHandle()
         {
-            var window = _loader.CreateHostWindow(new HostWindowConfiguration { Title = "DTM" }, null, LoadUi(), null);
+            var window = _loader.CreateHostWindow(new HostWindowConfiguration(), null, LoadUi(), null);
 
             _loader.ShowHostWindow(window);
 
             var form = (Form)Control.FromHandle(_shownHandle);
             Assert.True(form.Visible);
-            Assert.Equal("DTM", form.Text);
             Assert.Equal(new System.Drawing.Size(200, 80), ShownUi(_shownHandle).Size);
         }
 

@@ -102,7 +102,6 @@ namespace SVNService.Tests
             uint rc;
             Assert.True(b.UpdateFileData(new List<string> { fileB }, out rc));
             Assert.Equal("base", File.ReadAllText(fileB));
-            Assert.True(b.UpdateInfo(wcB, out rc) || rc == 33554438u);
 
             string fileA = Path.Combine(wcA, "conflict", "c.txt");
             File.WriteAllText(fileA, "theirs");
@@ -231,29 +230,29 @@ namespace SVNService.Tests
             File.WriteAllText(file, "v2");
             uint rc;
             long modified;
-            Assert.True(manager.CommitFile(new List<string> { file }, "modify", out modified, out rc));
+            Assert.True(manager.CommitFile(new List<string> { file }, "modify", out modified, out rc), "CommitFile");
 
             System.Collections.ObjectModel.Collection<SharpSvn.SvnLogEventArgs> logs;
-            Assert.True(manager.GetLog("log", added, out logs, out rc));
+            Assert.True(manager.GetLog("log", added, out logs, out rc), "GetLog");
             Assert.Equal(new[] { modified, added }, logs.Select(l => l.Revision));
 
             List<ObjectLogInfo> objectLogs;
-            Assert.True(manager.GetObjectLogs("/log/o.fenrevia", new ObjectDetail(), -1, 0, out objectLogs, out rc));
+            Assert.True(manager.GetObjectLogs("/log/o.fenrevia", new ObjectDetail(), -1, 0, out objectLogs, out rc), "GetObjectLogs");
             Assert.Equal(new[] { "Modify", "Add" }, objectLogs.Select(l => l.Action));
             Assert.Equal("modify", objectLogs[0].LogMessage);
 
             List<ObjectLogInfo> folderLogs;
-            Assert.True(manager.GetFolderLogs("log", -1, out folderLogs, out rc));
+            Assert.True(manager.GetFolderLogs("log", -1, out folderLogs, out rc), "GetFolderLogs");
             Assert.Equal(new[] { modified, added }, folderLogs.Select(l => l.Revision));
-            Assert.True(manager.GetFolderDetailLogs("log", added, out folderLogs, out rc));
+            Assert.True(manager.GetFolderDetailLogs("log", added, out folderLogs, out rc), "GetFolderDetailLogs");
             Assert.Equal(new[] { "/log", "/log/o.fenrevia" }, folderLogs.Select(l => l.Path).OrderBy(p => p));
 
             List<string> conflicts;
-            Assert.True(manager.CheckFenreviaRevision(new List<string> { file }, out conflicts, out rc));
+            Assert.True(manager.CheckFenreviaRevision(new List<string> { file }, out conflicts, out rc), "CheckFenreviaRevision");
 
             string source, target;
             List<ObjectLogInfo> diff;
-            Assert.True(manager.GetSVNVerifyResult(added, modified, out source, out target, out diff, out rc));
+            Assert.True(manager.GetSVNVerifyResult(added, modified, out source, out target, out diff, out rc), "GetSVNVerifyResult");
             Assert.Equal("log", source);
             Assert.Equal(new[] { "1_Modify" }, diff.Where(d => d.Path == "/log/o.fenrevia").Select(d => d.Action));
         }

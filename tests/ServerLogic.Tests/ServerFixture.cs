@@ -8,6 +8,9 @@ using IQAPDBService.DataModel;
 using IQAPDBService.Repository;
 using Xunit;
 
+// the DB and SVN fixtures share the registry, HOME and the password file of this process
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ServerLogic.Tests
 {
     /// <summary>

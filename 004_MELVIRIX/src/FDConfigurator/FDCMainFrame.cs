@@ -41,7 +41,7 @@ namespace FDConfigurator
             Thread.CurrentThread.CurrentCulture = cultureInfo;
             Thread.CurrentThread.CurrentUICulture = cultureInfo;
             dataFolder = FDCUtility.GetApplicationDataFolder();
-            projectFolder = SelectProjectForm.GetProjectFolder();
+            projectFolder = Path.Combine(dataFolder, configReader.GetAppConfigValue<string>(FDCAppConfigReader.ProjectPath));
 
             InitializeComponent();
             UpdateTitle();

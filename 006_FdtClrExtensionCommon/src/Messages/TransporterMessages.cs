@@ -185,6 +185,5 @@ namespace Fdt.ClrExtension.Common.Messages
    [DataContract]
    public class HostWindowConfiguration
    {
-      [DataMember] public String Title { get; set; }
    }
 }

@@ -174,7 +174,7 @@ namespace Fdt.ClrExtension.Common.SxSUiControl
          var reference = new HostWindowReference { Reference = Guid.NewGuid() };
          var activeX = new SxSActiveX();
          activeX.LoadUiControl(DataContractHelper.Serialize(dtmUiFunction));
-         var window = new Form { Text = windowConfiguration.Title, ClientSize = activeX.Size };
+         var window = new Form { ClientSize = activeX.Size };
          activeX.Dock = DockStyle.Fill;
          window.Controls.Add(activeX);
          window.FormClosing += (sender, e) =>

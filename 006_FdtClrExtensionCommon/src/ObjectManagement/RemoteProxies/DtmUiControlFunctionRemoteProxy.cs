@@ -1,5 +1,4 @@
 using Fdt.Dtm.Ui;
-using Fdt.Frame.Storage;
 using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
 using Fdt.ClrExtension.Common.Messages;
 
@@ -20,14 +19,6 @@ namespace Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies
    class DtmUiFunctionNonModalRemoteProxy : DtmUiControlFunctionRemoteProxy, IDtmUiFunctionNonModal
    {
       public DtmUiFunctionNonModalRemoteProxy(ObjectReference objectReference, IManagedObjectTable managedObjectTable, IGenericInvocation remoteInvocation)
-         : base(objectReference, managedObjectTable, remoteInvocation)
-      {
-      }
-   }
-
-   class DataSubsetRemoteProxy : RemoteProxyBase, IDataSubset
-   {
-      public DataSubsetRemoteProxy(ObjectReference objectReference, IManagedObjectTable managedObjectTable, IGenericInvocation remoteInvocation)
          : base(objectReference, managedObjectTable, remoteInvocation)
       {
       }

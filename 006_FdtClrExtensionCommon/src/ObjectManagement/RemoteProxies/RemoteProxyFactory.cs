@@ -6,8 +6,10 @@ using Fdt.ClrExtension.Common.ObjectManagement.Interfaces;
 using Fdt.Communication;
 using Fdt.Dtm;
 using Fdt.Dtm.AccessControl;
+using Fdt.Dtm.Channels;
 using Fdt.Dtm.DataAccess;
 using Fdt.Dtm.Functions;
+using Fdt.Dtm.IO;
 using Fdt.Dtm.Network;
 using Fdt.Dtm.ProcessImage;
 using Fdt.Dtm.Ui;
@@ -52,7 +54,27 @@ namespace Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies
          { typeof(IAsyncResult), typeof(AsyncResultRemoteProxy) },
          { typeof(AbortCallback), typeof(AbortCallbackProxy) },
          { typeof(SubscriptionCallback), typeof(SubscriptionCallbackProxy) },
-         { typeof(CloseMeRequestHandler), typeof(CloseMeRequestHandlerProxy) }
+         { typeof(CloseMeRequestHandler), typeof(CloseMeRequestHandlerProxy) },
+         { typeof(CancelEventHandler), typeof(CancelEventHandlerProxy) },
+         { typeof(IDtmInformation), typeof(DtmInformationRemoteProxy) },
+         { typeof(IDtmUiMessaging), typeof(DtmUiMessagingRemoteProxy) },
+         { typeof(IOnlineOperation), typeof(OnlineOperationRemoteProxy) },
+         { typeof(IChildDtmEvents), typeof(ChildDtmEventsRemoteProxy) },
+         { typeof(IReporting), typeof(ReportingRemoteProxy) },
+         { typeof(IDtmMessaging), typeof(DtmMessagingRemoteProxy) },
+         { typeof(IChannels), typeof(ChannelsRemoteProxy) },
+         { typeof(IProcessData), typeof(ProcessDataRemoteProxy) },
+         { typeof(ICommunicationChannelProxy), typeof(CommunicationChannelProxyRemoteProxy) },
+         { typeof(IInstanceData), typeof(InstanceDataRemoteProxy) },
+         { typeof(IComparison), typeof(ComparisonRemoteProxy) },
+         { typeof(IInstanceCustomConfiguration), typeof(InstanceCustomConfigurationRemoteProxy) },
+         { typeof(ICommandFunction), typeof(CommandFunctionRemoteProxy) },
+         { typeof(INetworkInfoValidation), typeof(NetworkInfoValidationRemoteProxy) },
+         { typeof(ITopology), typeof(TopologyRemoteProxy) },
+         { typeof(ITrace), typeof(TraceRemoteProxy) },
+         { typeof(IProcessImageValidation), typeof(ProcessImageValidationRemoteProxy) },
+         { typeof(IPhysicalTopology), typeof(PhysicalTopologyRemoteProxy) },
+         { typeof(IDataset), typeof(DatasetRemoteProxy) }
       };
 
       /// <summary>

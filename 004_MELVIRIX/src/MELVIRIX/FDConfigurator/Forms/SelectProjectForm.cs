@@ -48,7 +48,7 @@ namespace MELVIRIX.FDConfigurator.Forms
         }
 
         // プロジェクトフォルダー: データ格納フォルダー (レジストリの WorkingPlace) の下の ProjectPath
-        public static string GetProjectFolder()
+        private static string GetProjectFolder()
         {
             FDCAppConfigReader configReader = new FDCAppConfigReader();
             return Path.Combine(global::FDConfigurator.FDCUtility.GetApplicationDataFolder(),
