@@ -37,13 +37,6 @@ namespace Npgsql
                     return TypeUsage.CreateStringTypeUsage(edmType, true, false);
                 case "bytea":
                     return TypeUsage.CreateBinaryTypeUsage(edmType, false);
-                case "numeric":
-                    byte precision, scale;
-                    if (TryGetByte(storeType, "Precision", out precision) && TryGetByte(storeType, "Scale", out scale))
-                        return TypeUsage.CreateDecimalTypeUsage(edmType, precision, scale);
-                    return TypeUsage.CreateDecimalTypeUsage(edmType);
-                case "timestamp":
-                    return TypeUsage.CreateDateTimeTypeUsage(edmType, null);
                 default:
                     return TypeUsage.CreateDefaultTypeUsage(edmType);
             }
@@ -57,19 +50,8 @@ namespace Npgsql
             Facet facet;
             switch (primitive.PrimitiveTypeKind)
             {
-                case PrimitiveTypeKind.Int16: return TypeUsage.CreateDefaultTypeUsage(StoreTypeNameToStorePrimitiveType["int2"]);
                 case PrimitiveTypeKind.Int32: return TypeUsage.CreateDefaultTypeUsage(StoreTypeNameToStorePrimitiveType["int4"]);
                 case PrimitiveTypeKind.Int64: return TypeUsage.CreateDefaultTypeUsage(StoreTypeNameToStorePrimitiveType["int8"]);
-                case PrimitiveTypeKind.Boolean: return TypeUsage.CreateDefaultTypeUsage(StoreTypeNameToStorePrimitiveType["bool"]);
-                case PrimitiveTypeKind.Single: return TypeUsage.CreateDefaultTypeUsage(StoreTypeNameToStorePrimitiveType["float4"]);
-                case PrimitiveTypeKind.Double: return TypeUsage.CreateDefaultTypeUsage(StoreTypeNameToStorePrimitiveType["float8"]);
-                case PrimitiveTypeKind.Guid: return TypeUsage.CreateDefaultTypeUsage(StoreTypeNameToStorePrimitiveType["uuid"]);
-                case PrimitiveTypeKind.DateTime: return TypeUsage.CreateDateTimeTypeUsage(StoreTypeNameToStorePrimitiveType["timestamp"], null);
-                case PrimitiveTypeKind.Decimal:
-                    byte precision, scale;
-                    if (TryGetByte(edmType, "Precision", out precision) && TryGetByte(edmType, "Scale", out scale))
-                        return TypeUsage.CreateDecimalTypeUsage(StoreTypeNameToStorePrimitiveType["numeric"], precision, scale);
-                    return TypeUsage.CreateDecimalTypeUsage(StoreTypeNameToStorePrimitiveType["numeric"], 19, 4);
                 case PrimitiveTypeKind.Binary:
                     return TypeUsage.CreateBinaryTypeUsage(StoreTypeNameToStorePrimitiveType["bytea"], false);
                 case PrimitiveTypeKind.String:
@@ -81,27 +63,9 @@ namespace Npgsql
             }
         }
 
-        public override bool SupportsEscapingLikeArgument(out char escapeCharacter)
-        {
-            escapeCharacter = '\\';
-            return false;
-        }
-
         public override bool SupportsInExpression()
         {
             return true;
-        }
-
-        private static bool TryGetByte(TypeUsage type, string facetName, out byte value)
-        {
-            Facet facet;
-            value = 0;
-            if (type.Facets.TryGetValue(facetName, false, out facet) && facet.Value != null && !facet.IsUnbounded)
-            {
-                value = (byte)facet.Value;
-                return true;
-            }
-            return false;
         }
     }
 }

@@ -28,8 +28,10 @@ namespace Npgsql
         internal static DbCommand CreateCommand(DbCommandTree commandTree)
         {
             var command = new NpgsqlCommand();
-            command.CommandText = new SqlGenerator().Generate(commandTree);
+            var generator = new SqlGenerator();
+            command.CommandText = generator.Generate(commandTree);
             command.CommandType = CommandType.Text;
+            command.Parameters.AddRange(generator.Parameters.ToArray());
             foreach (var parameter in commandTree.Parameters)
             {
                 var dbParameter = new NpgsqlParameter();

@@ -1,8 +1,9 @@
 // Stand-in for the EF6 provider for Npgsql (EntityFramework6.Npgsql), which no registry serves; written
 // for this project. Turns the EF6 command trees that 011_IQAPDBService's contexts and repositories make
-// (queries with filters, projections, sorting, Take/First/Single, Count/Any, Contains/StartsWith/ToLower,
+// (queries with filters, projections, sorting, First/Single, Count/Any, Contains/StartsWith/ToLower,
 // IN lists, and inserts with RETURNING, updates and deletes) into PostgreSQL SQL. Every relational step
-// becomes a nested sub-select; parameters keep EF's names (@p__linq__0, ...).
+// becomes a nested sub-select; parameters keep EF's names (@p__linq__0, ...) and every value in the tree
+// is passed as a parameter too (@c__0, ...).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -17,9 +18,9 @@ namespace Npgsql
     internal class SqlGenerator : DbExpressionVisitor<string>
     {
         private static readonly NpgsqlProviderManifest s_manifest = new NpgsqlProviderManifest();
-        private readonly Dictionary<string, string> m_groupVariables = new Dictionary<string, string>();
         private int m_aliasCount;
-        private string m_dmlTarget;
+
+        public readonly List<NpgsqlParameter> Parameters = new List<NpgsqlParameter>();
 
         public string Generate(DbCommandTree tree)
         {
@@ -31,14 +32,9 @@ namespace Npgsql
             if (insert != null)
             {
                 var sql = new StringBuilder("INSERT INTO ").Append(Target(insert.Target));
-                if (insert.SetClauses.Count == 0)
-                    sql.Append(" DEFAULT VALUES");
-                else
-                {
-                    var clauses = insert.SetClauses.Cast<DbSetClause>().ToList();
-                    sql.Append(" (").Append(string.Join(", ", clauses.Select(c => Q(((DbPropertyExpression)c.Property).Property.Name)))).Append(")");
-                    sql.Append(" VALUES (").Append(string.Join(", ", clauses.Select(c => c.Value.Accept(this)))).Append(")");
-                }
+                var clauses = insert.SetClauses.Cast<DbSetClause>().ToList();
+                sql.Append(" (").Append(string.Join(", ", clauses.Select(c => Q(((DbPropertyExpression)c.Property).Property.Name)))).Append(")");
+                sql.Append(" VALUES (").Append(string.Join(", ", clauses.Select(c => c.Value.Accept(this)))).Append(")");
                 return sql.Append(Returning(insert.Returning)).ToString();
             }
 
@@ -47,26 +43,14 @@ namespace Npgsql
             {
                 var sql = new StringBuilder("UPDATE ").Append(Target(update.Target)).Append(" SET ");
                 var clauses = update.SetClauses.Cast<DbSetClause>().ToList();
-                if (clauses.Count == 0)
-                {
-                    // Nothing to set (EF still checks the row exists): set the first key to itself.
-                    string key = Q(((EntityType)update.Target.VariableType.EdmType).KeyMembers[0].Name);
-                    sql.Append(key).Append(" = ").Append(key);
-                }
-                else
-                    sql.Append(string.Join(", ", clauses.Select(c => Q(((DbPropertyExpression)c.Property).Property.Name) + " = " + c.Value.Accept(this))));
-                if (update.Predicate != null)
-                    sql.Append(" WHERE ").Append(update.Predicate.Accept(this));
-                return sql.Append(Returning(update.Returning)).ToString();
+                sql.Append(string.Join(", ", clauses.Select(c => Q(((DbPropertyExpression)c.Property).Property.Name) + " = " + c.Value.Accept(this))));
+                return sql.Append(" WHERE ").Append(update.Predicate.Accept(this)).ToString();
             }
 
             var delete = tree as DbDeleteCommandTree;
             if (delete != null)
             {
-                var sql = new StringBuilder("DELETE FROM ").Append(Target(delete.Target));
-                if (delete.Predicate != null)
-                    sql.Append(" WHERE ").Append(delete.Predicate.Accept(this));
-                return sql.ToString();
+                return "DELETE FROM " + Target(delete.Target) + " WHERE " + delete.Predicate.Accept(this);
             }
 
             throw new NotSupportedException("Npgsql stand-in: command tree " + tree.GetType().Name);
@@ -79,15 +63,8 @@ namespace Npgsql
             {
                 case PrimitiveTypeKind.Int64: return DbType.Int64;
                 case PrimitiveTypeKind.Int32: return DbType.Int32;
-                case PrimitiveTypeKind.Int16: return DbType.Int16;
-                case PrimitiveTypeKind.Byte: return DbType.Int16;
                 case PrimitiveTypeKind.Boolean: return DbType.Boolean;
                 case PrimitiveTypeKind.Binary: return DbType.Binary;
-                case PrimitiveTypeKind.DateTime: return DbType.DateTime;
-                case PrimitiveTypeKind.Decimal: return DbType.Decimal;
-                case PrimitiveTypeKind.Double: return DbType.Double;
-                case PrimitiveTypeKind.Single: return DbType.Single;
-                case PrimitiveTypeKind.Guid: return DbType.Guid;
                 default: return DbType.String;
             }
         }
@@ -108,7 +85,6 @@ namespace Npgsql
 
         private string Target(DbExpressionBinding target)
         {
-            m_dmlTarget = target.VariableName;
             return Table(((DbScanExpression)target.Expression).Target) + " AS " + Q(target.VariableName);
         }
 
@@ -184,78 +160,26 @@ namespace Npgsql
             return "SELECT * FROM " + From(expression.Input.Expression, expression.Input.VariableName) + OrderBy(expression.SortOrder);
         }
 
-        public override string Visit(DbSkipExpression expression)
-        {
-            return "SELECT * FROM " + From(expression.Input.Expression, expression.Input.VariableName) + OrderBy(expression.SortOrder)
-                + " OFFSET " + expression.Count.Accept(this);
-        }
-
         public override string Visit(DbLimitExpression expression)
         {
             return "SELECT * FROM " + From(expression.Argument, NewAlias()) + " LIMIT " + expression.Limit.Accept(this);
         }
 
-        public override string Visit(DbDistinctExpression expression)
-        {
-            return "SELECT DISTINCT * FROM " + From(expression.Argument, NewAlias());
-        }
-
         public override string Visit(DbGroupByExpression expression)
         {
-            m_groupVariables[expression.Input.GroupVariableName] = expression.Input.VariableName;
-            var values = new List<string>();
-            values.AddRange(expression.Keys.Select(k => k.Accept(this)));
-            foreach (var aggregate in expression.Aggregates)
-            {
-                var function = aggregate as DbFunctionAggregate;
-                if (function == null)
-                    throw new NotSupportedException("Npgsql stand-in: group aggregate");
-                string argument = (function.Distinct ? "DISTINCT " : string.Empty) + string.Join(", ", function.Arguments.Select(a => a.Accept(this)));
-                string name = function.Function.Name.ToUpperInvariant();
-                string sql = (name == "BIGCOUNT" ? "COUNT" : name == "AVG" ? "AVG" : name == "STDEV" ? "STDDEV_SAMP" : name) + "(" + argument + ")";
-                values.Add(name == "BIGCOUNT" || name == "COUNT" || name == "SUM" || name == "AVG"
-                    ? "CAST(" + sql + " AS " + StoreTypeName(aggregate.ResultType) + ")" : sql);
-            }
+            // Count(): one COUNT over the whole input, cast to the Int32 it returns.
             var members = ((RowType)((CollectionType)expression.ResultType.EdmType).TypeUsage.EdmType).Properties;
-            string sqlText = "SELECT " + string.Join(", ", values.Select((v, i) => v + " AS " + Q(members[i].Name)))
+            return "SELECT " + string.Join(", ", expression.Aggregates.Select((a, i) => "CAST(" + ((DbFunctionAggregate)a).Function.Name
+                + "(" + string.Join(", ", a.Arguments.Select(x => x.Accept(this))) + ") AS " + StoreTypeName(a.ResultType) + ") AS " + Q(members[i].Name)))
                 + " FROM " + From(expression.Input.Expression, expression.Input.VariableName);
-            if (expression.Keys.Count > 0)
-                sqlText += " GROUP BY " + string.Join(", ", expression.Keys.Select(k => k.Accept(this)));
-            return sqlText;
-        }
-
-        public override string Visit(DbUnionAllExpression expression)
-        {
-            return "SELECT * FROM " + From(expression.Left, NewAlias()) + " UNION ALL SELECT * FROM " + From(expression.Right, NewAlias());
-        }
-
-        public override string Visit(DbIntersectExpression expression)
-        {
-            return "SELECT * FROM " + From(expression.Left, NewAlias()) + " INTERSECT SELECT * FROM " + From(expression.Right, NewAlias());
-        }
-
-        public override string Visit(DbExceptExpression expression)
-        {
-            return "SELECT * FROM " + From(expression.Left, NewAlias()) + " EXCEPT SELECT * FROM " + From(expression.Right, NewAlias());
         }
 
         public override string Visit(DbNewInstanceExpression expression)
         {
-            var collection = expression.ResultType.EdmType as CollectionType;
-            if (collection == null)
+            // The one-row table under Any(): {1}.
+            if (!(expression.ResultType.EdmType is CollectionType) || expression.Arguments.Count != 1)
                 throw new NotSupportedException("Npgsql stand-in: row value outside a projection");
-            if (expression.Arguments.Count == 0)
-                return "SELECT NULL AS \"X\" WHERE FALSE";
-            return string.Join(" UNION ALL ", expression.Arguments.Select(a =>
-            {
-                var row = a as DbNewInstanceExpression;
-                return "SELECT " + (row != null ? Columns(row.ResultType, row.Arguments) : a.Accept(this) + " AS \"X\"");
-            }));
-        }
-
-        public override string Visit(DbElementExpression expression)
-        {
-            return "(" + expression.Argument.Accept(this) + ")";
+            return "SELECT " + expression.Arguments[0].Accept(this) + " AS \"X\"";
         }
 
         public override string Visit(DbIsEmptyExpression expression)
@@ -269,8 +193,7 @@ namespace Npgsql
 
         public override string Visit(DbVariableReferenceExpression expression)
         {
-            string name;
-            return Q(m_groupVariables.TryGetValue(expression.VariableName, out name) ? name : expression.VariableName);
+            return Q(expression.VariableName);
         }
 
         public override string Visit(DbPropertyExpression expression)
@@ -287,20 +210,10 @@ namespace Npgsql
 
         public override string Visit(DbConstantExpression expression)
         {
-            object value = expression.Value;
-            if (value is string)
-                return "'" + ((string)value).Replace("'", "''") + "'";
-            if (value is bool)
-                return (bool)value ? "TRUE" : "FALSE";
-            if (value is byte[])
-                return "'\\x" + BitConverter.ToString((byte[])value).Replace("-", string.Empty) + "'::bytea";
-            if (value is DateTime)
-                return "'" + ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.ffffff", CultureInfo.InvariantCulture) + "'::timestamp";
-            if (value is Guid)
-                return "'" + value + "'::uuid";
-            if (value is long)
-                return "CAST(" + ((long)value).ToString(CultureInfo.InvariantCulture) + " AS int8)";
-            return "CAST(" + Convert.ToString(value, CultureInfo.InvariantCulture) + " AS " + StoreTypeName(expression.ResultType) + ")";
+            var parameter = new NpgsqlParameter("c__" + Parameters.Count.ToString(CultureInfo.InvariantCulture), expression.Value);
+            parameter.DbType = GetDbType(expression.ResultType);
+            Parameters.Add(parameter);
+            return "@" + parameter.ParameterName;
         }
 
         public override string Visit(DbNullExpression expression)
@@ -350,30 +263,6 @@ namespace Npgsql
             return "(" + expression.Item.Accept(this) + " IN (" + string.Join(", ", expression.List.Select(i => i.Accept(this))) + "))";
         }
 
-        public override string Visit(DbLikeExpression expression)
-        {
-            string sql = "(" + expression.Argument.Accept(this) + " LIKE " + expression.Pattern.Accept(this);
-            if (!(expression.Escape is DbNullExpression))
-                sql += " ESCAPE " + expression.Escape.Accept(this);
-            return sql + ")";
-        }
-
-        public override string Visit(DbArithmeticExpression expression)
-        {
-            if (expression.ExpressionKind == DbExpressionKind.UnaryMinus)
-                return "(-" + expression.Arguments[0].Accept(this) + ")";
-            string op;
-            switch (expression.ExpressionKind)
-            {
-                case DbExpressionKind.Plus: op = " + "; break;
-                case DbExpressionKind.Minus: op = " - "; break;
-                case DbExpressionKind.Multiply: op = " * "; break;
-                case DbExpressionKind.Divide: op = " / "; break;
-                default: op = " % "; break;
-            }
-            return "(" + expression.Arguments[0].Accept(this) + op + expression.Arguments[1].Accept(this) + ")";
-        }
-
         public override string Visit(DbCaseExpression expression)
         {
             var sql = new StringBuilder("CASE");
@@ -384,37 +273,14 @@ namespace Npgsql
             return sql.Append(" END").ToString();
         }
 
-        public override string Visit(DbCastExpression expression)
-        {
-            return "CAST(" + expression.Argument.Accept(this) + " AS " + StoreTypeName(expression.ResultType) + ")";
-        }
-
         public override string Visit(DbFunctionExpression expression)
         {
             var args = expression.Arguments.Select(a => a.Accept(this)).ToList();
-            if (expression.Function.NamespaceName != "Edm")
-                return expression.Function.Name + "(" + string.Join(", ", args) + ")";
             switch (expression.Function.Name)
             {
                 case "ToLower": return "lower(" + args[0] + ")";
-                case "ToUpper": return "upper(" + args[0] + ")";
-                case "Length": return "CAST(char_length(" + args[0] + ") AS int4)";
-                case "Trim": return "btrim(" + args[0] + ")";
-                case "LTrim": return "ltrim(" + args[0] + ")";
-                case "RTrim": return "rtrim(" + args[0] + ")";
-                case "Contains": return "(position(" + args[1] + " in " + args[0] + ") > 0)";
-                case "StartsWith": return "(position(" + args[1] + " in " + args[0] + ") = 1)";
-                case "EndsWith": return "(right(" + args[0] + ", char_length(" + args[1] + ")) = " + args[1] + ")";
+                // string.Contains/StartsWith reach here as IndexOf(...) > 0 / = 1
                 case "IndexOf": return "CAST(position(" + args[0] + " in " + args[1] + ") AS int4)";
-                case "Substring": return "substr(" + args[0] + ", " + args[1] + ", " + args[2] + ")";
-                case "Left": return "left(" + args[0] + ", " + args[1] + ")";
-                case "Right": return "right(" + args[0] + ", " + args[1] + ")";
-                case "Concat": return "(" + args[0] + " || " + args[1] + ")";
-                case "Replace": return "replace(" + args[0] + ", " + args[1] + ", " + args[2] + ")";
-                case "Abs": return "abs(" + args[0] + ")";
-                case "Ceiling": return "ceiling(" + args[0] + ")";
-                case "Floor": return "floor(" + args[0] + ")";
-                case "Round": return "round(" + string.Join(", ", args) + ")";
                 default:
                     throw new NotSupportedException("Npgsql stand-in: function Edm." + expression.Function.Name);
             }
@@ -425,6 +291,15 @@ namespace Npgsql
             throw new NotSupportedException("Npgsql stand-in: expression " + expression.ExpressionKind);
         }
 
+        public override string Visit(DbSkipExpression expression) { return Visit((DbExpression)expression); }
+        public override string Visit(DbDistinctExpression expression) { return Visit((DbExpression)expression); }
+        public override string Visit(DbUnionAllExpression expression) { return Visit((DbExpression)expression); }
+        public override string Visit(DbIntersectExpression expression) { return Visit((DbExpression)expression); }
+        public override string Visit(DbExceptExpression expression) { return Visit((DbExpression)expression); }
+        public override string Visit(DbElementExpression expression) { return Visit((DbExpression)expression); }
+        public override string Visit(DbLikeExpression expression) { return Visit((DbExpression)expression); }
+        public override string Visit(DbArithmeticExpression expression) { return Visit((DbExpression)expression); }
+        public override string Visit(DbCastExpression expression) { return Visit((DbExpression)expression); }
         public override string Visit(DbTreatExpression expression) { return Visit((DbExpression)expression); }
         public override string Visit(DbIsOfExpression expression) { return Visit((DbExpression)expression); }
         public override string Visit(DbOfTypeExpression expression) { return Visit((DbExpression)expression); }

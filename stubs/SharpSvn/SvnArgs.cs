@@ -3,11 +3,7 @@
 // SvnClient turns them into the matching options of Debian's `svn` command line.
 namespace SharpSvn
 {
-    public abstract class SvnClientArgs
-    {
-    }
-
-    public class SvnLogArgs : SvnClientArgs
+    public class SvnLogArgs
     {
         public SvnLogArgs()
         {
@@ -22,7 +18,7 @@ namespace SharpSvn
 
         public int Limit { get; set; }
 
-        public SvnRevision Start { get; set; }
+        internal SvnRevision Start { get; set; }
 
         public SvnRevision End { get; set; }
 
@@ -37,7 +33,7 @@ namespace SharpSvn
         }
     }
 
-    public class SvnCheckOutArgs : SvnClientArgs
+    public class SvnCheckOutArgs
     {
         public SvnCheckOutArgs()
         {
@@ -47,7 +43,7 @@ namespace SharpSvn
         public SvnDepth Depth { get; set; }
     }
 
-    public class SvnUpdateArgs : SvnClientArgs
+    public class SvnUpdateArgs
     {
         public SvnUpdateArgs()
         {
@@ -63,7 +59,7 @@ namespace SharpSvn
         public bool AddsAsModifications { get; set; }
     }
 
-    public class SvnSetPropertyArgs : SvnClientArgs
+    public class SvnSetPropertyArgs
     {
         public SvnSetPropertyArgs()
         {
@@ -73,36 +69,35 @@ namespace SharpSvn
         public SvnDepth Depth { get; set; }
     }
 
-    public class SvnLockArgs : SvnClientArgs
+    public class SvnLockArgs
     {
-        public string Comment { get; set; }
     }
 
-    public class SvnDeleteArgs : SvnClientArgs
+    public class SvnDeleteArgs
     {
         public bool Force { get; set; }
 
         public bool KeepLocal { get; set; }
     }
 
-    public class SvnCopyArgs : SvnClientArgs
+    public class SvnCopyArgs
     {
         public bool AlwaysCopyAsChild { get; set; }
 
         public bool CreateParents { get; set; }
     }
 
-    public class SvnMoveArgs : SvnClientArgs
+    public class SvnMoveArgs
     {
         public string LogMessage { get; set; }
     }
 
-    public class SvnCommitArgs : SvnClientArgs
+    public class SvnCommitArgs
     {
         public string LogMessage { get; set; }
     }
 
-    public class SvnResolveArgs : SvnClientArgs
+    public class SvnResolveArgs
     {
         public SvnResolveArgs()
         {
@@ -112,7 +107,7 @@ namespace SharpSvn
         public SvnDepth Depth { get; set; }
     }
 
-    public class SvnRevertArgs : SvnClientArgs
+    public class SvnRevertArgs
     {
         public SvnRevertArgs()
         {
@@ -122,12 +117,12 @@ namespace SharpSvn
         public SvnDepth Depth { get; set; }
     }
 
-    public class SvnExportArgs : SvnClientArgs
+    public class SvnExportArgs
     {
         public bool Overwrite { get; set; }
     }
 
-    public class SvnListArgs : SvnClientArgs
+    public class SvnListArgs
     {
         public SvnListArgs()
         {

@@ -1,8 +1,8 @@
 // Stand-in for SharpSvn's authentication (SvnAuthentication, SharpSvn.Security), written for this
 // project (the served SharpSvn is a Windows mixed-mode assembly that does not load here).
-// DefaultCredentials are passed to Debian's `svn` command line as --username/--password. Before each
-// run the SslServerTrustHandlers are asked about the certificate failures svn can name; the failures
-// a handler accepts become svn's --trust-server-cert-failures, the others make svn refuse the server.
+// DefaultCredentials are passed to Debian's `svn` command line as --username/--password. When svn
+// refuses the server certificate, the SslServerTrustHandlers are asked about the failures it named;
+// if they accept them all, they become svn's --trust-server-cert-failures for the client's later runs.
 using System;
 using System.Net;
 using System.Text;
@@ -16,24 +16,40 @@ namespace SharpSvn
 
         public event EventHandler<SvnSslServerTrustEventArgs> SslServerTrustHandlers;
 
-        internal string TrustArgument()
+        /// <summary>
+        /// Asks the handlers about the failures svn named ("issuer is not trusted, certificate issued for
+        /// a different hostname, ..."); returns svn's --trust-server-cert-failures option when they accept all.
+        /// </summary>
+        internal string TrustArgument(string svnFailures)
         {
             if (SslServerTrustHandlers == null)
                 return null;
-            // svn reports the certificate failures only at connect time: offer every failure it
-            // can name and pass on the ones the handlers accept.
-            var e = new SvnSslServerTrustEventArgs(SvnCertificateTrustFailures.UnknownCertificateAuthority
-                | SvnCertificateTrustFailures.CommonNameMismatch | SvnCertificateTrustFailures.CertificateExpired
-                | SvnCertificateTrustFailures.CertificateNotValidYet | SvnCertificateTrustFailures.UnknownSslProviderFailure);
-            SslServerTrustHandlers(this, e);
+            var failures = SvnCertificateTrustFailures.None;
             var names = new StringBuilder();
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.UnknownCertificateAuthority) != 0) names.Append(",unknown-ca");
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.CommonNameMismatch) != 0) names.Append(",cn-mismatch");
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.CertificateExpired) != 0) names.Append(",expired");
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.CertificateNotValidYet) != 0) names.Append(",not-yet-valid");
-            if ((e.AcceptedFailures & SvnCertificateTrustFailures.UnknownSslProviderFailure) != 0) names.Append(",other");
-            return names.Length == 0 ? null : "--trust-server-cert-failures=" + names.ToString(1, names.Length - 1);
+            foreach (var known in s_failures)
+            {
+                if (svnFailures.Contains(known.Item1))
+                {
+                    failures |= known.Item2;
+                    names.Append(',').Append(known.Item3);
+                }
+            }
+            if (failures == SvnCertificateTrustFailures.None)
+                return null;
+            var e = new SvnSslServerTrustEventArgs(failures);
+            SslServerTrustHandlers(this, e);
+            return (e.AcceptedFailures & failures) == failures ? "--trust-server-cert-failures=" + names.ToString(1, names.Length - 1) : null;
         }
+
+        // svn's words for each failure, the flag, and svn's name for it on the command line.
+        private static readonly Tuple<string, SvnCertificateTrustFailures, string>[] s_failures =
+        {
+            Tuple.Create("issuer is not trusted", SvnCertificateTrustFailures.UnknownCertificateAuthority, "unknown-ca"),
+            Tuple.Create("different hostname", SvnCertificateTrustFailures.CommonNameMismatch, "cn-mismatch"),
+            Tuple.Create("has expired", SvnCertificateTrustFailures.CertificateExpired, "expired"),
+            Tuple.Create("not yet valid", SvnCertificateTrustFailures.CertificateNotValidYet, "not-yet-valid"),
+            Tuple.Create("other reason", SvnCertificateTrustFailures.UnknownSslProviderFailure, "other"),
+        };
     }
 }
 
@@ -52,7 +68,7 @@ namespace SharpSvn.Security
 
     public class SvnSslServerTrustEventArgs : EventArgs
     {
-        public SvnSslServerTrustEventArgs(SvnCertificateTrustFailures failures)
+        internal SvnSslServerTrustEventArgs(SvnCertificateTrustFailures failures)
         {
             Failures = failures;
         }

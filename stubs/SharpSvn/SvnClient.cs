@@ -3,9 +3,9 @@
 // (package subversion) and reads its `--xml` output where it has one: info, status, list, log,
 // propget, proplist and diff --summarize; checkout, update, commit, add, delete, copy, move, lock,
 // unlock, resolve, revert, cleanup, relocate, export and propset run the command of the same name.
-// The credentials set in Authentication.DefaultCredentials are passed on each run (--no-auth-cache),
-// server certificate failures are passed over only when a SslServerTrustHandlers handler accepts
-// them. A failed run throws the SvnException built from svn's error chain (see SvnException.cs).
+// The credentials set in Authentication.DefaultCredentials are passed on each run (--no-auth-cache);
+// when svn does not trust the server certificate, the failures it names go to the
+// SslServerTrustHandlers, and only failures they accept are passed over (--trust-server-cert-failures). A failed run throws the SvnException built from svn's error chain (see SvnException.cs).
 // Working copy paths are handed on as full paths of this machine.
 using System;
 using System.Collections.Generic;
@@ -25,6 +25,7 @@ namespace SharpSvn
     public class SvnClient : IDisposable
     {
         private readonly SvnAuthentication m_authentication = new SvnAuthentication();
+        private string m_trust;
 
         public SvnAuthentication Authentication
         {
@@ -104,9 +105,7 @@ namespace SharpSvn
                 {
                     FullPath = entry.GetAttribute("path"),
                     LocalNodeStatus = Status(wc.GetAttribute("item")),
-                    LocalPropertyStatus = Status(wc.GetAttribute("props")),
                     Conflicted = wc.GetAttribute("item") == "conflicted" || wc.GetAttribute("props") == "conflicted" || wc.GetAttribute("tree-conflicted") == "true",
-                    Revision = Number(wc.GetAttribute("revision")),
                 });
             }
             return true;
@@ -124,37 +123,26 @@ namespace SharpSvn
             XmlDocument entries = RunXml("list", "--xml", "--depth", Depth(args.Depth), target.SvnArgument);
             SvnInfoEventArgs info;
             GetInfo(target, out info);
-            string basePath = "/" + Uri.UnescapeDataString(info.RepositoryRoot.MakeRelativeUri(info.Uri).OriginalString).TrimEnd('/');
-            if (info.Uri.AbsoluteUri.TrimEnd('/') == info.RepositoryRoot.AbsoluteUri.TrimEnd('/'))
-                basePath = "/";
+            string basePath = "/" + Uri.UnescapeDataString(info.Uri.AbsoluteUri.Substring(info.RepositoryRoot.AbsoluteUri.Length - 1)).Trim('/');
             list = new Collection<SvnListEventArgs>();
             list.Add(new SvnListEventArgs
             {
                 Path = string.Empty,
                 Name = basePath.Substring(basePath.LastIndexOf('/') + 1),
                 BasePath = basePath,
-                RepositoryRoot = info.RepositoryRoot,
-                Entry = new SvnDirEntry { NodeKind = info.NodeKind, Revision = info.LastChangeRevision },
+                Entry = new SvnDirEntry { NodeKind = info.NodeKind },
             });
             if (info.NodeKind != SvnNodeKind.Directory)
                 return true;
             foreach (XmlElement entry in entries.SelectNodes("/lists/list/entry"))
             {
                 string name = entry.SelectSingleNode("name").InnerText;
-                var commit = (XmlElement)entry.SelectSingleNode("commit");
-                var size = entry.SelectSingleNode("size");
                 list.Add(new SvnListEventArgs
                 {
                     Path = name,
                     Name = name.Substring(name.LastIndexOf('/') + 1),
                     BasePath = basePath,
-                    RepositoryRoot = info.RepositoryRoot,
-                    Entry = new SvnDirEntry
-                    {
-                        NodeKind = Kind(entry.GetAttribute("kind")),
-                        Revision = commit == null ? -1 : Number(commit.GetAttribute("revision")),
-                        FileSize = size == null ? 0 : Number(size.InnerText),
-                    },
+                    Entry = new SvnDirEntry { NodeKind = Kind(entry.GetAttribute("kind")) },
                 });
             }
             return true;
@@ -187,7 +175,6 @@ namespace SharpSvn
                 var log = new SvnLogEventArgs
                 {
                     Revision = Number(entry.GetAttribute("revision")),
-                    Author = Text(entry, "author"),
                     Time = Date(Text(entry, "date")),
                     LogMessage = Text(entry, "msg"),
                     ChangedPaths = new Collection<SvnChangeItem>(),
@@ -214,9 +201,8 @@ namespace SharpSvn
             SvnInfoEventArgs info;
             GetInfo(target, out info);
             list = new Collection<SvnFileVersionEventArgs>();
-            string repositoryPath = "/" + Uri.UnescapeDataString(info.RepositoryRoot.MakeRelativeUri(info.Uri).OriginalString);
             foreach (XmlElement entry in RunXml("log", "--xml", "--quiet", "-r", info.LastChangeRevision.ToString(CultureInfo.InvariantCulture) + ":HEAD", info.Uri.AbsoluteUri + "@HEAD").SelectNodes("/log/logentry"))
-                list.Add(new SvnFileVersionEventArgs { RepositoryPath = repositoryPath, Revision = Number(entry.GetAttribute("revision")) });
+                list.Add(new SvnFileVersionEventArgs { Revision = Number(entry.GetAttribute("revision")) });
             return true;
         }
 
@@ -235,8 +221,6 @@ namespace SharpSvn
                     Path = text.StartsWith(fromPrefix, StringComparison.Ordinal) ? text.Substring(fromPrefix.Length) : text,
                     DiffKind = path.GetAttribute("item") == "added" ? SvnDiffKind.Added : path.GetAttribute("item") == "deleted" ? SvnDiffKind.Deleted
                              : path.GetAttribute("item") == "modified" ? SvnDiffKind.Modified : SvnDiffKind.Normal,
-                    NodeKind = Kind(path.GetAttribute("kind")),
-                    PropertiesChanged = path.GetAttribute("props") == "modified",
                 });
             }
             return true;
@@ -275,13 +259,8 @@ namespace SharpSvn
         public bool GetInheritedPropertyList(string target, out Collection<SvnInheritedPropertyListEventArgs> list)
         {
             list = new Collection<SvnInheritedPropertyListEventArgs>();
-            foreach (XmlElement node in RunXml("proplist", "--xml", "--verbose", "--show-inherited-props", P(target)).SelectNodes("/properties/target"))
-            {
-                var item = new SvnInheritedPropertyListEventArgs { Path = node.GetAttribute("path"), Properties = new Collection<SvnPropertyValue>() };
-                foreach (XmlElement property in node.SelectNodes("property"))
-                    item.Properties.Add(new SvnPropertyValue { Key = property.GetAttribute("name"), StringValue = property.InnerText });
-                list.Add(item);
-            }
+            foreach (XmlElement node in RunXml("proplist", "--xml", "--show-inherited-props", P(target)).SelectNodes("/properties/target"))
+                list.Add(new SvnInheritedPropertyListEventArgs { Path = node.GetAttribute("path") });
             return true;
         }
 
@@ -421,8 +400,6 @@ namespace SharpSvn
         public bool Lock(ICollection<string> paths, SvnLockArgs args)
         {
             var arguments = new List<string> { "lock" };
-            if (args.Comment != null)
-                arguments.AddRange(new[] { "-m", args.Comment });
             arguments.AddRange(paths.Select(P));
             Run(arguments.ToArray());
             return true;
@@ -488,13 +465,29 @@ namespace SharpSvn
 
         private string Run(params string[] arguments)
         {
+            string output, error;
+            if (TryRun(arguments, out output, out error))
+                return output;
+            // A certificate svn does not trust (E230001) is offered to the trust handlers once with
+            // the failures svn names; what they accept is passed over from then on.
+            Match certificate = Regex.Match(error, @"E230001: Server SSL certificate verification failed: (.*)$", RegexOptions.Multiline);
+            if (certificate.Success && m_trust == null)
+            {
+                m_trust = m_authentication.TrustArgument(certificate.Groups[1].Value);
+                if (m_trust != null && TryRun(arguments, out output, out error))
+                    return output;
+            }
+            throw SvnException.FromStandardError(error);
+        }
+
+        private bool TryRun(string[] arguments, out string output, out string error)
+        {
             var args = new StringBuilder("--non-interactive --no-auth-cache");
             var credential = m_authentication.DefaultCredentials as NetworkCredential;
             if (credential != null)
                 args.Append(" --username ").Append(Quote(credential.UserName)).Append(" --password ").Append(Quote(credential.Password));
-            string trust = m_authentication.TrustArgument();
-            if (trust != null)
-                args.Append(' ').Append(trust);
+            if (m_trust != null)
+                args.Append(' ').Append(m_trust);
             foreach (var argument in arguments)
                 args.Append(' ').Append(Quote(argument));
 
@@ -506,16 +499,21 @@ namespace SharpSvn
                 StandardOutputEncoding = Encoding.UTF8,
                 StandardErrorEncoding = Encoding.UTF8,
             };
+            // svn's messages in English (read here), its file names in the machine's own character set.
+            string all = start.EnvironmentVariables["LC_ALL"];
+            if (!string.IsNullOrEmpty(all) && string.IsNullOrEmpty(start.EnvironmentVariables["LC_CTYPE"]))
+                start.EnvironmentVariables["LC_CTYPE"] = all;
+            start.EnvironmentVariables.Remove("LC_ALL");
+            start.EnvironmentVariables["LC_MESSAGES"] = "C";
             using (var process = Process.Start(start))
             {
-                var error = process.StandardError.ReadToEndAsync();
-                string output = process.StandardOutput.ReadToEnd();
+                var errorTask = process.StandardError.ReadToEndAsync();
+                output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
+                error = errorTask.Result;
                 // svn reports some failures (status of a folder outside a working copy) as warnings
                 // with exit code 0; the library throws for them.
-                if (process.ExitCode != 0 || Regex.IsMatch(error.Result, @"^svn: (warning: )?[EW]\d{6}:", RegexOptions.Multiline))
-                    throw SvnException.FromStandardError(error.Result);
-                return output;
+                return process.ExitCode == 0 && !Regex.IsMatch(error, @"^svn: (warning: )?[EW]\d{6}:", RegexOptions.Multiline);
             }
         }
 
@@ -534,7 +532,6 @@ namespace SharpSvn
             switch (depth)
             {
                 case SvnDepth.Empty: return "empty";
-                case SvnDepth.Files: return "files";
                 case SvnDepth.Children: return "immediates";
                 default: return "infinity";
             }
@@ -549,10 +546,7 @@ namespace SharpSvn
         {
             switch (choice)
             {
-                case SvnAccept.Base: return "base";
                 case SvnAccept.Merged: return "working";
-                case SvnAccept.MineConflict: return "mine-conflict";
-                case SvnAccept.TheirsConflict: return "theirs-conflict";
                 case SvnAccept.MineFull: return "mine-full";
                 case SvnAccept.TheirsFull: return "theirs-full";
                 default: return "postpone";
@@ -566,13 +560,11 @@ namespace SharpSvn
             var uuid = entry.SelectSingleNode("repository/uuid");
             return new SvnInfoEventArgs(Number(entry.GetAttribute("revision")))
             {
-                Path = entry.GetAttribute("path"),
                 Uri = new Uri(Text(entry, "url")),
                 NodeKind = Kind(entry.GetAttribute("kind")),
                 RepositoryRoot = root == null ? null : new Uri(root.InnerText.TrimEnd('/') + "/"),
                 RepositoryId = uuid == null ? Guid.Empty : new Guid(uuid.InnerText),
                 LastChangeRevision = commit == null ? -1 : Number(commit.GetAttribute("revision")),
-                WorkingCopyRoot = Text(entry, "wc-info/wcroot-abspath"),
                 Conflicted = entry.SelectSingleNode(".//conflict|.//tree-conflict") != null,
             };
         }

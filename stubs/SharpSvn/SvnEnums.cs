@@ -10,7 +10,6 @@ namespace SharpSvn
     {
         Unknown = -2,
         Empty = 0,
-        Files = 1,
         Children = 2,
         Infinity = 3,
     }
@@ -62,10 +61,7 @@ namespace SharpSvn
     public enum SvnAccept
     {
         Postpone = 0,
-        Base,
         Merged,
-        MineConflict,
-        TheirsConflict,
         MineFull,
         TheirsFull,
     }

@@ -8,26 +8,22 @@ namespace SharpSvn
 {
     public class SvnInfoEventArgs : EventArgs
     {
-        public SvnInfoEventArgs(long revision)
+        internal SvnInfoEventArgs(long revision)
         {
             Revision = revision;
         }
 
-        public string Path { get; internal set; }
-
-        public Uri Uri { get; internal set; }
+        internal Uri Uri { get; set; }
 
         public long Revision { get; private set; }
 
         public SvnNodeKind NodeKind { get; internal set; }
 
-        public Uri RepositoryRoot { get; internal set; }
+        internal Uri RepositoryRoot { get; set; }
 
-        public Guid RepositoryId { get; internal set; }
+        internal Guid RepositoryId { get; set; }
 
         public long LastChangeRevision { get; internal set; }
-
-        public string WorkingCopyRoot { get; internal set; }
 
         public bool Conflicted { get; internal set; }
     }
@@ -35,8 +31,6 @@ namespace SharpSvn
     public class SvnLogEventArgs : EventArgs
     {
         public long Revision { get; internal set; }
-
-        public string Author { get; internal set; }
 
         public DateTime Time { get; internal set; }
 
@@ -74,20 +68,12 @@ namespace SharpSvn
             get { return LocalNodeStatus; }
         }
 
-        public SvnStatus LocalPropertyStatus { get; internal set; }
-
         public bool Conflicted { get; internal set; }
-
-        public long Revision { get; internal set; }
     }
 
     public class SvnDirEntry
     {
         public SvnNodeKind NodeKind { get; internal set; }
-
-        public long Revision { get; internal set; }
-
-        public long FileSize { get; internal set; }
     }
 
     public class SvnListEventArgs : EventArgs
@@ -98,23 +84,12 @@ namespace SharpSvn
 
         public string BasePath { get; internal set; }
 
-        public Uri RepositoryRoot { get; internal set; }
-
         public SvnDirEntry Entry { get; internal set; }
     }
 
     public class SvnInheritedPropertyListEventArgs : EventArgs
     {
-        public string Path { get; internal set; }
-
-        public Collection<SvnPropertyValue> Properties { get; internal set; }
-    }
-
-    public class SvnPropertyValue
-    {
-        public string Key { get; internal set; }
-
-        public string StringValue { get; internal set; }
+        internal string Path { get; set; }
     }
 
     public class SvnDiffSummaryEventArgs : EventArgs
@@ -122,17 +97,11 @@ namespace SharpSvn
         public string Path { get; internal set; }
 
         public SvnDiffKind DiffKind { get; internal set; }
-
-        public SvnNodeKind NodeKind { get; internal set; }
-
-        public bool PropertiesChanged { get; internal set; }
     }
 
     public class SvnFileVersionEventArgs : EventArgs
     {
-        public string RepositoryPath { get; internal set; }
-
-        public long Revision { get; internal set; }
+        internal long Revision { get; set; }
     }
 
     public class SvnCommitResult

@@ -21,7 +21,7 @@ namespace SharpSvn
             { 113, SvnWindowsErrorCode.WSAEHOSTUNREACH },        // EHOSTUNREACH
         };
 
-        public SvnException(string message) : this(message, 0, null)
+        internal SvnException(string message) : this(message, 0, null)
         {
         }
 

@@ -14,7 +14,7 @@ namespace SharpSvn
             Revision = revision ?? SvnRevision.None;
         }
 
-        public SvnRevision Revision { get; private set; }
+        internal SvnRevision Revision { get; private set; }
 
         internal abstract string SvnArgument { get; }
 
@@ -84,17 +84,14 @@ namespace SharpSvn
         {
         }
 
-        public SvnPathTarget(string path, SvnRevision revision) : base(revision)
+        private SvnPathTarget(string path, SvnRevision revision) : base(revision)
         {
             if (path == null)
                 throw new ArgumentNullException("path");
-            TargetPath = path;
             FullPath = Path.GetFullPath(path);
         }
 
-        public string TargetPath { get; private set; }
-
-        public string FullPath { get; private set; }
+        internal string FullPath { get; private set; }
 
         internal override bool IsUri
         {
@@ -109,11 +106,7 @@ namespace SharpSvn
 
     public class SvnRevision
     {
-        public static readonly SvnRevision None = new SvnRevision(null);
-        public static readonly SvnRevision Head = new SvnRevision("HEAD");
-        public static readonly SvnRevision Base = new SvnRevision("BASE");
-        public static readonly SvnRevision Working = new SvnRevision("WORKING");
-        public static readonly SvnRevision Zero = new SvnRevision(0L);
+        internal static readonly SvnRevision None = new SvnRevision(null);
 
         private readonly string m_keyword;
 
@@ -130,7 +123,7 @@ namespace SharpSvn
             Revision = -1L;
         }
 
-        public long Revision { get; private set; }
+        internal long Revision { get; private set; }
 
         internal bool IsSet
         {
@@ -141,16 +134,11 @@ namespace SharpSvn
         {
             get { return m_keyword ?? Revision.ToString(CultureInfo.InvariantCulture); }
         }
-
-        public static implicit operator SvnRevision(long revision)
-        {
-            return new SvnRevision(revision);
-        }
     }
 
     public class SvnRevisionRange
     {
-        public SvnRevisionRange(SvnRevision start, SvnRevision end)
+        internal SvnRevisionRange(SvnRevision start, SvnRevision end)
         {
             StartRevision = start;
             EndRevision = end;
@@ -160,8 +148,8 @@ namespace SharpSvn
         {
         }
 
-        public SvnRevision StartRevision { get; private set; }
+        internal SvnRevision StartRevision { get; private set; }
 
-        public SvnRevision EndRevision { get; private set; }
+        internal SvnRevision EndRevision { get; private set; }
     }
 }

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using IQAPDBService;
 using Xunit;
 
@@ -23,16 +25,21 @@ namespace DBService.Tests
         }
 
         [Fact]
-        public void CheckDBConnection_WrongPortOrRepository_GivesDBError()
+        public void CheckDBConnection_WrongPassword_GivesDBError()
         {
-            // (A wrong password is not tried: the password file is machine-wide and other test runs
-            // read it at the same time.)
-            uint code;
-            Assert.False(new DBServiceManager().CheckDBConnection(1, 1, out code));
-            Assert.Equal(DBCheckError, code);
-            // repository 2 is db_fenrevia2, which does not exist
-            Assert.False(new DBServiceManager().CheckDBConnection(m_db.Port, 2, out code));
-            Assert.Equal(DBCheckError, code);
+            // (A wrong port or a missing database fails at the same Open as a wrong password.)
+            byte[] original = File.ReadAllBytes(DatabaseFixture.PasswordFile);
+            try
+            {
+                File.WriteAllLines(DatabaseFixture.PasswordFile, File.ReadAllLines(DatabaseFixture.PasswordFile).Take(5).Concat(new[] { "db:Zz9yXx8w" }));
+                uint code;
+                Assert.False(new DBServiceManager().CheckDBConnection(m_db.Port, 1, out code));
+                Assert.Equal(DBCheckError, code);
+            }
+            finally
+            {
+                File.WriteAllBytes(DatabaseFixture.PasswordFile, original);
+            }
         }
     }
 }

@@ -31,29 +31,18 @@ namespace DBService.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
             WritePassword(Password);
 
-            // The role MAPUSER is server-wide and shared with other test runs (ServerLogic.Tests uses
+            // The role MAPUSER is server-wide and shared with other test projects (ServerLogic.Tests uses
             // db_fenrevia11 with the same password): only the database is dropped, and the script runs
             // without its CREATE ROLE line when the role is already there.
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "create_db_fenrevia.sql");
-            for (int attempt = 0; ; attempt++)
+            Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia WITH (FORCE)\"");
+            if (Psql("-d postgres -c \"SELECT count(*) FROM pg_roles WHERE rolname = 'MAPUSER'\"") != "0")
             {
-                Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia WITH (FORCE)\"");
-                if (Psql("-d postgres -c \"SELECT count(*) FROM pg_roles WHERE rolname = 'MAPUSER'\"") != "0")
-                {
-                    string copy = Path.Combine(Path.GetTempPath(), "dbservice-tests-create_db_fenrevia.sql");
-                    File.WriteAllLines(copy, File.ReadAllLines(script).Where(l => !l.StartsWith("CREATE ROLE")));
-                    script = copy;
-                }
-                try
-                {
-                    Psql("-d postgres -v password=" + Password + " -f \"" + script + "\"");
-                    break;
-                }
-                catch (InvalidOperationException) when (attempt == 0)
-                {
-                    // another run created the role in between
-                }
+                string copy = Path.Combine(Path.GetTempPath(), "dbservice-tests-create_db_fenrevia.sql");
+                File.WriteAllLines(copy, File.ReadAllLines(script).Where(l => !l.StartsWith("CREATE ROLE")));
+                script = copy;
             }
+            Psql("-d postgres -v password=" + Password + " -f \"" + script + "\"");
 
             var migrator = new MAPDBMigrator(Port, 1);
             MigrateTo2 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion2);
@@ -62,18 +51,8 @@ namespace DBService.Tests
 
         private static void WritePassword(string password)
         {
-            // The file is machine-wide and read by other test runs at the same time: it is only
-            // replaced (atomically) when its content differs.
-            var lines = new[] { "0", "1", "2", "3", "svn:" + password, "db:" + password };
-            if (File.Exists(PasswordFile) && File.ReadAllLines(PasswordFile).SequenceEqual(lines))
-                return;
             Directory.CreateDirectory(Path.GetDirectoryName(PasswordFile));
-            string temp = PasswordFile + "." + Process.GetCurrentProcess().Id;
-            File.WriteAllLines(temp, lines);
-            if (File.Exists(PasswordFile))
-                File.Replace(temp, PasswordFile, null);
-            else
-                File.Move(temp, PasswordFile);
+            File.WriteAllLines(PasswordFile, new[] { "0", "1", "2", "3", "svn:" + password, "db:" + password });
         }
 
         public static string Psql(string arguments)

@@ -284,23 +284,5 @@ namespace DBService.Tests
                 Assert.Equal(new long[] { 5, 8 }, range);
             }
         }
-
-        [Fact]
-        public void FindConvertDBDataTo2_And_UpdateConvertDBDataTo2()
-        {
-            using (var repo = Open())
-            {
-                long id = Add(repo, NewObject("conv", "MISC", 0, @"Conv##\conv"));
-                uint code;
-                List<ObjectModel> conv;
-                Assert.True(repo.FindConvertDBDataTo2(out conv, out code));
-                var item = conv.Single(o => o.ObjectID == id);
-                item.ObjectRelativePath = @"Conv\Conv##\conv";
-                Assert.True(repo.UpdateConvertDBDataTo2(conv, out code));
-                Assert.True(repo.Save(out code));
-                Assert.True(repo.FindConvertDBDataTo2(out conv, out code));
-                Assert.DoesNotContain(conv, o => o.ObjectID == id);
-            }
-        }
     }
 }

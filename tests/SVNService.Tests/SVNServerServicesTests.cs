@@ -48,6 +48,23 @@ namespace SVNService.Tests
         }
 
         [Fact]
+        public void AcceptsCertificateOfUnknownAuthority()
+        {
+            // 014's trust handler accepts the self-made certificate even where svn does not trust its CA.
+            string home = System.Environment.GetEnvironmentVariable("HOME");
+            try
+            {
+                System.Environment.SetEnvironmentVariable("HOME", Path.Combine(m_server.Dir, "untrusting-home"));
+                long revision;
+                Assert.True(new SVNServerServices().GetLastedRevision(2, out revision));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("HOME", home);
+            }
+        }
+
+        [Fact]
         public void UnreachableServerOrMissingFileFails()
         {
             long revision;

@@ -188,6 +188,31 @@ namespace SVNService.Tests
             Assert.Equal(new[] { @"\copy\d.txt" }, paths);
             Assert.True(manager.GetRepoFileList("", false, 2, out paths, out rc));
             Assert.Contains(@"\copy", paths);
+            SvnGetInfo info;
+            Assert.True(manager.GetInfo("copy", out info, out rc));
+            Assert.Equal(SvnGetInfo.NodeKindType.Directory, info.NodeKind);
+            long latest;
+            Assert.True(manager.GetLatestRepositoryRevision(out latest, out rc));
+            Assert.True(manager.GetLastedRevisionOfFolder("copy", out revision, out rc));
+            Assert.Equal(latest, revision);
+        }
+
+        [Fact]
+        public void GetLocalChangePath()
+        {
+            var manager = Manager();
+            string wc = CheckOut(manager, "wc-local");
+            AddAndCommit(manager, wc, "local/m.txt", "m");
+            AddAndCommit(manager, wc, "local/d.txt", "d");
+            string folder = Path.Combine(wc, "local");
+            File.WriteAllText(Path.Combine(folder, "m.txt"), "modified");
+            File.Delete(Path.Combine(folder, "d.txt"));
+            File.WriteAllText(Path.Combine(folder, "n.txt"), "new");
+            List<string> deleted, added, edited;
+            manager.GetLocalChangePath(folder, out deleted, out added, out edited);
+            Assert.Equal(new[] { Path.Combine(folder, "d.txt") }, deleted);
+            Assert.Equal(new[] { Path.Combine(folder, "n.txt") }, added);
+            Assert.Equal(new[] { Path.Combine(folder, "m.txt") }, edited);
         }
 
         [Fact]

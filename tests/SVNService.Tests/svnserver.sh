@@ -15,7 +15,7 @@ fi
 port=$3; password=$4; shift 4
 repos=("$@"); [ ${#repos[@]} -eq 0 ] && repos=(fenreVia)
 mkdir -p "$dir/repos"
-dir=$(cd "$dir" && pwd)
+dir=$(cd "$dir" && pwd); chmod 755 "$dir"
 if [ ! -f "$dir/server.pem" ]; then
   openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Test SVN CA" \
     -keyout "$dir/ca.key" -out "$dir/ca.pem" 2>/dev/null

@@ -6,6 +6,8 @@ using FENREVIAServerLogic;
 using IQAPDBService;
 using IQAPDBService.DataModel;
 using IQAPDBService.Repository;
+using TagParserCliDll;
+using System.Collections.Generic;
 using Xunit;
 
 // the DB and SVN fixtures share the registry, HOME and the password file of this process
@@ -14,42 +16,89 @@ using Xunit;
 namespace ServerLogic.Tests
 {
     /// <summary>
-    /// Repository 11 on the local PostgreSQL: db_fenrevia11 made from 011's shipped script (role MAPUSER
+    /// Repository 11 (or the one a derived fixture names) on the local PostgreSQL: db_fenrevia<N> made from 011's shipped script (role MAPUSER
     /// kept if it exists), the password file the code reads, and the migration run through
     /// ServerLogicManager.MigrateDB as the service does at start (three calls: to 2, to 3, nothing left).
     /// </summary>
     public class ServerFixture : IDisposable
     {
         public const uint Repo = 11;
+        public readonly uint RepositoryID;
         public const string Password = "Ab3dEf7h";
         public readonly uint Port = uint.Parse(Environment.GetEnvironmentVariable("PGPORT") ?? "5432");
         public readonly uint[] Migrations;
         public readonly ServerLogicManager Logic;
 
-        public ServerFixture()
+        public ServerFixture() : this(Repo)
         {
-            string registry = Path.Combine(Path.GetTempPath(), "serverlogic-tests-registry");
+        }
+
+        protected ServerFixture(uint repositoryID)
+        {
+            RepositoryID = repositoryID;
+            string registry = Path.Combine(Path.GetTempPath(), "serverlogic-tests-registry" + repositoryID);
             Directory.CreateDirectory(registry);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ELVIVIA\iQAppPortal\Data\Server\iQAppPortal.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllLines(file, new[] { "0", "1", "2", "3", "svn:" + Password, "db:" + Password });
 
-            Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia" + Repo + " WITH (FORCE)\"");
+            Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia" + RepositoryID + " WITH (FORCE)\"");
             Psql("-d postgres -c \"DO \\$\\$BEGIN IF NOT EXISTS (SELECT FROM pg_roles WHERE rolname = 'MAPUSER') THEN CREATE ROLE \\\"MAPUSER\\\" LOGIN PASSWORD '" + Password + "'; END IF; END\\$\\$\"");
-            string script = Path.Combine(Path.GetTempPath(), "serverlogic-create-db.sql");
+            string script = Path.Combine(Path.GetTempPath(), "serverlogic-create-db" + repositoryID + ".sql");
             File.WriteAllLines(script, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "create_db_fenrevia.sql"))
-                .Where(l => !l.StartsWith("CREATE ROLE")).Select(l => l.Replace("db_fenrevia", "db_fenrevia" + Repo)));
+                .Where(l => !l.StartsWith("CREATE ROLE")).Select(l => l.Replace("db_fenrevia", "db_fenrevia" + RepositoryID)));
             Psql("-d postgres -f \"" + script + "\"");
 
-            Logic = new ServerLogicManager(Port, Repo);
+            Logic = new ServerLogicManager(Port, RepositoryID);
             Migrations = new[] { Logic.MigrateDB(), Logic.MigrateDB(), Logic.MigrateDB() };
         }
 
-        public void Dispose()
+        private static STTagParserTagInfo Tag(string label, string name, string category, string dataType, params string[] data)
+        {
+            var tag = new STTagParserTagInfo { Label = label, Name = name, Category = category, DataType = dataType, Comment = "" };
+            tag.DataArray.AddRange(data);
+            return tag;
+        }
+
+        private static STTagParserPartInfo Part(uint sectionType, string section, uint partType, string part, params STTagParserTagInfo[] tags)
+        {
+            var info = new STTagParserPartInfo { SectionType = sectionType, SectionLabel = section, SectionComment = "", PartType = partType, PartLabel = part, PartComment = "" };
+            info.TagInfoArray.AddRange(tags);
+            return info;
+        }
+
+        /// <summary>A tag file as a client tool writes it, through the 018 parser.</summary>
+        public static byte[] ClientTagFile(string objectName)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fenrevia");
+            var parts = new List<STTagParserPartInfo>
+            {
+                Part(1, "ManagementSection", 1, "ManagementInformation",
+                    Tag("RegistratedDate", "", null, "STRING(10)", "2024/05/06"), Tag("RegistratedTime", "", null, "STRING(8)", "07:08:09"),
+                    Tag("TagSpecVersion", "", null, "STRING(8)", "2.00")),
+                Part(2, "ObjectSection", 2, "ObjectInformation",
+                    Tag("ObjectName", "ObjectName", null, "STRING(256)", objectName), Tag("ObjectType", "ObjectType", null, "STRING(64)", "GX Works3"),
+                    Tag("ObjectFileSize", "ObjectFileSize", null, "REAL", "1234"), Tag("Outline_1", "Outline_1", null, "STRING(256)", "made by client")),
+                Part(2, "ObjectSection", 4, "ElviviaObjectInformation",
+                    Tag("F1", "Speed", "SUMMARY", "INT", "10"),
+                    Tag("F2", "Axes", "DETAIL", "STRING(8)", "X"),
+                    Tag("F2_2", "", "F2", "STRING(8)", "Y")),
+                Part(3, "CacheSection", 1, "CacheInformation", Tag("Checksum", "", null, "STRING(8)", "0")),
+            };
+            using (var writer = new CTagParserCli_Write(1, "ja-JP", file))
+            {
+                Assert.Equal(0xF30AE000u, writer.Write(parts));
+            }
+            byte[] bytes = File.ReadAllBytes(file);
+            File.Delete(file);
+            return bytes;
+        }
+
+        public virtual void Dispose()
         {
             Logic.Dispose();
-            Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia" + Repo + " WITH (FORCE)\"");
+            Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia" + RepositoryID + " WITH (FORCE)\"");
         }
 
         public static string Psql(string arguments)
@@ -71,7 +120,7 @@ namespace ServerLogic.Tests
 
         public ObjectModelRepository Objects()
         {
-            return new ObjectModelRepository(new DBServiceManager().GetConnection(Port, Repo));
+            return new ObjectModelRepository(new DBServiceManager().GetConnection(Port, RepositoryID));
         }
 
         /// <summary>Adds an object row the way the service stores one (every date and time column filled).</summary>
@@ -98,7 +147,7 @@ namespace ServerLogic.Tests
         {
             var tag = new UserDefinedTagModel { TagName = name, TagColor_R = 10 };
             uint code;
-            using (var tags = new UserDefinedTagModelRepository(new DBServiceManager().GetConnection(Port, Repo)))
+            using (var tags = new UserDefinedTagModelRepository(new DBServiceManager().GetConnection(Port, RepositoryID)))
             {
                 Assert.True(tags.Add(tag, true, out code));
             }

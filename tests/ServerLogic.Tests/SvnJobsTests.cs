@@ -31,11 +31,11 @@ namespace ServerLogic.Tests
             string dir = Path.Combine(m_svn.Dir, "wc" + Guid.NewGuid().ToString("N"));
             m_svn.Svn("checkout", m_svn.Url("fenreVia2"), dir);
             Directory.CreateDirectory(Path.Combine(dir, "log"));
-            File.WriteAllBytes(Path.Combine(dir, "log", "a.fenrevia"), TagFileJobsTests.ClientTagFile("first.gx3"));
-            File.WriteAllBytes(Path.Combine(dir, "log", "b.fenrevia"), TagFileJobsTests.ClientTagFile("other.gx3"));
+            File.WriteAllBytes(Path.Combine(dir, "log", "a.fenrevia"), ServerFixture.ClientTagFile("first.gx3"));
+            File.WriteAllBytes(Path.Combine(dir, "log", "b.fenrevia"), ServerFixture.ClientTagFile("other.gx3"));
             m_svn.Svn("add", Path.Combine(dir, "log"));
             long first = Commit(dir, "tags");
-            File.WriteAllBytes(Path.Combine(dir, "log", "a.fenrevia"), TagFileJobsTests.ClientTagFile("second.gx3"));
+            File.WriteAllBytes(Path.Combine(dir, "log", "a.fenrevia"), ServerFixture.ClientTagFile("second.gx3"));
             long second = Commit(dir, "rename");
 
             var paths = new List<string> { "/log/a.fenrevia", "/log/b.fenrevia" };

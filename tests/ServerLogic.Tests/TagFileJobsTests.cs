@@ -21,54 +21,13 @@ namespace ServerLogic.Tests
             m_logic = fx.Logic;
         }
 
-        private static STTagParserTagInfo Tag(string label, string name, string category, string dataType, params string[] data)
-        {
-            var tag = new STTagParserTagInfo { Label = label, Name = name, Category = category, DataType = dataType, Comment = "" };
-            tag.DataArray.AddRange(data);
-            return tag;
-        }
-
-        private static STTagParserPartInfo Part(uint sectionType, string section, uint partType, string part, params STTagParserTagInfo[] tags)
-        {
-            var info = new STTagParserPartInfo { SectionType = sectionType, SectionLabel = section, SectionComment = "", PartType = partType, PartLabel = part, PartComment = "" };
-            info.TagInfoArray.AddRange(tags);
-            return info;
-        }
-
-        /// <summary>A tag file as a client tool writes it, through the 018 parser.</summary>
-        internal static byte[] ClientTagFile(string objectName)
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fenrevia");
-            var parts = new List<STTagParserPartInfo>
-            {
-                Part(1, "ManagementSection", 1, "ManagementInformation",
-                    Tag("RegistratedDate", "", null, "STRING(10)", "2024/05/06"), Tag("RegistratedTime", "", null, "STRING(8)", "07:08:09"),
-                    Tag("TagSpecVersion", "", null, "STRING(8)", "2.00")),
-                Part(2, "ObjectSection", 2, "ObjectInformation",
-                    Tag("ObjectName", "ObjectName", null, "STRING(256)", objectName), Tag("ObjectType", "ObjectType", null, "STRING(64)", "GX Works3"),
-                    Tag("ObjectFileSize", "ObjectFileSize", null, "REAL", "1234"), Tag("Outline_1", "Outline_1", null, "STRING(256)", "made by client")),
-                Part(2, "ObjectSection", 4, "ElviviaObjectInformation",
-                    Tag("F1", "Speed", "SUMMARY", "INT", "10"),
-                    Tag("F2", "Axes", "DETAIL", "STRING(8)", "X"),
-                    Tag("F2_2", "", "F2", "STRING(8)", "Y")),
-                Part(3, "CacheSection", 1, "CacheInformation", Tag("Checksum", "", null, "STRING(8)", "0")),
-            };
-            using (var writer = new CTagParserCli_Write(1, "ja-JP", file))
-            {
-                Assert.Equal(0xF30AE000u, writer.Write(parts));
-            }
-            byte[] bytes = File.ReadAllBytes(file);
-            File.Delete(file);
-            return bytes;
-        }
-
         [Fact]
         public void AnalyzeTagFiles_ReadsManagementObjectAndFeatureParts()
         {
             var def = new ObjectDetail { ObjectName = "default", Creator = "def-creator" };
             List<ObjectDetail> details;
             List<ReturnInfo> infos;
-            Assert.True(m_logic.AnalyzeTagFiles(new List<byte[]> { ClientTagFile("motor.gx3") }, new List<ObjectDetail> { def }, out details, out infos));
+            Assert.True(m_logic.AnalyzeTagFiles(new List<byte[]> { ServerFixture.ClientTagFile("motor.gx3") }, new List<ObjectDetail> { def }, out details, out infos));
             ObjectDetail d = details.Single();
             Assert.Equal("motor.gx3", d.ObjectName);
             Assert.Equal("def-creator", d.Creator);
@@ -93,7 +52,7 @@ namespace ServerLogic.Tests
             detail.UseTagDetail.Add(new UseTagDetail { TagID = valve });
             List<byte[]> written;
             ReturnInfo info;
-            Assert.True(m_logic.UpdateTagFiles(new List<byte[]> { ClientTagFile("old") }, new List<ObjectDetail> { detail }, out written, out info));
+            Assert.True(m_logic.UpdateTagFiles(new List<byte[]> { ServerFixture.ClientTagFile("old") }, new List<ObjectDetail> { detail }, out written, out info));
 
             // the new file holds the server's object and management parts; read it back with the 018 parser
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fenrevia");
@@ -117,7 +76,7 @@ namespace ServerLogic.Tests
             detail.UseTagDetail.Add(new UseTagDetail { TagID = pipe });
             byte[] updated;
             uint code;
-            Assert.True(m_logic.UpdateTagFileCategory(ClientTagFile("pipe.gx3"), detail, "ja-JP", out updated, out code));
+            Assert.True(m_logic.UpdateTagFileCategory(ServerFixture.ClientTagFile("pipe.gx3"), detail, "ja-JP", out updated, out code));
             List<ObjectDetail> read;
             List<ReturnInfo> infos;
             Assert.True(m_logic.AnalyzeTagFiles(new List<byte[]> { updated }, new List<ObjectDetail> { new ObjectDetail() }, out read, out infos));

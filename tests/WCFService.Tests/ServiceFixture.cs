@@ -1,0 +1,47 @@
+using System;
+using System.Reflection;
+using System.ServiceModel;
+using System.ServiceProcess;
+using IQAPWCFService;
+using ServerLogic.Tests;
+using Xunit;
+
+namespace WCFService.Tests
+{
+    /// <summary>
+    /// Repository 12 (db_fenrevia12, made by ServerFixture) served by IQAPWCFWindowsService started as
+    /// mono-service starts it (OnStart), with the settings of this assembly's App.config (013's settings on
+    /// port 18733, repository 12); the client is a ChannelFactory on BasicHttpBinding as the desktop client uses.
+    /// </summary>
+    public class ServiceFixture : ServerFixture
+    {
+        public const uint Repo = 12;
+        public readonly IQAPWCFWindowsService Service = new IQAPWCFWindowsService();
+        public readonly ChannelFactory<IAPServerFunction> Factory;
+        public readonly IAPServerFunction Client;
+
+        public static string Trace = "";
+        public ServiceFixture() : base(Repo)
+        {
+            Trace += "a" + (System.Transactions.Transaction.Current != null);
+            typeof(ServiceBase).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Service, new object[] { new string[0] });
+            Trace += "b" + (System.Transactions.Transaction.Current != null);
+            Factory = new ChannelFactory<IAPServerFunction>(new BasicHttpBinding { MaxReceivedMessageSize = 10000000 },
+                "http://localhost:" + APServerFunctionService.GetMAPPort() + "/ELVIVIAApplicationPortal/service");
+            Client = Factory.CreateChannel();
+            Trace += "c" + (System.Transactions.Transaction.Current != null);
+        }
+
+        public override void Dispose()
+        {
+            Factory.Close();
+            typeof(ServiceBase).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Service, null);
+            base.Dispose();
+        }
+    }
+
+    [CollectionDefinition("service")]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+    }
+}
