@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceProcess;
+using System.Threading;
 using IQAPWCFService;
 using ServerLogic.Tests;
 using Xunit;
@@ -20,16 +21,15 @@ namespace WCFService.Tests
         public readonly ChannelFactory<IAPServerFunction> Factory;
         public readonly IAPServerFunction Client;
 
-        public static string Trace = "";
         public ServiceFixture() : base(Repo)
         {
-            Trace += "a" + (System.Transactions.Transaction.Current != null);
-            typeof(ServiceBase).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Service, new object[] { new string[0] });
-            Trace += "b" + (System.Transactions.Transaction.Current != null);
+            // mono-service calls OnStart on a thread of its own
+            var start = new Thread(() => typeof(ServiceBase).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Service, new object[] { new string[0] }));
+            start.Start();
+            start.Join();
             Factory = new ChannelFactory<IAPServerFunction>(new BasicHttpBinding { MaxReceivedMessageSize = 10000000 },
                 "http://localhost:" + APServerFunctionService.GetMAPPort() + "/ELVIVIAApplicationPortal/service");
             Client = Factory.CreateChannel();
-            Trace += "c" + (System.Transactions.Transaction.Current != null);
         }
 
         public override void Dispose()
