@@ -26,6 +26,7 @@ namespace SharpSvn
     {
         private readonly SvnAuthentication m_authentication = new SvnAuthentication();
         private string m_trust;
+        private string m_directory;
 
         public SvnAuthentication Authentication
         {
@@ -299,8 +300,19 @@ namespace SharpSvn
                 arguments.Add("--force");
             if (args.AddsAsModifications)
                 arguments.Add("--adds-as-modification");
-            arguments.AddRange(paths.Select(P));
-            Run(arguments.ToArray());
+            // svn's command line refuses a path named like its administrative area (E200025), which the
+            // library updates as any path the repository does not hold: svn gets it as "." from inside it.
+            string admin = paths.FirstOrDefault(p => Path.GetFileName(Path.GetFullPath(p).TrimEnd(Path.DirectorySeparatorChar)) == ".svn");
+            arguments.AddRange(paths.Select(p => p == admin ? "." : P(p)));
+            m_directory = admin == null ? null : Path.GetFullPath(admin);
+            try
+            {
+                Run(arguments.ToArray());
+            }
+            finally
+            {
+                m_directory = null;
+            }
             return true;
         }
 
@@ -499,6 +511,8 @@ namespace SharpSvn
                 StandardOutputEncoding = Encoding.UTF8,
                 StandardErrorEncoding = Encoding.UTF8,
             };
+            if (m_directory != null)
+                start.WorkingDirectory = m_directory;
             // svn's messages in English (read here), its file names in the machine's own character set.
             string all = start.EnvironmentVariables["LC_ALL"];
             if (!string.IsNullOrEmpty(all) && string.IsNullOrEmpty(start.EnvironmentVariables["LC_CTYPE"]))

@@ -100,6 +100,8 @@ namespace SVNService.Tests
             AddAndCommit(a, wcA, "conflict/c.txt", "base");
             string fileB = Path.Combine(wcB, "conflict", "c.txt");
             uint rc;
+            Assert.True(b.UpdateInfo(wcB, out rc));
+            Assert.Equal(OK, rc);
             Assert.True(b.UpdateFileData(new List<string> { fileB }, out rc));
             Assert.Equal("base", File.ReadAllText(fileB));
 

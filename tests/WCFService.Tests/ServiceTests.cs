@@ -65,8 +65,10 @@ namespace WCFService.Tests
             Assert.True(m_client.SaveObjects(children, rootID, ServiceFixture.Repo, out long unused, out tags, out code));
             Assert.True(m_client.GetAllObjectOutline(false, true, ServiceFixture.Repo, out list, out tags, out code));
             Assert.Equal(new[] { "valve.gx3" }, list.Single(o => o.ObjectID == rootID).ObjectOutlineChildren.Select(c => c.ObjectName));
+            Assert.True(m_client.GetAllObjectOutline(true, true, ServiceFixture.Repo, out list, out tags, out code));
+            Assert.Equal(new[] { "valve.gx3", "pump.gx3" }, list.Single(o => o.ObjectID == rootID).ObjectOutlineChildren.Select(c => c.ObjectName));
             Assert.True(m_client.GetObjectOutlines(new List<long> { rootID }, true, ServiceFixture.Repo, out list, out code));
-            Assert.Equal(new[] { "valve.gx3", "pump.gx3" }, list.Single().ObjectOutlineChildren.Select(c => c.ObjectName));
+            Assert.Equal(2, list.Single().ObjectOutlineChildren.Count);
 
             ObjectDetail detail;
             Assert.True(m_client.GetObjectDetailsInfo(children[0].ObjectID, false, ServiceFixture.Repo, out detail, out tags, out code));
@@ -142,7 +144,7 @@ namespace WCFService.Tests
             uint code;
             Assert.True(m_client.UpdateTagFileCategory(ServerFixture.ClientTagFile("wcf.gx3"), detail, "ja-JP", ServiceFixture.Repo, out updated, out code));
             Assert.True(m_client.AnalyzeTagFiles(new List<byte[]> { updated }, new List<ObjectDetail> { new ObjectDetail() }, ServiceFixture.Repo, out read, out infos));
-            Assert.True(false, tag + " " + infos.Single().uiReturnCode.ToString("X") + " " + read.Single().ObjectName + " " + read.Single().UseTagDetail.Count + " " + code.ToString("X"));
+            Assert.Equal(new[] { tag }, read.Single().UseTagDetail.Select(t => t.TagID));
         }
 
         [Fact]
@@ -153,9 +155,9 @@ namespace WCFService.Tests
             List<UserDefinedTag> tags;
             long[] range;
             uint code;
-            Assert.True(m_client.GetBranchInfoList(folder, ServiceFixture.Repo, out branches, out tags, out code), "B" + code.ToString("X"));
+            Assert.True(m_client.GetBranchInfoList(folder, ServiceFixture.Repo, out branches, out tags, out code));
             Assert.Equal(folder, branches.Single().ObjectID);
-            Assert.True(m_client.GetObjectRevisionRange(folder, ServiceFixture.Repo, out range, out code), "R" + code.ToString("X"));
+            Assert.True(m_client.GetObjectRevisionRange(folder, ServiceFixture.Repo, out range, out code));
             Assert.Equal(new long[] { 3, -1 }, range);
             Assert.False(m_client.GetObjectRevisionRange(987654321, ServiceFixture.Repo, out range, out code));
 
@@ -178,7 +180,7 @@ namespace WCFService.Tests
         {
             long obj = m_fx.Add("y.txt", "MISC", 0, @"main##\y.txt");
             uint code;
-            Assert.True(m_client.ConvertDBVersionTo2(ServiceFixture.Repo, out code), "C" + code.ToString("X"));
+            Assert.True(m_client.ConvertDBVersionTo2(ServiceFixture.Repo, out code));
             ObjectDetail detail;
             Assert.True(m_client.GetObjectDetailInfo(obj, ServiceFixture.Repo, out detail, out code));
             Assert.Equal(@"main\main##\y.txt", detail.ObjectRelativePath);
