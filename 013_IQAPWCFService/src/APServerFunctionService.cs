@@ -45,7 +45,7 @@ namespace IQAPWCFService
         }
 
         /// <summary>
-        /// 全リポジトリのDBをマイグレーションする（リポジトリごとに1バージョン）
+        /// 全リポジトリのDBを最新バージョンまでマイグレーションする（ServerLogicManager.MigrateDBは1回で1バージョン進むため、行うものが無くなるまで繰り返す）
         /// </summary>
         public static uint MigrateDB()
         {
@@ -55,13 +55,12 @@ namespace IQAPWCFService
                 uint uiRet;
                 using (var logic = Logic(repository.RepositoryID))
                 {
-                    uiRet = logic.MigrateDB();
+                    while ((uint)EnReturnCode.RETURN_MIGRATION_OK == (uiRet = logic.MigrateDB()))
+                    {
+                        uiResult = (uint)Def.RESULT_CD.UPDATE_V2;
+                    }
                 }
-                if ((uint)EnReturnCode.RETURN_MIGRATION_OK == uiRet)
-                {
-                    uiResult = (uint)Def.RESULT_CD.UPDATE_V2;
-                }
-                else if ((uint)EnReturnCode.RETURN_ERROR_MIGRATION_NOT_EXECUTED != uiRet)
+                if ((uint)EnReturnCode.RETURN_ERROR_MIGRATION_NOT_EXECUTED != uiRet)
                 {
                     return uiRet;
                 }

@@ -1,9 +1,9 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using IQAPDBService.Migrations;
 using Xunit;
+using static DBService.Tests.PsqlRunner;
 
 namespace DBService.Tests
 {
@@ -53,25 +53,6 @@ namespace DBService.Tests
         {
             Directory.CreateDirectory(Path.GetDirectoryName(PasswordFile));
             File.WriteAllLines(PasswordFile, new[] { "0", "1", "2", "3", "svn:" + password, "db:" + password });
-        }
-
-        public static string Psql(string arguments)
-        {
-            var start = new ProcessStartInfo("psql", "-X -q -t -A -v ON_ERROR_STOP=1 " + arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            using (var process = Process.Start(start))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                if (process.ExitCode != 0)
-                    throw new InvalidOperationException("psql " + arguments + ": " + error.Result);
-                return output.Trim();
-            }
         }
 
         public static string Query(string sql)

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using FENREVIAServerLogic;
@@ -9,6 +8,7 @@ using IQAPDBService.Repository;
 using TagParserCliDll;
 using System.Collections.Generic;
 using Xunit;
+using static DBService.Tests.PsqlRunner;
 
 // the DB and SVN fixtures share the registry, HOME and the password file of this process
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,8 +17,8 @@ namespace ServerLogic.Tests
 {
     /// <summary>
     /// Repository 11 (or the one a derived fixture names) on the local PostgreSQL: db_fenrevia<N> made from 011's shipped script (role MAPUSER
-    /// kept if it exists), the password file the code reads, and the migration run through
-    /// ServerLogicManager.MigrateDB as the service does at start (three calls: to 2, to 3, nothing left).
+    /// kept if it exists), the password file the code reads, and (unless a derived fixture leaves it to the service's
+    /// start) the migration run through ServerLogicManager.MigrateDB (three calls: to 2, to 3, nothing left).
     /// </summary>
     public class ServerFixture : IDisposable
     {
@@ -33,7 +33,7 @@ namespace ServerLogic.Tests
         {
         }
 
-        protected ServerFixture(uint repositoryID)
+        protected ServerFixture(uint repositoryID, bool migrate = true)
         {
             RepositoryID = repositoryID;
             string registry = Path.Combine(Path.GetTempPath(), "serverlogic-tests-registry" + repositoryID);
@@ -51,7 +51,8 @@ namespace ServerLogic.Tests
             Psql("-d postgres -f \"" + script + "\"");
 
             Logic = new ServerLogicManager(Port, RepositoryID);
-            Migrations = new[] { Logic.MigrateDB(), Logic.MigrateDB(), Logic.MigrateDB() };
+            if (migrate)
+                Migrations = new[] { Logic.MigrateDB(), Logic.MigrateDB(), Logic.MigrateDB() };
         }
 
         private static STTagParserTagInfo Tag(string label, string name, string category, string dataType, params string[] data)
@@ -99,23 +100,6 @@ namespace ServerLogic.Tests
         {
             Logic.Dispose();
             Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia" + RepositoryID + " WITH (FORCE)\"");
-        }
-
-        public static string Psql(string arguments)
-        {
-            var start = new ProcessStartInfo("psql", "-X -q -t -A -v ON_ERROR_STOP=1 " + arguments)
-            {
-                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true,
-            };
-            using (var process = Process.Start(start))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                if (process.ExitCode != 0)
-                    throw new InvalidOperationException("psql " + arguments + ": " + error.Result);
-                return output.Trim();
-            }
         }
 
         public ObjectModelRepository Objects()

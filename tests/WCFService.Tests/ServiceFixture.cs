@@ -10,8 +10,8 @@ using Xunit;
 namespace WCFService.Tests
 {
     /// <summary>
-    /// Repository 12 (db_fenrevia12, made by ServerFixture) served by IQAPWCFWindowsService started as
-    /// mono-service starts it (OnStart), with the settings of this assembly's App.config (013's settings on
+    /// Repository 12 (db_fenrevia12, made by ServerFixture at version 1) served by IQAPWCFWindowsService started as
+    /// mono-service starts it (OnStart: migrates, then opens the host), with the settings of this assembly's App.config (013's settings on
     /// port 18733, repository 12); the client is a ChannelFactory on BasicHttpBinding as the desktop client uses.
     /// </summary>
     public class ServiceFixture : ServerFixture
@@ -21,9 +21,11 @@ namespace WCFService.Tests
         public readonly ChannelFactory<IAPServerFunction> Factory;
         public readonly IAPServerFunction Client;
 
-        public ServiceFixture() : base(Repo)
+        public ServiceFixture() : base(Repo, false)
         {
-            // mono-service calls OnStart on a thread of its own
+            // mono-service calls OnStart on its main thread, which then only waits for signals: Mono's WCF
+            // (TransactionChannelListener.OnOpen) leaves an ambient TransactionScope on the thread that opens
+            // the host, in which the fixture's own later database writes would enlist and never commit
             var start = new Thread(() => typeof(ServiceBase).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Service, new object[] { new string[0] }));
             start.Start();
             start.Join();

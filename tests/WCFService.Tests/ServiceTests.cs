@@ -27,6 +27,12 @@ namespace WCFService.Tests
         }
 
         [Fact]
+        public void Start_MigratedTheVersion1DatabaseToTheLatest()
+        {
+            Assert.Equal((uint)EnReturnCode.RETURN_ERROR_MIGRATION_NOT_EXECUTED, m_fx.Logic.MigrateDB());
+        }
+
+        [Fact]
         public void CheckConnection_SameVersionAndRepository_OtherMajorOrUnknownRepositoryRefused()
         {
             string version;
