@@ -1,7 +1,8 @@
 // Stand-in for OEMFDTContainer.Utility.EventFileRecorder, written for this project. The real class
 // records the container's log events into event files. This one appends each event as one text line
 // (time, type, source, message, tab separated) to its file, skips the types filtered out, and stops
-// writing once the file has reached its size limit.
+// writing once the file has reached its size limit. The file is opened for each event only, so that
+// any number of recorders on the same file append to it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,17 +13,17 @@ namespace OEMFDTContainer.Utility
 {
     public class EventFileRecorder : IDisposable
     {
-        private readonly object _sync = new object();
+        private static readonly object _sync = new object();
         private readonly long _limitBytes;
         private readonly HashSet<LogEventTypeEnum> _filteredOut = new HashSet<LogEventTypeEnum>();
-        private StreamWriter _writer;
+        private string _filePath;
 
         /// <param name="filePath">file the events are appended to; its folder is created</param>
         /// <param name="eventLimitMBytes">largest size of the file in MByte</param>
         public EventFileRecorder(string filePath, int eventLimitMBytes)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
-            _writer = new StreamWriter(filePath, true, Encoding.UTF8);
+            _filePath = filePath;
             _limitBytes = eventLimitMBytes * 1024L * 1024L;
         }
 
@@ -43,12 +44,11 @@ namespace OEMFDTContainer.Utility
         {
             lock (_sync)
             {
-                if (_writer == null || _filteredOut.Contains(logEvent.Type) || _writer.BaseStream.Length >= _limitBytes)
+                if (_filePath == null || _filteredOut.Contains(logEvent.Type) || (File.Exists(_filePath) && new FileInfo(_filePath).Length >= _limitBytes))
                 {
                     return;
                 }
-                _writer.WriteLine(string.Join("\t", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"), logEvent.Type, logEvent.Source, logEvent.Message));
-                _writer.Flush();
+                File.AppendAllText(_filePath, string.Join("\t", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"), logEvent.Type, logEvent.Source, logEvent.Message) + Environment.NewLine, Encoding.UTF8);
             }
         }
 
@@ -56,11 +56,7 @@ namespace OEMFDTContainer.Utility
         {
             lock (_sync)
             {
-                if (_writer != null)
-                {
-                    _writer.Dispose();
-                    _writer = null;
-                }
+                _filePath = null;
             }
         }
 

@@ -134,30 +134,34 @@ namespace FDConfigurator.Tests
         }
 
         [Fact]
-        public void OpenProjectListsProjectsAndOpensTheChosenOneWithLoggedDtm()
+        public void OpenProjectListsProjectsAndOpensTheChosenOneTwiceWithLoggedDtm()
         {
             string[] listed = null;
-            string title = null;
+            string[] titles = new string[2];
             RunUi(() =>
             {
                 using (FDCMainFrame frame = new FDCMainFrame())
                 {
                     frame.Show();
-                    WhenShown<OpenProjectForm>(form =>
+                    // The same project twice in one run: the first open's recorder on the log file is still alive.
+                    for (int open = 0; open < 2; open++)
                     {
-                        listed = ((ListView)form.Controls["projectListView"]).Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(t => t).ToArray();
-                        SelectProject(form, "Sample2");
-                        ((Button)form.Controls["okButton"]).PerformClick();
-                    });
-                    MenuItem(frame, "プロジェクトを開く").PerformClick();
-                    title = frame.Text;
+                        WhenShown<OpenProjectForm>(form =>
+                        {
+                            listed = ((ListView)form.Controls["projectListView"]).Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(t => t).ToArray();
+                            SelectProject(form, "Sample2");
+                            ((Button)form.Controls["okButton"]).PerformClick();
+                        });
+                        MenuItem(frame, "プロジェクトを開く").PerformClick();
+                        titles[open] = frame.Text;
+                    }
                 }
             });
             Assert.Equal(new[] { "Sample1", "Sample2" }, listed);
-            Assert.Equal("FDConfigurator - Sample2", title);
-            // EnableLogging is set: the stand-in DTM got an InterceptingFdtContainer whose recorder wrote its calls.
-            string log = File.ReadAllText(Path.Combine(dataDir, "Log", "Sample2_DTM1.log"));
-            Assert.Contains("Returned from Jigfdt.Fdt100.IFdtContainer.SaveRequest with return value True", log);
+            Assert.Equal(new[] { "FDConfigurator - Sample2", "FDConfigurator - Sample2" }, titles);
+            // EnableLogging is set: the stand-in DTM got an InterceptingFdtContainer whose recorder wrote its calls, for both opens.
+            string[] log = File.ReadAllLines(Path.Combine(dataDir, "Log", "Sample2_DTM1.log"));
+            Assert.Equal(2, log.Count(l => l.EndsWith("Returned from Jigfdt.Fdt100.IFdtContainer.SaveRequest with return value True")));
         }
 
         [Fact]
