@@ -136,13 +136,14 @@ namespace DicLockServices
 						// incoming packets until the FIN arrives. 
 						try
 						{
-							// Draining waits at most 500 ms per receive, so an unresponsive peer
-							// delays the close by about that long each time data arrives.
+							// Draining waits at most 500 ms per receive, and stops once about 500 ms
+							// have passed in total, even if the peer keeps sending.
 							aSocket.ReceiveTimeout = 500;
+							var drainDeadline = DateTime.UtcNow.AddMilliseconds( 500 );
 							var buffer = new byte[ 1024 ];
 							var received = aSocket.Receive( buffer );
 							// A zero-byte receive means the peer has sent its FIN.
-							while ( received > 0 )
+							while ( received > 0 && DateTime.UtcNow < drainDeadline )
 								received = aSocket.Receive( buffer );
 						}
 						catch
