@@ -85,6 +85,7 @@ namespace DicLockServices
             SetLogging(iniFile);
             SetDictionaryRepositoryPaths(iniFile);
             SetListenAddress(iniFile);
+            SetPriority(iniFile);
             SetTimeouts(iniFile);
             SetHooks(iniFile);
             SetDebugValues(iniFile);
@@ -111,7 +112,7 @@ namespace DicLockServices
             mDictionaryBackupPath = aOriginal.mDictionaryBackupPath;
             mListenIP = aOriginal.mListenIP;
             mListenPort = aOriginal.mListenPort;
-            // Priority is only read on reload; the first load keeps the High default.
+            // Priority is read again on reload.
             SetPriority(iniFile);
             SetTimeouts(iniFile);
             SetHooks(iniFile);
