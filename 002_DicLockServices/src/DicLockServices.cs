@@ -218,8 +218,12 @@ namespace DicLockServices
         /// </summary>
         public void DisconnectAll()
         {
-            // Requires at least one Connect since the last DisconnectAll, because the list is only
-            // loaded there.
+            // Does nothing when no Connect has happened since the last DisconnectAll, because the
+            // list is only loaded there.
+            if (mMappedDrives == null)
+            {
+                return;
+            }
             foreach (MappedDrive mappedDrive in mMappedDrives)
             {
                 if (mappedDrive.Disconnect)
