@@ -108,6 +108,7 @@ namespace DicLockServices {
                // A zero timeout means a timer is already due, so the loop goes straight back to
                // ProcessTimeouts instead of calling WaitAny.
                if(timeout == TimeSpan.Zero) continue;
+               if(timeout.TotalMilliseconds > int.MaxValue) timeout = new TimeSpan(0,0,0,0,int.MaxValue);
 
                try {
                   LogItems(LOG.NORMAL+2, "Event");
@@ -463,10 +464,14 @@ namespace DicLockServices {
 
             if(timeouts != null) {
                // Callbacks run outside the lock, so they may call Add or Remove. An exception here
-               // escapes to Run's prep handler and drops the rest of this batch.
+               // is logged and the rest of this batch still runs.
                foreach(TimerItem t in timeouts) {
                   Trace(LOG.NORMAL+2, "Processing timeout of timer id {0}, {1}",t.TimerId,t.Name);
-                  t.EventHandler(t.TimerId, t.Context);
+                  try {
+                     t.EventHandler(t.TimerId, t.Context);
+                  } catch(Exception e) {
+                     Trace(LOG.STRANGE, "Exception thrown by timer handler for timer id {0}, {1}\n{2}", t.TimerId, t.Name, e);
+                  }
                }
             }
          }
