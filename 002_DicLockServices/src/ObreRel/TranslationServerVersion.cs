@@ -40,7 +40,7 @@ namespace ObreRel
 			// The same name is opened a second time with a "Global" prefix, so one instance is
 			// visible to processes in other sessions as well as the local one; the "out ignore"
 			// means an already existing mutex is opened rather than treated as an error.
-			mMutexes[1] = new System.Threading.Mutex(false, "Global" + TranslationServerVersion.CL_SERVER_MUTEX_NAME, out ignore, MSec);
+			mMutexes[1] = new System.Threading.Mutex(false, "Global\\" + TranslationServerVersion.CL_SERVER_MUTEX_NAME, out ignore, MSec);
 		}
 	}
 }
