@@ -397,7 +397,7 @@ namespace DicLockServices
 
                     // The dictionary was deleted, so once this computer has refreshed it the
                     // removal no longer needs to be handed out for this computer.
-                    mClientComputers[aClient.Computer].mDicRemovals.RemoveAll(new IsMatchDID(aDID).Equals);
+                    mClientComputers[aClient.Computer].mDicRemovals.RemoveAll(delegate(int did) { return did == aDID; });
                     break;
                 }
             }
@@ -519,6 +519,12 @@ namespace DicLockServices
                 Trace(DEBUG_LEVEL.VIOLATION, "{0} {1} setting {2} as pending for DID {3}", aClient.RequestId, aClient, dicVersion, aDID);
                 // Only one update is held per dictionary, so a later request replaces any earlier
                 // pending one.
+                if (info.mPendingUpdate != null)
+                {
+                    info.mPendingUpdate.RemoveVersion();
+                    EventReactor.Instance.Queue("dictionary update error", OnError,
+                        new DicErrorDetails(info.mPendingUpdate.mClient, aDID, "superseded by a later update"));
+                }
                 info.mPendingUpdate = dicVersion;
             }
         }
@@ -687,8 +693,7 @@ namespace DicLockServices
 
                 foreach (KeyValuePair<string, ClientComputerDetails> computer in mClientComputers)
                 {
-                    // A fresh predicate for each computer, because Equals changes its remembered
-                    // DID as it walks a list.
+                    // A fresh predicate for each computer, holding the removed DID for GreaterThanEqual.
                     match = new IsMatchDID(aVersion.mDID);
                     removals = computer.Value.mDicRemovals;
 
@@ -696,9 +701,8 @@ namespace DicLockServices
                     //
                     if (computer.Key == aVersion.mClient.Computer)
                     {
-                        // With the remembered DID starting at the removed DID, this drops that DID
-                        // and also any entry that repeats the one before it.
-                        removals.RemoveAll(match.Equals);
+                        // This drops every entry equal to the removed DID.
+                        removals.RemoveAll(delegate(int did) { return did == aVersion.mDID; });
                     }
                     // otherwise add the removal, keeping the list sorted
                     //
