@@ -166,6 +166,10 @@ namespace Fdt.ClrExtension.Common.ObjectManagement
             // For each event, a dynamic method is built whose first argument is bound to this
             // instance. It boxes the event arguments into an object array and calls EventHandler
             // with the event name.
+            if (_eventHandlers.Keys.Any(e => e.DeclaringType == interfaceType))
+            {
+                return;
+            }
             EventInfo[] events = interfaceType.GetEvents();
 
             foreach (EventInfo evt in events)
