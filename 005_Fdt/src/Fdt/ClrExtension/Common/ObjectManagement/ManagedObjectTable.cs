@@ -1003,6 +1003,11 @@ namespace Fdt.ClrExtension.Common.ObjectManagement
 				{
 					return;
 				}
+				ManagedObject currentEntry;
+				if (_managedObjects.TryGetValue(proxy.Reference, out currentEntry) && !ReferenceEquals(currentEntry, proxy))
+				{
+					return;
+				}
 				// The entry is removed under the lock only after IsAlive is checked again inside
 				// it, so a proxy that GetOrAddRemoteObject revived between the two checks stays in
 				// the table.
