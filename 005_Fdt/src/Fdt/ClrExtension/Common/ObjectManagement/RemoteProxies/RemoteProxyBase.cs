@@ -100,7 +100,7 @@ namespace Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies
             {
                 // Wraps a copy of the values taken under the lock, so later changes to the list do
                 // not show up in the returned collection.
-                proxies = new ReadOnlyCollection<RemoteProxyBase>(KeepAliveProxies.Values);
+                proxies = new ReadOnlyCollection<RemoteProxyBase>(new List<RemoteProxyBase>(KeepAliveProxies.Values));
             }
             return proxies;
         }
@@ -458,12 +458,13 @@ namespace Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies
 
         /// <summary>
         /// The interface type name lets the broker find an explicitly implemented interface member;
-        /// the result is not checked for an exception here.
+        /// a remote exception in the result is rethrown here.
         /// </summary>
         protected void InvokeSynchroneousMethodVoidOnInterface<TInterface>(string methodName)
         {
             var method = new MethodReference(MethodType.Invoke, methodName, null, typeof(TInterface).AssemblyQualifiedName);
-            RemoteInvocation.InvokeMethod(ObjectReference, method, null);
+            InvokeResult result = RemoteInvocation.InvokeMethod(ObjectReference, method, null);
+            ProcessInvokeResult(result);
         }
 
         protected TReturnValue InvokeSynchroneousMethodOnInterface<TReturnValue, TInterface>(string methodName)
@@ -499,10 +500,11 @@ namespace Fdt.ClrExtension.Common.ObjectManagement.RemoteProxies
         protected void InvokePropertySet<TPropertyType>(string propertyName, TPropertyType value)
         {
             // The property type name is sent so the broker can pick the setter when the name alone
-            // is ambiguous; the result is not checked for an exception here.
+            // is ambiguous; a remote exception in the result is rethrown here.
             var method = new MethodReference(MethodType.Set, propertyName, new[] { typeof(TPropertyType).AssemblyQualifiedName });
             ParameterCarrier parameterCarrier = ManagedObjectTable.WrapArgument(value);
-            RemoteInvocation.InvokeMethod(ObjectReference, method, new[] { parameterCarrier });
+            InvokeResult result = RemoteInvocation.InvokeMethod(ObjectReference, method, new[] { parameterCarrier });
+            ProcessInvokeResult(result);
         }
 
         #endregion
