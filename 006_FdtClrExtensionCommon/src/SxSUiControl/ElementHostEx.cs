@@ -57,7 +57,7 @@ namespace Fdt.ClrExtension.Common.SxSUiControl
          if(_hwndSource != null)
          {
             _hwndSource.RemoveHook(HookProc);
-            _hwndSource.Dispose();
+            _hwndSource = null;
          }
 
          if(this.Handle == IntPtr.Zero || this.Child == null)
