@@ -21,6 +21,7 @@ namespace StructuredUtil {
 			IntPtr ip_FilePath = Marshal.StringToHGlobalUni( lpszFilePath );
 
 			int hr = m_lpclsStructuredStorageManager->RemoveFile( (ushort*)ip_RootPath.ToPointer(), (ushort*)ip_FilePath.ToPointer() );
+			GC.KeepAlive( this );
  
 			// Freed only after the native call returns, so the native side must not keep these
 			// pointers.
@@ -37,6 +38,7 @@ namespace StructuredUtil {
 			IntPtr ip_NewFileName = Marshal.StringToHGlobalUni( lpszNewFileName );
 
 			int hr = m_lpclsStructuredStorageManager->RenameFile( (ushort*)ip_RootPath.ToPointer(), (ushort*)ip_OldFilePath.ToPointer(), (ushort*)ip_NewFileName.ToPointer() );
+			GC.KeepAlive( this );
 
 			Marshal.FreeHGlobal( ip_RootPath );
 			Marshal.FreeHGlobal( ip_OldFilePath );
@@ -51,6 +53,7 @@ namespace StructuredUtil {
 			IntPtr ip_DestRootPath = Marshal.StringToHGlobalUni( lpszDestRootPath );
 
 			int hr = m_lpclsStructuredStorageManager->CopyRootTo( (ushort*)ip_SrcRootPath.ToPointer(), (ushort*)ip_DestRootPath.ToPointer() );
+			GC.KeepAlive( this );
  
 			Marshal.FreeHGlobal( ip_SrcRootPath );
 			Marshal.FreeHGlobal( ip_DestRootPath );
@@ -60,6 +63,8 @@ namespace StructuredUtil {
 
 		~DorvaDex()
 		{
+			Marshal.FreeHGlobal( new IntPtr( m_lpclsStructuredStorageManager ) );
+			m_lpclsStructuredStorageManager = null;
 		}
 
 		CStructuredStorageManager* m_lpclsStructuredStorageManager;
