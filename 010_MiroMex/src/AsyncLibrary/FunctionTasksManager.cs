@@ -96,18 +96,11 @@ namespace MiroMex.AsyncLibrary
         private Task<TResult> CreateTask(TKey key,Func<TKey,TResult> function,CancellationToken token)
         {
             // The token is checked only before the function starts. A job that is cancelled before
-            // it begins, or one that throws, completes with default(TResult) rather than Canceled
-            // or Faulted. That makes those results look the same as a real default value.
+            // it begins completes with default(TResult) rather than Canceled. A job that throws
+            // ends Faulted. A cancelled result looks the same as a real default value.
             Func<TResult> task = new Func<TResult>(() =>
                 {
-                    try
-                    {
-                        return (!token.IsCancellationRequested) ? function(key) : default(TResult);
-                    }
-                    catch
-                    {
-                        return default(TResult);
-                    }
+                    return (!token.IsCancellationRequested) ? function(key) : default(TResult);
                 });
 
             return new Task<TResult>(task);
@@ -123,7 +116,13 @@ namespace MiroMex.AsyncLibrary
 
                     if (RunModeType.Serial == m_runMode)
                     {
-                        m_tasks[x].Wait();
+                        try
+                        {
+                            m_tasks[x].Wait();
+                        }
+                        catch (AggregateException)
+                        {
+                        }
                     }
                 }));
             // This is set before the worker has started any task. GetResult or Wait called right
@@ -157,8 +156,7 @@ namespace MiroMex.AsyncLibrary
             try
             {
                 // This returns Started, not Success, for a key that is unknown, Canceled or
-                // Faulted. Because of the catch in CreateTask, a task only ends Canceled or
-                // Faulted if something outside the job caused it.
+                // Faulted. A task ends Faulted when its job throws.
                 if (!m_tasks.ContainsKey(key) || m_tasks[key].IsCanceled || m_tasks[key].IsFaulted)
                 {
                     return Tuple.Create(default(TResult), FunctionTaskResultType.Started);
