@@ -89,7 +89,7 @@ namespace MiroMex.DataModel
         protected bool SetProperty<T>(ref T property, T newValue, Func<T, T> validation, bool isForceRiseChanged = false, [CallerMemberName] string propertyName = "")
         {
 
-            if (validation != null && newValue.Equals(true))
+            if (validation != null && object.Equals(newValue, true))
             {
                 if (validation(newValue).Equals(true) == false)
                 {
