@@ -194,7 +194,7 @@ namespace MiroMex.DataModel
                 Feature = this.Feature.Select(c => c.DeepCopy()).ToList(),
 
                 // Outline in the parent object in Tag sheet
-                OutLine = this.OutLine,
+                OutLine = this.OutLine != null ? new ObservableCollection<string>(this.OutLine) : null,
 
                 // Tag file modified date of Tag to Tag
                 Tag2TagFileModifiedDateTime = this.Tag2TagFileModifiedDateTime,
