@@ -42,6 +42,10 @@ namespace MiroMex.PCLLibrary
         /// Timer終了
         /// </summary>
         private bool m_isStoped;
+        /// <summary>
+        /// Stopの呼び出し回数(ループの世代)
+        /// </summary>
+        private volatile int m_generation;
 
         /// <summary>
         /// Timer動作中かどうか
@@ -79,6 +83,7 @@ namespace MiroMex.PCLLibrary
             // would end the new loop at once.
             this.m_isStoped = false;
             this.m_isStarted = true;
+            int generation = this.m_generation;
 
             // Each Start launches a separate loop on the thread pool. Calling Start twice without
             // Stop gives two loops that both call the action.
@@ -90,8 +95,8 @@ namespace MiroMex.PCLLibrary
                 Task.Delay(this.Interval).Wait();
                 // The flag is read only between waits, so after Stop the loop can still finish its
                 // current delay and end without another call. A Stop and Start within one delay
-                // leaves the old loop running.
-                while (!this.m_isStoped)
+                // also ends the old loop, because its generation no longer matches.
+                while (!this.m_isStoped && generation == this.m_generation)
                 {
                     // The property is read again on every tick, so a new ElapsedAction takes
                     // effect on the next call without a restart.
@@ -113,6 +118,7 @@ namespace MiroMex.PCLLibrary
             // current delay.
             this.m_isStoped = true;
             this.m_isStarted = false;
+            this.m_generation++;
         }
     }
 }
