@@ -71,10 +71,13 @@ namespace IQAPDBService.Migrations
 
             public String GetDBDataType()
             {
-                // long maps to integer, not bigint, so 64-bit values beyond the 32-bit range will
-                // not fit.
-                if (this.DataType == typeof(long) || this.DataType == typeof(int))
+                // long maps to bigint and int maps to integer.
+                if (this.DataType == typeof(long))
+                    return "bigint";
+                else if (this.DataType == typeof(int))
                     return "integer";
+                else if (this.DataType == typeof(byte[]))
+                    return "bytea";
                 else if (this.DataType == typeof(string))
                 {
                     if (this.MaxLenght > 0)
@@ -95,6 +98,8 @@ namespace IQAPDBService.Migrations
                 {
                     return "''";
                 }
+                else if (this.DataType == typeof(byte[]))
+                    return "''::bytea";
 
                 return String.Empty;
             }
