@@ -314,7 +314,7 @@ namespace FENREVIAServerLogic
                 do
                 {
                     strDateTime = DateTime.Now.ToString("yyyyMMddHHmmss");
-                    strFullPath = strTempDir + strDateTime;
+                    strFullPath = strTempDir + strDateTime + "_" + Guid.NewGuid().ToString("N");
                     bIsDirectoryExists = Directory.Exists(strFullPath);
                 } while (bIsDirectoryExists);
 
@@ -396,7 +396,7 @@ namespace FENREVIAServerLogic
                 do
                 {
                     strDateTime = DateTime.Now.ToString("yyyyMMddHHmmss");
-                    strFullPath = strTempDir + strDateTime;
+                    strFullPath = strTempDir + strDateTime + "_" + Guid.NewGuid().ToString("N");
                     bIsDirectoryExists = Directory.Exists(strFullPath);
                 } while (bIsDirectoryExists);
 
@@ -495,7 +495,7 @@ namespace FENREVIAServerLogic
                 do
                 {
                     strDateTime = DateTime.Now.ToString("yyyyMMddHHmmss");
-                    strFullPath = strTempDir + strDateTime;
+                    strFullPath = strTempDir + strDateTime + "_" + Guid.NewGuid().ToString("N");
                     bIsDirectoryExists = Directory.Exists(strFullPath);
                 } while (bIsDirectoryExists);
 
