@@ -95,7 +95,8 @@ namespace FENREVIAServerLogic
             }
             else
             {
-                objDropDetail.ObjectRelativePath.ToLower().Split('\\');
+                if (objDropDetail.ObjectRelativePath != null)
+                    objDropDetail.ObjectRelativePath.ToLower().Split('\\');
             }
 
             if (objCheckDetail.ObjectID <= 0)
@@ -126,7 +127,8 @@ namespace FENREVIAServerLogic
             }
             else
             {
-                objCheckDetail.ObjectRelativePath.ToLower().Split('\\');
+                if (objCheckDetail.ObjectRelativePath != null)
+                    objCheckDetail.ObjectRelativePath.ToLower().Split('\\');
             }
 
             return bRet;
