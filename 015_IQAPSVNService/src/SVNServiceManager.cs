@@ -1363,6 +1363,11 @@ namespace IQAPSVNService
                     {
                         uiReturnCode = RESULTCODE_ERROR_SYSTEM;
                     }
+                    else
+                    {
+                        uiReturnCode = RESULTCODE_ERROR_SVN_FILE_OPERATION;
+                        bResult = false;
+                    }
                 }
                 catch
                 {
@@ -1911,7 +1916,10 @@ namespace IQAPSVNService
 
             }
 
-            m_getRepoFileRevisionCache.AddCache(strFilePath, lRevision);
+            if (bResult)
+            {
+                m_getRepoFileRevisionCache.AddCache(strFilePath, lRevision);
+            }
 
             return bResult;
         }
@@ -2352,11 +2360,11 @@ namespace IQAPSVNService
             bool bExists;
             // This walks up until an ancestor exists in the repository at HEAD. The loop relies on
             // the relative path eventually becoming equal to strWorkArea. A relative path that
-            // never becomes equal keeps going until GetDirectoryName returns null.
+            // never becomes equal stops once it is empty, which is the repository root.
             do
             {
                 ExistsFile(strSearchPath, out bExists, out uiReturnCode, null);
-                if (bExists)
+                if (bExists || string.IsNullOrEmpty(strSearchPath))
                 {
                     break;
                 }
