@@ -184,11 +184,12 @@ namespace IQAPSVNService
 				process.EnableRaisingEvents = true;
 				process.Start();
 
-				process.WaitForExit();
-
-				// Here the wait comes before reading stderr, so a command writing a lot to stderr
-				// can stall. Stdout is redirected but never read.
+				// Stdout is drained asynchronously and stderr is read to the end before the wait,
+				// so neither pipe can fill and stall the command.
+				process.BeginOutputReadLine();
 				LastErrorMessage = process.StandardError.ReadToEnd();
+
+				process.WaitForExit();
 				// Failure here needs a non-zero exit code and non-empty stderr together, which is
 				// looser than the check in Commit.
 				if(process.ExitCode != 0 && !string.IsNullOrEmpty(LastErrorMessage))
