@@ -101,6 +101,31 @@ namespace DicLockServices.Tests
         }
 
         [Fact]
+        public void UpdateHeldBehindACopyIsSupersededByALaterOne()
+        {
+            string actual = mServer.MakeDic(45001);
+            using (var a = Hola())
+            using (var b = Hola())
+            using (var c = Hola())
+            {
+                // a's copy holds a cache update lock, so both updates are held as pending
+                Assert.Equal("COPY 45001", a.Ask("LOCK 5000 45001 R"));
+                foreach (var (conn, file) in new[] { (b, "b.dic"), (c, "c.dic") })
+                {
+                    string incoming = Path.Combine(mServer.Dic, "Incoming", conn.Ask("LOCK 5000").Substring(7) + "-45001");
+                    Directory.CreateDirectory(incoming);
+                    File.WriteAllText(Path.Combine(incoming, file), "x");
+                    conn.Send("UPDATED 45001");
+                    Thread.Sleep(200);
+                }
+                Assert.Equal("ERROR superseded by a later update", b.Read());
+                Assert.StartsWith("LOCKED ", a.Ask("DONE 45001"));
+                Assert.Equal("OK", c.Read());
+                Assert.True(File.Exists(Path.Combine(actual, "c.dic")));
+            }
+        }
+
+        [Fact]
         public void DeletedRemovesDictionary()
         {
             string actual = mServer.MakeDic(50001);
