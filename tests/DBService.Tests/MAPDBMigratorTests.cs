@@ -25,6 +25,8 @@ namespace DBService.Tests
             Assert.Equal("AddedRevision\nBranchParentObjectID\nBranchParentRevision\nBranchRootObjectID\nDeletedRevision\nObjectSubType",
                 DatabaseFixture.Query("SELECT column_name FROM information_schema.columns WHERE table_schema = 'fenrevia' AND table_name = 'Object' AND column_name IN ('BranchParentObjectID','BranchParentRevision','BranchRootObjectID','AddedRevision','DeletedRevision','ObjectSubType') ORDER BY column_name"));
             Assert.Equal("1", DatabaseFixture.Query("SELECT count(*) FROM information_schema.tables WHERE table_schema = 'fenrevia' AND table_name = 'ChangedNameHistories'"));
+            // the Int64 properties get 64-bit columns
+            Assert.Equal("bigint\nbigint", DatabaseFixture.Query("SELECT data_type FROM information_schema.columns WHERE table_schema = 'fenrevia' AND column_name IN ('BranchRootObjectID', 'Revision') ORDER BY table_name"));
         }
 
         [Fact]
