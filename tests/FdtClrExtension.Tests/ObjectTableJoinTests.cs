@@ -83,6 +83,8 @@ namespace FdtClrExtension.Tests
             networkData.ActiveProtocols = new FdtList<BusCategory> { new BusCategory { Id = Guid.NewGuid() } };
 
             Assert.Equal(_device.Protocols[0].Id, networkData.ActiveProtocols.Single().Id);
+            // a setter that throws on the DTM throws on the proxy too
+            Assert.Throws<ArgumentNullException>(() => networkData.ActiveProtocols = null);
         }
 
         [Fact]
@@ -222,7 +224,7 @@ namespace FdtClrExtension.Tests
             public event AddressInfoChangedEventHandler AddressInfoChanged;
             public event NetworkDataInfoChangedEventHandler NetworkDataInfoChanged { add { } remove { } }
             public void RaiseAddressInfoChanged(AddressInfo info) => AddressInfoChanged(info);
-            public FdtList<BusCategory> ActiveProtocols { get => Protocols; set => Protocols = value; }
+            public FdtList<BusCategory> ActiveProtocols { get => Protocols; set => Protocols = value ?? throw new ArgumentNullException(nameof(value)); }
             public AddressInfo GetAddressInfo(Guid protocolId) => throw new InvalidOperationException("no address");
             public void SetAddressInfo(AddressInfo deviceAddresses) => throw new NotSupportedException();
             public NetworkDataInfo GetNetworkDataInfo(Guid protocolId) => throw new NotSupportedException();
