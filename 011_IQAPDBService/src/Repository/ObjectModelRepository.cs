@@ -566,7 +566,7 @@ namespace IQAPDBService.Repository
             uiReturnCode = (uint) (ReturnCode.OK);
             objList = new List<ObjectModel>();
 
-            var balance = true;
+            var bReturn = true;
 
             try
             {
@@ -745,10 +745,10 @@ namespace IQAPDBService.Repository
             catch
             {
                 uiReturnCode = (uint) (ReturnCode.DBAccessError);
-                balance = false;
+                bReturn = false;
             }
 
-            return balance;
+            return bReturn;
         }
 
         /// <summary>

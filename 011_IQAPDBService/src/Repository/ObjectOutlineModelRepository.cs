@@ -140,24 +140,24 @@ namespace IQAPDBService.Repository
         /// オブジェクトIDでオブジェクト情報の取得
         /// </summary>
         /// <param name="lObjectID">オブジェクトID</param>
-        /// <param name="objOutlineModelList">オブジェクト情報</param>
+        /// <param name="objOutlineModel">オブジェクト情報</param>
         /// <param name="uiReturnCode">復帰コード</param>
         /// <returns>true：成功, false：失敗</returns>
-        public Boolean FindById(Int64 lObjectID, out ObjectOutlineModel objOutlineModelList, out uint uiReturnCode)
+        public Boolean FindById(Int64 lObjectID, out ObjectOutlineModel objOutlineModel, out uint uiReturnCode)
         {
             uiReturnCode = 0x01;
-            objOutlineModelList = null;
+            objOutlineModel = null;
             Boolean bReturn = true;
 
             try
             {
                 // Find returns an entity this context already tracks without querying; otherwise
                 // it looks the key up in the database.
-                objOutlineModelList = context.ObjectOutlineModels.Find(lObjectID);
+                objOutlineModel = context.ObjectOutlineModels.Find(lObjectID);
 
                 // A missing row counts as a failure here and gets its own code, distinct from
                 // DB_EXCEPTION_ERROR.
-                if(objOutlineModelList == null)
+                if(objOutlineModel == null)
                 {
                     uiReturnCode = 83886086;
                     bReturn = false;

@@ -161,17 +161,17 @@ namespace IQAPDBService.Repository
         {
             uiReturnCode = 0x01;
             Boolean bReturn = true;
-            List<UseTagDetailModel> lstOutletModels = null;
+            List<UseTagDetailModel> lstUseTagDetailModels = null;
 
             try
             {
                 // Only marks the rows for removal; nothing is deleted until Save. An object with
                 // no rows removes nothing and still returns true.
-                lstOutletModels = context.UseTagDetailModels.Where(temp => temp.ObjectID == lObjectID).ToList();
+                lstUseTagDetailModels = context.UseTagDetailModels.Where(temp => temp.ObjectID == lObjectID).ToList();
 
-                if (lstOutletModels != null)
+                if (lstUseTagDetailModels != null)
                 {
-                    context.UseTagDetailModels.RemoveRange(lstOutletModels);
+                    context.UseTagDetailModels.RemoveRange(lstUseTagDetailModels);
                 }
             }
             catch
@@ -193,17 +193,17 @@ namespace IQAPDBService.Repository
         {
             uiReturnCode = 0x01;
             Boolean bReturn = true;
-            List<UseTagDetailModel> lstOutletModels = null;
+            List<UseTagDetailModel> lstUseTagDetailModels = null;
 
             try
             {
                 // Matches on TagID and removes every assignment of that tag across all objects.
                 // The removal waits for Save.
-                lstOutletModels = context.UseTagDetailModels.Where(temp => temp.TagID == lCategoryID).ToList();
+                lstUseTagDetailModels = context.UseTagDetailModels.Where(temp => temp.TagID == lCategoryID).ToList();
 
-                if (lstOutletModels != null)
+                if (lstUseTagDetailModels != null)
                 {
-                    context.UseTagDetailModels.RemoveRange(lstOutletModels);
+                    context.UseTagDetailModels.RemoveRange(lstUseTagDetailModels);
                 }
             }
             catch
@@ -243,8 +243,8 @@ namespace IQAPDBService.Repository
                 }
 
                 //②　使用ユーザ定義タグ明細情報毎に登録
-                List<UseTagDetailModel> lstOutlet = new List<UseTagDetailModel>();
-                UseTagDetailModel outlet = null;
+                List<UseTagDetailModel> lstNewModels = new List<UseTagDetailModel>();
+                UseTagDetailModel useTagDetailModel = null;
 
                 // An empty UseTagDetail collection leaves the object with no tags once saved. A
                 // null collection throws here and returns DB_EXCEPTION_ERROR.
@@ -252,7 +252,7 @@ namespace IQAPDBService.Repository
                 {
                     // ObjectID comes from the parent object, not from each detail, so every new
                     // row belongs to objUpdate.
-                    outlet = new UseTagDetailModel
+                    useTagDetailModel = new UseTagDetailModel
                     {
                         ObjectID = objUpdate.ObjectID,
                         TagID = temp.TagID,
@@ -260,12 +260,12 @@ namespace IQAPDBService.Repository
                         UpdateTime = temp.UpdateTime
                     };
 
-                    lstOutlet.Add(outlet);
+                    lstNewModels.Add(useTagDetailModel);
                 }
 
-                if (0 < lstOutlet.Count)
+                if (0 < lstNewModels.Count)
                 {
-                    context.UseTagDetailModels.AddRange(lstOutlet);
+                    context.UseTagDetailModels.AddRange(lstNewModels);
                 }
 
                 // With bCommit true, the removal and the insertion go out in one SaveChanges,
