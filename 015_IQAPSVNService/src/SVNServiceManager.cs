@@ -209,8 +209,8 @@ namespace IQAPSVNService
                     args.Limit = 1;
 
                     // Logを取得する
-                    Collection<SvnLogEventArgs> loggist;
-                    bResult = client.GetLog(cmdLineUri, args, out loggist);
+                    Collection<SvnLogEventArgs> logList;
+                    bResult = client.GetLog(cmdLineUri, args, out logList);
                 }
 
             }
@@ -250,9 +250,9 @@ namespace IQAPSVNService
                     args.Limit = 1;
 
                     // Logを取得する
-                    Collection<SvnLogEventArgs> loggist;
+                    Collection<SvnLogEventArgs> logList;
 
-                    bResult = client.GetLog(cmdLineUri, args, out loggist);
+                    bResult = client.GetLog(cmdLineUri, args, out logList);
                    
                 }
                 else
@@ -1882,15 +1882,15 @@ namespace IQAPSVNService
                 slog.Limit = 1;
 
                 // コミットログコレクションの生成
-                Collection<SvnLogEventArgs> loggist;
+                Collection<SvnLogEventArgs> logList;
 
                 // コミットログコレクション取得
-                bResult = client.GetLog(cmdLineUri, slog, out loggist);
+                bResult = client.GetLog(cmdLineUri, slog, out logList);
 
                 // コミットログから最新リビジョン取得
-                if (bResult && 0 < loggist.Count)
+                if (bResult && 0 < logList.Count)
                 {
-                    lRevision = loggist.First().Revision;
+                    lRevision = logList.First().Revision;
                 }
             }
             catch (SvnException ex)
@@ -2259,7 +2259,7 @@ namespace IQAPSVNService
 
                 Uri cmdLocalUri = null;
                 SvnLogArgs slog = new SvnLogArgs();
-                Collection<SvnLogEventArgs> loggist = null;
+                Collection<SvnLogEventArgs> logList = null;
 
                 // Log収集
                 string sObjectPath = sObjectFilePath.Replace("\\", "/");
@@ -2284,7 +2284,7 @@ namespace IQAPSVNService
                     // and the root log also holds the changes to parent folders that renames
                     // depend on.
                     cmdLocalUri = new Uri(ConvertURLEscape(GetSVNRepository()));
-                    client.GetLog(cmdLocalUri, slog, out loggist);
+                    client.GetLog(cmdLocalUri, slog, out logList);
                 }
                 catch (SvnException ex)
                 {
@@ -2309,12 +2309,12 @@ namespace IQAPSVNService
                 }
                 // An empty root log means there is no history to extract, which is reported as a
                 // log error.
-                if (loggist == null || loggist.Count < 1)
+                if (logList == null || logList.Count < 1)
                 {
                     uiReturnCode = RESULTCODE_ERROR_SVN_LOG;
                     return false;
                 }
-                ExtractObjectLogs(loggist, sObjectPath, objDetail, lUpperLimitRevisionWhenDelete, ref lstObjectLogs);
+                ExtractObjectLogs(logList, sObjectPath, objDetail, lUpperLimitRevisionWhenDelete, ref lstObjectLogs);
                 // The list is sorted newest first before the rename paths are filled in.
                 // GetLogBeforeRename also sorts on its own, so the result does not depend on this
                 // order.
@@ -4019,10 +4019,10 @@ namespace IQAPSVNService
                     slog.Limit = 1;
 
                     // コミットログコレクションの生成
-                    Collection<SvnLogEventArgs> loggist;
+                    Collection<SvnLogEventArgs> logList;
 
                     // コミットログコレクション取得
-                    bResult = client.GetLog(strFile, slog, out loggist);
+                    bResult = client.GetLog(strFile, slog, out logList);
                     if (!bResult)
                     {
                         uiReturnCode = RESULTCODE_ERROR_SVN_GET_FILE_VERSION;
@@ -4030,7 +4030,7 @@ namespace IQAPSVNService
                     }
 
                     // コミットログから最新リビジョン取得
-                    lLocalLogRevision = loggist.First().Revision;
+                    lLocalLogRevision = logList.First().Revision;
 
                     // 最終変更リビジョンを取得
                     SvnPathTarget target = new SvnPathTarget(Path.Combine(new string[] { strFile }));
@@ -4176,18 +4176,18 @@ namespace IQAPSVNService
                     return result;
                 }
 
-                Collection<SvnLogEventArgs> loggist;
+                Collection<SvnLogEventArgs> logList;
                 // The newest log of the repository root gives the HEAD revision.
                 Uri cmdLineUri = new Uri(GetSVNRepository());
                 SvnLogArgs slog = new SvnLogArgs();
                 slog.Limit = 1;
 
-                bool logResult = client.GetLog(cmdLineUri, slog, out loggist);
+                bool logResult = client.GetLog(cmdLineUri, slog, out logList);
                 if (!logResult)
                 {
                     return result;
                 }
-                latestRevision = loggist.First().Revision;
+                latestRevision = logList.First().Revision;
 
                 result = true;
             }
@@ -4228,18 +4228,18 @@ namespace IQAPSVNService
                 string strRepo = GetSVNRepository();
                 string strTempPath = ConvertURLEscape(sRelativeFolderPath);
                 string strTargetLogPath = "/" + strTempPath.Replace("\\", "/");
-                Collection<SvnLogEventArgs> loggist = null;
+                Collection<SvnLogEventArgs> logList = null;
                 SvnLogArgs slog = new SvnLogArgs(new SvnRevisionRange(lAtRevision, lAtRevision));
 
                 // This loop runs once: it breaks after a successful GetLog, and every SvnException
                 // returns. The log covers the single revision lAtRevision, read at the repository
                 // root.
-                while (null == loggist)
+                while (null == logList)
                 {
                     try
                     {
                         cmdLineUri = new Uri(strRepo);
-                        client.GetLog(cmdLineUri, slog, out loggist);
+                        client.GetLog(cmdLineUri, slog, out logList);
 
                         break;
                     }
@@ -4268,13 +4268,13 @@ namespace IQAPSVNService
                     }
                 }
 
-                if (null == loggist || !loggist.Any())
+                if (null == logList || !logList.Any())
                 {
                     uiReturnCode = RESULTCODE_ERROR_SVN_LOG;
                     return false;
                 }
 
-                SvnLogEventArgs svnLog = loggist.First();
+                SvnLogEventArgs svnLog = logList.First();
                 string strSearchPath = "/" + sRelativeFolderPath.Replace("\\", "/");
                 // StartsWith is ordinal and case-sensitive, and it has no trailing slash. For
                 // folder "/A", sibling paths such as "/AB" are included too.
@@ -4392,7 +4392,7 @@ namespace IQAPSVNService
                 string strTempPath = ConvertURLEscape(sRelativeFolderPath);
                 string strTargetLogPath = "/" + strTempPath.Replace("\\", "/");
                 string strSearchPath = sRelativeFolderPath.Replace("\\", "/");
-                Collection<SvnLogEventArgs> loggist = null;
+                Collection<SvnLogEventArgs> logList = null;
                 // A non-negative upper limit restricts the log to 1..limit. A negative limit
                 // passes null and reads the full log. With limit 0, bOldPTCase is true and the
                 // range is 1..0.
@@ -4426,11 +4426,11 @@ namespace IQAPSVNService
 
                         if (null != slog)
                         {
-                            client.GetLog(cmdLineUri, slog, out loggist);
+                            client.GetLog(cmdLineUri, slog, out logList);
                         }
                         else
                         {
-                            client.GetLog(cmdLineUri, out loggist);
+                            client.GetLog(cmdLineUri, out logList);
                         }
                     }
                     catch(SvnException ex)
@@ -4438,7 +4438,7 @@ namespace IQAPSVNService
                         if(ex.SvnErrorCode == SvnErrorCode.SVN_ERR_FS_NOT_FOUND || ex.SvnErrorCode == SvnErrorCode.SVN_ERR_CLIENT_UNRELATED_RESOURCES)
                         {
                             //SVN_ERR_FS_NOT_FOUND:経路が存在しない
-                            loggist = null;
+                            logList = null;
                         }
                         else if (ex.SubversionErrorCode == ERROR_CONNECTION_REFUSED)
                         {
@@ -4454,27 +4454,27 @@ namespace IQAPSVNService
                         }
                     }
 
-                    if (null != loggist)
+                    if (null != logList)
                     {
                         // 親の場所でコミットログを取得できてしまうので、フォルダのログがあるかを判定する
-                        if (loggist.Any(log => null != log.ChangedPaths && log.ChangedPaths.Any(path => path.NodeKind == SvnNodeKind.Directory)))
+                        if (logList.Any(log => null != log.ChangedPaths && log.ChangedPaths.Any(path => path.NodeKind == SvnNodeKind.Directory)))
                         {
                             break;
                         }
                         else // フォルダのコミットログがないならば、ヒットしてないことにして親フォルダの探索を続行させる
                         {
-                            loggist = null;
+                            logList = null;
                         }
                     }
                 }
 
-                if (null == loggist || !loggist.Any())
+                if (null == logList || !logList.Any())
                 {
                     uiReturnCode = RESULTCODE_ERROR_SVN_LOG;
                     return false;
                 }
 
-                bool bIsSuccess = ExtractFolderLogs("/" + strSearchPath, NO_REVISION, loggist, ref lstFolderLogs);
+                bool bIsSuccess = ExtractFolderLogs("/" + strSearchPath, NO_REVISION, logList, ref lstFolderLogs);
                 if (!bIsSuccess)
                 {
                     uiReturnCode = RESULTCODE_ERROR_SVN_LOG;
