@@ -206,13 +206,13 @@ namespace FENREVIAServerLogic
                 objOutline.ObjectSubType = objOutlineModel.ObjectSubType;
 
                 //ファイル構成状態のチェック
-                long iConfig = (long)objOutlineModel.FileConfiguration;
+                long lConfig = objOutlineModel.FileConfiguration;
                 // Values between ADD and DELETE that are neither of those two are matched by no
                 // case, so FileConfiguration keeps the default set by ObjectDetail. Values outside
                 // that range become NORMAL.
-                if (iConfig >= (long)EFILECONFIG.EFILECONFIG_ADD && iConfig <= (long)EFILECONFIG.EFILECONFIG_DELETE)
+                if (lConfig >= (long)EFILECONFIG.EFILECONFIG_ADD && lConfig <= (long)EFILECONFIG.EFILECONFIG_DELETE)
                 {
-                    switch (iConfig)
+                    switch (lConfig)
                     {
                         case (long)EFILECONFIG.EFILECONFIG_ADD:
                             objOutline.FileConfiguration = EFILECONFIG.EFILECONFIG_ADD;
@@ -228,7 +228,7 @@ namespace FENREVIAServerLogic
                     objOutline.FileConfiguration = EFILECONFIG.EFILECONFIG_NORMAL;
                 }
                 //削除フラグ設定
-                if ((long)0 != objOutlineModel.DelFlg)
+                if (0 != objOutlineModel.DelFlg)
                 {
                     objOutline.DeletedFlg = true;
                 }
@@ -399,7 +399,7 @@ namespace FENREVIAServerLogic
                                     TagColorR = target.TagColor_R,
                                     TagColorG = target.TagColor_G,
                                     TagColorB = target.TagColor_B,
-                                    DelFlg = (1 == target.DelFlg) ? true : false
+                                    DelFlg = 1 == target.DelFlg
                                 });
                         }
                         if (userDefinedTagListTemp.Count() > 0)

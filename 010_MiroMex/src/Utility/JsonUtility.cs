@@ -68,9 +68,7 @@ namespace MiroMex.Utility
                 // return an empty string.
                 mstJson.Position = 0;
                 StreamReader srReadJson = new StreamReader(mstJson, Encoding.UTF8);
-                string jsonCode = srReadJson.ReadToEnd();
-
-                return jsonCode;
+                return srReadJson.ReadToEnd();
             }
             catch
             {

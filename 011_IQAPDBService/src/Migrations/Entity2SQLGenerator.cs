@@ -121,8 +121,7 @@ namespace IQAPDBService.Migrations
 
             public String GenerateDropColumnSQL()
             {
-                String query = "ALTER TABLE " + TableWithSchema + " DROP COLUMN IF EXISTS \"" + this.Name + "\"; ";
-                return query;
+                return "ALTER TABLE " + TableWithSchema + " DROP COLUMN IF EXISTS \"" + this.Name + "\"; ";
             }
 
             public String GenerateSQLForCreateTable()
