@@ -29,7 +29,7 @@ namespace FENREVIAServerLogic
             stTagInfoList = new List<STTagParserTagInfo>();
             // A return value of true with an empty list means the object uses no tags. A value of
             // false means the connection check failed, the read failed, or an exception occurred.
-            uiReturnCode = 1;
+            uiReturnCode = (uint)EnReturnCode.RETURN_SUCCESS;
             bool bret = true;
 
             //タグIDがない場合はここで処理終了する
@@ -112,7 +112,7 @@ namespace FENREVIAServerLogic
         {
             // On any false return the out lists may be partly filled, so callers should not rely
             // on them.
-            uiReturnCode = 1;
+            uiReturnCode = (uint)EnReturnCode.RETURN_SUCCESS;
             objOutlineList = new List<ObjectDetail>();
             userDefinedTag = new List<UserDefinedTag>();
             strObjectTypeList = new List<string>();
@@ -215,7 +215,7 @@ namespace FENREVIAServerLogic
         /// <returns></returns>
         private bool GetUserDefinedTagList(DBServiceManager dbMng, out List<UserDefinedTag> userDefinedTagList, out uint uiReturnCode)
         {
-            uiReturnCode = 1;
+            uiReturnCode = (uint)EnReturnCode.RETURN_SUCCESS;
             userDefinedTagList = new List<UserDefinedTag>();
             if (dbMng == null)
             {
@@ -398,7 +398,7 @@ namespace FENREVIAServerLogic
         /// <returns></returns>
         public bool ConvertDBVersionTo2(out UInt32 uiReturnCode)
         {
-            uiReturnCode = 1;
+            uiReturnCode = (uint)EnReturnCode.RETURN_SUCCESS;
 
             bool bRet = true;
 

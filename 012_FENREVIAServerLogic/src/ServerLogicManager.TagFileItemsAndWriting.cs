@@ -66,7 +66,6 @@ namespace FENREVIAServerLogic
                                                 ref ReturnInfo retInfo)
         {
             CTagParserCli_SectionInfo clsSectionInfo = null;
-            bool bRet = false;
 
             if (null == clsTagFileInfo)
             {
@@ -79,8 +78,7 @@ namespace FENREVIAServerLogic
                 return true;
             }
 
-            bRet = GetTagFile2ObjectInfoPart(clsSectionInfo, ref clsObjDetail, retInfo);
-            return bRet;
+            return GetTagFile2ObjectInfoPart(clsSectionInfo, ref clsObjDetail, retInfo);
         }
 
         /// <summary>
@@ -587,7 +585,7 @@ namespace FENREVIAServerLogic
         /// <returns>True:正常更新</returns>
         protected bool UpdateTagFileInfo(ObjectDetail clsObjDetail, string strTagFilePath, string strLanguage, uint uiWriteType, out uint uiReturnCode)
         {
-            uiReturnCode = 1;
+            uiReturnCode = (uint)EnReturnCode.RETURN_SUCCESS;
             bool blRet = true;
             List<STTagParserPartInfo> clsPartInfoList;
             // uiWriteType picks the parts to build: 0 builds only ObjectExtraInformation, 1 builds
@@ -623,7 +621,7 @@ namespace FENREVIAServerLogic
         /// <returns>True:正常に作成</returns>
         protected bool CreateTagParserPartInfo(ObjectDetail clsObjDetail, uint uiWriteType, out List<STTagParserPartInfo> stPartInfoList, out uint uiReturnCode)
         {
-            uiReturnCode = 1;
+            uiReturnCode = (uint)EnReturnCode.RETURN_SUCCESS;
             stPartInfoList = new List<STTagParserPartInfo>();
             STTagParserPartInfo stPartInfo;
             bool blRet = false;
@@ -679,7 +677,7 @@ namespace FENREVIAServerLogic
             List<STTagParserTagInfo> stTagInfoList;
 
             bool blRet = false;
-            uint uiReturnCode = 1;
+            uint uiReturnCode = (uint)EnReturnCode.RETURN_SUCCESS;
             stPartInfo.SectionType = 2;
             stPartInfo.SectionLabel = "ObjectSection";
             stPartInfo.SectionComment = FENREVIAConstant.TAGPARTINFO_SECTIONCOMMENT_BLANK;
@@ -714,7 +712,7 @@ namespace FENREVIAServerLogic
         /// <returns>True:パートデータの作成成功</returns>
         protected bool CreatePartInfoObjectExtraInfo(ObjectDetail clsObjDetail, uint uiWriteType, out STTagParserPartInfo stPartInfo, out uint uiReturnCode)
         {
-            uiReturnCode = 1;
+            uiReturnCode = (uint)EnReturnCode.RETURN_SUCCESS;
             stPartInfo = new STTagParserPartInfo();
             List<STTagParserTagInfo> stTagInfoList;
 
@@ -754,7 +752,7 @@ namespace FENREVIAServerLogic
         protected bool CreateTagParserTagInfo(ObjectDetail clsObjDetail, uint uiTagType,
                                               out List<STTagParserTagInfo> stTagInfoList, out uint uiReturnCode)
         {
-            uiReturnCode = 1;
+            uiReturnCode = (uint)EnReturnCode.RETURN_SUCCESS;
             stTagInfoList = new List<STTagParserTagInfo>();
 
             List<STTagParserTagInfo> stTagInfoListCommon;

@@ -1,5 +1,6 @@
 using IQAPDBService.DataModel;
 using IQAPDBService.DBContext;
+using IQAPDBService.Util;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -107,7 +108,7 @@ namespace IQAPDBService.Repository
         public Boolean FindAll(Boolean bDelObjFlg, out List<ObjectOutlineModel> lstObjectOutlineModels, out uint uiReturnCode)
         {
             // uiReturnCode keeps 0x01 on every path that succeeds; only a failure overwrites it.
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             // Starts as an empty list, so the caller gets an empty list rather than null when the
             // query fails.
             lstObjectOutlineModels = new List<ObjectOutlineModel>();
@@ -145,7 +146,7 @@ namespace IQAPDBService.Repository
         /// <returns>true：成功, false：失敗</returns>
         public Boolean FindById(Int64 lObjectID, out ObjectOutlineModel objOutlineModel, out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             objOutlineModel = null;
             Boolean bReturn = true;
 
@@ -159,7 +160,7 @@ namespace IQAPDBService.Repository
                 // DB_EXCEPTION_ERROR.
                 if(objOutlineModel == null)
                 {
-                    uiReturnCode = 83886086;
+                    uiReturnCode = (uint)ReturnCode.TargetDataNonExistent;
                     bReturn = false;
                 }    
             }
@@ -181,7 +182,7 @@ namespace IQAPDBService.Repository
         /// <returns>true：成功, false：失敗</returns>
         public Boolean FindChildren(Int64 lParentObjectID, Boolean bDelObjFlg, out List<ObjectOutlineModel> objOutlineModelList, out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             // Unlike FindAll, the list stays null when the query throws.
             objOutlineModelList = null;
             Boolean bReturn = true;
@@ -214,7 +215,7 @@ namespace IQAPDBService.Repository
         /// <returns>true：成功, false：失敗</returns>
         public Boolean GetObjectCount(out Int32 iCount, out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             iCount = 0;
             Boolean bReturn = true;
 

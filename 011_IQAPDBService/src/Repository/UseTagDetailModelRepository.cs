@@ -1,5 +1,6 @@
 using IQAPDBService.DataModel;
 using IQAPDBService.DBContext;
+using IQAPDBService.Util;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -114,7 +115,7 @@ namespace IQAPDBService.Repository
         public Boolean FindAll(out  List<UseTagDetailModel> lstUseTagDetailModels, out uint uiReturnCode)
         {
             lstUseTagDetailModels = null;
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
 
             try
@@ -124,7 +125,7 @@ namespace IQAPDBService.Repository
             }
             catch
             {
-                uiReturnCode = 0x02;
+                uiReturnCode = MiroMex.CommonDefine.RETURN_CODE.DB_EXCEPTION_ERROR;
                 bReturn = false;
             }
 
@@ -133,7 +134,7 @@ namespace IQAPDBService.Repository
 
         public Boolean Save(out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
 
             try
@@ -159,7 +160,7 @@ namespace IQAPDBService.Repository
         /// <returns>true：成功, false：失敗</returns>
         public Boolean DeletebyObjectID(Int64 lObjectID, out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
             List<UseTagDetailModel> lstUseTagDetailModels = null;
 
@@ -191,7 +192,7 @@ namespace IQAPDBService.Repository
         /// <returns>true：成功, false：失敗</returns>
         public Boolean DeletebyCategoryID(Int64 lCategoryID, out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
             List<UseTagDetailModel> lstUseTagDetailModels = null;
 
@@ -223,7 +224,7 @@ namespace IQAPDBService.Repository
         /// <returns>true：成功, false：失敗</returns>
         public Boolean Update(ObjectOutline objUpdate, Boolean bCommit, out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
 
             if (objUpdate == null)
@@ -291,7 +292,7 @@ namespace IQAPDBService.Repository
         /// </summary>
         public Boolean BeginTransaction(out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             try
             {
                 m_dbTransaction = context.Database.BeginTransaction();
@@ -307,7 +308,7 @@ namespace IQAPDBService.Repository
 
         public Boolean Commit(out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             try
             {
                 // Requires a prior successful BeginTransaction; otherwise the call throws and
@@ -325,7 +326,7 @@ namespace IQAPDBService.Repository
 
         public Boolean Rollback(out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             try
             {
                 // Same precondition as Commit. Rolls back changes already written by Save within

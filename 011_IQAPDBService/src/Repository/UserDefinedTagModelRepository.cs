@@ -2,6 +2,7 @@ using MiroMex;
 using MiroMex.DataModel;
 using IQAPDBService.DataModel;
 using IQAPDBService.DBContext;
+using IQAPDBService.Util;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -114,7 +115,7 @@ namespace IQAPDBService.Repository
         public Boolean FindAll(out List<UserDefinedTagModel> lstUserDefinedTagModels, out uint uiReturnCode)
         {
             lstUserDefinedTagModels = null;
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
 
             try
@@ -143,7 +144,7 @@ namespace IQAPDBService.Repository
         public Boolean FindById(Int64 lTagID, out UserDefinedTagModel lstUserDefinedTagModel, out uint uiReturnCode)
         {
             lstUserDefinedTagModel = null;
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
 
             try
@@ -170,7 +171,7 @@ namespace IQAPDBService.Repository
         public Boolean FindActiveAll(out List<UserDefinedTagModel> lstUserDefinedTagModels, out uint uiReturnCode)
         {
             lstUserDefinedTagModels = null;
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
 
             try
@@ -196,7 +197,7 @@ namespace IQAPDBService.Repository
         /// <returns>true：成功, false：失敗</returns>
         public Boolean Add(UserDefinedTagModel objAdd, Boolean bCommit, out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
 
             if (objAdd == null)
@@ -233,7 +234,7 @@ namespace IQAPDBService.Repository
         /// </summary>
         public Boolean Save(out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
 
             try
@@ -258,7 +259,7 @@ namespace IQAPDBService.Repository
         /// <returns>true：成功, false：失敗</returns>
         public Boolean Update(UserDefinedTag objUpdate, Boolean bCommit, out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             Boolean bReturn = true;
 
             if (objUpdate == null)
@@ -301,7 +302,7 @@ namespace IQAPDBService.Repository
         /// </summary>
         public Boolean BeginTransaction(out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             try
             {
                 m_dbTransaction = context.Database.BeginTransaction();
@@ -317,7 +318,7 @@ namespace IQAPDBService.Repository
 
         public Boolean Commit(out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             try
             {
                 // Requires a prior successful BeginTransaction; otherwise the call throws and is
@@ -335,7 +336,7 @@ namespace IQAPDBService.Repository
 
         public Boolean Rollback(out uint uiReturnCode)
         {
-            uiReturnCode = 0x01;
+            uiReturnCode = (uint)ReturnCode.OK;
             try
             {
                 // Discards everything saved since BeginTransaction. Entities still tracked by the
