@@ -70,7 +70,7 @@ namespace DicLockServices
             mEndpoint = aSocket.RemoteEndPoint.ToString();
             mComputer = ((System.Net.IPEndPoint)aSocket.RemoteEndPoint).Address.ToString();
 
-            Trace(4, "Client startup, Computer = {0}, Endpoint = {1}", Computer, mEndpoint);
+            Trace(CLINFO, "Client startup, Computer = {0}, Endpoint = {1}", Computer, mEndpoint);
 
             mSocket = new ClientSocket(this, aSocket);
 
@@ -80,7 +80,7 @@ namespace DicLockServices
 
             StartTimer(TraceModuleId + ":HOLA", Configuration.Instance.HolaTimeoutSecs);
 
-            Trace(5, "Client startup completed");
+            Trace(CLDEBUG, "Client startup completed");
         }
 
         public void OnForceShutdown()
@@ -97,7 +97,7 @@ namespace DicLockServices
                 return;
             try
             {
-                Trace(5, "Client shutdown started");
+                Trace(CLDEBUG, "Client shutdown started");
                 SetState(STATE.Shutdown);
                 StopTimer();
                 LockManager.Instance.AbortLocks(this);
@@ -117,7 +117,7 @@ namespace DicLockServices
             }
             if (aDeregister && ClientManager.Instance != null)
                 ClientManager.Instance.Deregister(this);
-            Trace(4, "Client shutdown completed");
+            Trace(CLINFO, "Client shutdown completed");
         }
 
         private void OnTextLine(String aLine)
@@ -143,7 +143,7 @@ namespace DicLockServices
 
             try
             {
-                Trace(4, "{0} Command: {1}", mRequestId, aCommand);
+                Trace(CLINFO, "{0} Command: {1}", mRequestId, aCommand);
 
                 if (aCommand.GetType() == typeof(Command.ABORT))
                 {
@@ -207,7 +207,7 @@ namespace DicLockServices
                         {
                             Command.PRETEND cmd = ((Command.PRETEND)aCommand);
                             mComputer = cmd.Computer;
-                            Trace(4, "Client pretending to be on computer = {0}", Computer);
+                            Trace(CLINFO, "Client pretending to be on computer = {0}", Computer);
                             mSocket.SendResponse("OK");
                             mSocket.WantCommand();
                             return;
@@ -227,7 +227,7 @@ namespace DicLockServices
                         {
                             Command.ENGINE cmd = aCommand as Command.ENGINE;
                             mEngineId = cmd.EngineId;
-                            Trace(5, "{0} Engine ID is {1}", mRequestId, mEngineId);
+                            Trace(CLDEBUG, "{0} Engine ID is {1}", mRequestId, mEngineId);
                             mSocket.WantCommand();
                             return;
                         }
@@ -235,7 +235,7 @@ namespace DicLockServices
                         {
                             Command.LOCK cmd = aCommand as Command.LOCK;
                             mRequestId = cmd.RequestId;
-                            Trace(5, "{0} Requesting locks", mRequestId);
+                            Trace(CLDEBUG, "{0} Requesting locks", mRequestId);
                             SetState(STATE.LockWait);
                             LockManager.Instance.RequestLocks(this, cmd.Locks, cmd.Timeout);
                             return;
@@ -286,7 +286,7 @@ namespace DicLockServices
                         }
                         if (aCommand.GetType() == typeof(Command.UNLOCK))
                         {
-                            Trace(5, "{0} Releasing locks", mRequestId);
+                            Trace(CLDEBUG, "{0} Releasing locks", mRequestId);
                             SetState(STATE.Idle);
                             LockManager.Instance.ReleaseLocks(this);
                             mSocket.SendResponse("OK");
@@ -310,7 +310,7 @@ namespace DicLockServices
             }
             catch (Exception ex)
             {
-                Trace(2, "{0} Unexpected error: {1}", mRequestId, ex);
+                Trace(CLERROR, "{0} Unexpected error: {1}", mRequestId, ex);
                 Shutdown(true, "ERROR internal server error");
             }
         }
@@ -430,64 +430,64 @@ namespace DicLockServices
 
         private void OnErrorInvalidCommand(String aLine, String aError)
         {
-            Trace(2, "{0} Client error: invalid command ({1}): {2}", mRequestId, aError, aLine);
+            Trace(CLERROR, "{0} Client error: invalid command ({1}): {2}", mRequestId, aError, aLine);
             Shutdown(true, "ERROR " + aError);
         }
 
         private void OnErrorClient(String aMessage)
         {
-            Trace(2, "{0} Client error: {1}", mRequestId, aMessage);
+            Trace(CLERROR, "{0} Client error: {1}", mRequestId, aMessage);
             Shutdown(true, "ERROR " + aMessage);
         }
 
         private void OnErrorInternal(String aMessage)
         {
-            Trace(2, "{0} Internal error: {1}", mRequestId, aMessage);
+            Trace(CLERROR, "{0} Internal error: {1}", mRequestId, aMessage);
             Shutdown(true, "ERROR " + aMessage);
         }
 
         private void OnErrorSocket(String aDetail)
         {
-            Trace(2, "{0} Socket error: {1}", mRequestId, aDetail);
+            Trace(CLERROR, "{0} Socket error: {1}", mRequestId, aDetail);
             Shutdown(true, null);
         }
 
         private void OnConnectionClosed(bool aExpected)
         {
             if (mState == STATE.Idle || aExpected)
-                Trace(4, "{0} Socket connection closed", mRequestId);
+                Trace(CLINFO, "{0} Socket connection closed", mRequestId);
             else
-                Trace(2, "{0} Socket error: connection closed", mRequestId);
+                Trace(CLERROR, "{0} Socket error: connection closed", mRequestId);
             Shutdown(true, null);
         }
 
         private void StartTimer(String aName, int aTimeoutSecs)
         {
-            Trace(5, "{0} StartTimer: {1} secs, {2}", mRequestId, aTimeoutSecs, aName);
+            Trace(CLDEBUG, "{0} StartTimer: {1} secs, {2}", mRequestId, aTimeoutSecs, aName);
             EventReactor.Instance.CancelTimer(mID);
             EventReactor.Instance.SetTimer(aName, mID, new EventReactor.OnTimer(OnTimeout), null, DateTime.Now.AddSeconds(aTimeoutSecs));
         }
 
         private void StopTimer()
         {
-            Trace(5, "{0} StopTimer()", mRequestId);
+            Trace(CLDEBUG, "{0} StopTimer()", mRequestId);
             EventReactor.Instance.CancelTimer(mID);
         }
 
         private void OnTimeout(int aTimerId, object aState)
         {
-            Trace(5, "{0} OnTimeout()", mRequestId);
+            Trace(CLDEBUG, "{0} OnTimeout()", mRequestId);
 
             if (mState == STATE.Idle)
             {
-                Trace(4, "{0} Client idle for too long, shutting down", mRequestId);
+                Trace(CLINFO, "{0} Client idle for too long, shutting down", mRequestId);
                 Shutdown(true, IDLE_TIMEOUT_MSG);
                 return;
             }
 
             if (mState == STATE.Connected)
             {
-                Trace(5, "{0} Timed out waiting for HOLA command", mRequestId);
+                Trace(CLDEBUG, "{0} Timed out waiting for HOLA command", mRequestId);
                 OnErrorClient("timeout");
                 return;
             }
@@ -498,7 +498,7 @@ namespace DicLockServices
                 TimeSpan time_locked = now.Subtract(mTimeLastChange);
                 if (time_locked.TotalSeconds > Configuration.Instance.LockTimeoutSecs)
                 {
-                    Trace(1, "{0} Terminating client and lock. Lock was maintained for more than {1}", mRequestId, FormatTimeSpan(time_locked));
+                    Trace(CLFATAL, "{0} Terminating client and lock. Lock was maintained for more than {1}", mRequestId, FormatTimeSpan(time_locked));
                     Shutdown(true, LOCK_TIMEOUT_MSG);
                     return;
                 }
@@ -554,7 +554,7 @@ namespace DicLockServices
                 mSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, lingerOption);
                 mSocket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.Debug, true);
 
-                Trace(4, "Registering client {0} with EventReactor", mClient);
+                Trace(CLINFO, "Registering client {0} with EventReactor", mClient);
                 EventReactor.Instance.Register(TraceModuleId, mHaveTextLine, OnLineAvailable, this);
             }
 
@@ -575,74 +575,74 @@ namespace DicLockServices
             {
                 if (mSocket == null)
                     return;
-                Trace(4, "Stopping socket", mClient);
+                Trace(CLINFO, "Stopping socket", mClient);
                 try
                 {
-                    Trace(5, "EventReactor.Instance.Deregister(mHaveTextLine)");
+                    Trace(CLDEBUG, "EventReactor.Instance.Deregister(mHaveTextLine)");
                     EventReactor.Instance.Deregister(mHaveTextLine);
                 }
                 catch (Exception ex)
                 {
-                    Trace(5, "Exception during EventReactor.Instance.Deregister: {0}", ex);
+                    Trace(CLDEBUG, "Exception during EventReactor.Instance.Deregister: {0}", ex);
                 }
                 try
                 {
-                    Trace(5, "mHaveTextLine.Close");
+                    Trace(CLDEBUG, "mHaveTextLine.Close");
                     mHaveTextLine.Close();
                 }
                 catch (Exception ex)
                 {
-                    Trace(5, "Exception during mHaveTextLine.Close: {0}", ex);
+                    Trace(CLDEBUG, "Exception during mHaveTextLine.Close: {0}", ex);
                 }
                 try
                 {
-                    Trace(5, "mSocket.Shutdown(SocketShutdown.Send)");
+                    Trace(CLDEBUG, "mSocket.Shutdown(SocketShutdown.Send)");
                     mSocket.Shutdown(SocketShutdown.Send);
                 }
                 catch (Exception ex)
                 {
-                    Trace(5, "Exception during mSocket.Shutdown(SocketShutdown.Send): {0}", ex);
+                    Trace(CLDEBUG, "Exception during mSocket.Shutdown(SocketShutdown.Send): {0}", ex);
                 }
                 System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
                 stopwatch.Start();
                 try
                 {
                     mSocket.ReceiveTimeout = 100;
-                    Trace(5, "mSocket.Receive");
+                    Trace(CLDEBUG, "mSocket.Receive");
                     int len = mSocket.Receive(mAsyncRecvBuf);
                     while (len > 0)
                     {
                         mSocket.ReceiveTimeout = 50;
-                        Trace(5, "mSocket.Receive: received {0} bytes", len);
+                        Trace(CLDEBUG, "mSocket.Receive: received {0} bytes", len);
                         len = mSocket.Receive(mAsyncRecvBuf);
                     }
                 }
                 catch (Exception ex)
                 {
-                    Trace(5, "Exception during draining the socket: {0}", ex);
+                    Trace(CLDEBUG, "Exception during draining the socket: {0}", ex);
                 }
                 stopwatch.Stop();
                 long time = stopwatch.ElapsedMilliseconds;
-                Trace(5, "Drain the socket {0} ms", time);
+                Trace(CLDEBUG, "Drain the socket {0} ms", time);
                 try
                 {
-                    Trace(5, "mSocket.Shutdown(SocketShutdown.Receive)");
+                    Trace(CLDEBUG, "mSocket.Shutdown(SocketShutdown.Receive)");
                     mSocket.Shutdown(SocketShutdown.Receive);
                 }
                 catch (Exception ex)
                 {
-                    Trace(5, "Exception during mSocket.Shutdown(SocketShutdown.Receive): {0}", ex);
+                    Trace(CLDEBUG, "Exception during mSocket.Shutdown(SocketShutdown.Receive): {0}", ex);
                 }
                 try
                 {
-                    Trace(5, "mSocket.Close");
+                    Trace(CLDEBUG, "mSocket.Close");
                     mSocket.Close();
                 }
                 catch (Exception ex)
                 {
-                    Trace(5, "Exception during mSocket.Close: {0}", ex);
+                    Trace(CLDEBUG, "Exception during mSocket.Close: {0}", ex);
                 }
-                Trace(5, "Socket stopped");
+                Trace(CLDEBUG, "Socket stopped");
                 DebugTraceService.LogCommand(LOGTYPE.DISCONNECT, mClient, null);
                 mHaveTextLine = null;
                 mSocket = null;
@@ -653,19 +653,19 @@ namespace DicLockServices
                 mWaitingForTextLine = true;
                 if (mTextLine != null)
                 {
-                    Trace(5, "{0} WantCommand() : already have a line", mClient.RequestId);
+                    Trace(CLDEBUG, "{0} WantCommand() : already have a line", mClient.RequestId);
                     mHaveTextLine.Set();
                     return;
                 }
                 mTextLine = ExtractLineFromBuffer();
                 if (mTextLine != null)
                 {
-                    Trace(5, "{0} WantCommand() : found a line in the buffer", mClient.RequestId);
+                    Trace(CLDEBUG, "{0} WantCommand() : found a line in the buffer", mClient.RequestId);
                     mHaveTextLine.Set();
                 }
                 else
                 {
-                    Trace(5, "{0} WantCommand() : waiting for more data", mClient.RequestId);
+                    Trace(CLDEBUG, "{0} WantCommand() : waiting for more data", mClient.RequestId);
                     BeginAsyncReceive();
                 }
             }
@@ -674,7 +674,7 @@ namespace DicLockServices
             {
                 try
                 {
-                    Trace(5, "{0} Sending: {1}", mClient.RequestId, aMessage);
+                    Trace(CLDEBUG, "{0} Sending: {1}", mClient.RequestId, aMessage);
                     DebugTraceService.LogCommand(LOGTYPE.SEND, mClient, aMessage);
                     mSocket.Send(Encoding.UTF8.GetBytes(aMessage + "\r\n"));
                 }
@@ -688,13 +688,13 @@ namespace DicLockServices
             {
                 try
                 {
-                    Trace(5, "{0} Sending data:\n--{1}--", mClient.RequestId, aMessage);
+                    Trace(CLDEBUG, "{0} Sending data:\n--{1}--", mClient.RequestId, aMessage);
                     DebugTraceService.LogCommand(LOGTYPE.SEND, mClient, "data, length = " + aMessage.Length);
                     mSocket.Send(Encoding.UTF8.GetBytes(aMessage));
                 }
                 catch (Exception ex)
                 {
-                    Trace(2, "{0} Unexpected exception in Send: {1}", mClient.RequestId, ex);
+                    Trace(CLERROR, "{0} Unexpected exception in Send: {1}", mClient.RequestId, ex);
                     mClient.OnErrorSocket("send error");
                 }
             }
@@ -723,7 +723,7 @@ namespace DicLockServices
                 }
                 catch (SocketException ex)
                 {
-                    Trace(2, "{0} Unexpected exception in BeginReceive: {1}", mClient.RequestId, ex);
+                    Trace(CLERROR, "{0} Unexpected exception in BeginReceive: {1}", mClient.RequestId, ex);
                     mClient.OnErrorSocket("client shutdown?");
                 }
                 catch (ObjectDisposedException)
@@ -735,7 +735,7 @@ namespace DicLockServices
             {
                 if (SystemStatus.ShuttingDown)
                 {
-                    Trace(5, "{0} Ignoring async receive as in system shutdown", mClient.RequestId);
+                    Trace(CLDEBUG, "{0} Ignoring async receive as in system shutdown", mClient.RequestId);
                     try { mSocket.EndReceive(ar); }
                     catch { }
                     return;
@@ -758,7 +758,7 @@ namespace DicLockServices
                     }
                     if (mWaitingForTextLine)
                     {
-                        Trace(5, "{0} Found line in buffer", mClient.RequestId);
+                        Trace(CLDEBUG, "{0} Found line in buffer", mClient.RequestId);
                         mHaveTextLine.Set();
                     }
                 }
@@ -768,22 +768,22 @@ namespace DicLockServices
                 {
                     if (mClient.mState == STATE.Shutdown)
                     {
-                        Trace(3, "{0} SocketException in EndReceive (ErrorCode: {1}, State: {2}):\r\n{3} ", mClient.RequestId, ex.ErrorCode, mClient.mState, ex);
+                        Trace(CLWARN, "{0} SocketException in EndReceive (ErrorCode: {1}, State: {2}):\r\n{3} ", mClient.RequestId, ex.ErrorCode, mClient.mState, ex);
                     }
                     else if (ex.ErrorCode == 10054)
                     {
-                        Trace(3, "{0} SocketException in EndReceive (ErrorCode: {1}, State: {2}):\r\n{3} ", mClient.RequestId, ex.ErrorCode, mClient.mState, ex);
+                        Trace(CLWARN, "{0} SocketException in EndReceive (ErrorCode: {1}, State: {2}):\r\n{3} ", mClient.RequestId, ex.ErrorCode, mClient.mState, ex);
                         mClient.OnConnectionClosed(true);
                     }
                     else
                     {
-                        Trace(2, "{0} Unexpected SocketException in EndReceive (ErrorCode: {1}, State: {2}):\r\n{3} ", mClient.RequestId, ex.ErrorCode, mClient.mState, ex);
+                        Trace(CLERROR, "{0} Unexpected SocketException in EndReceive (ErrorCode: {1}, State: {2}):\r\n{3} ", mClient.RequestId, ex.ErrorCode, mClient.mState, ex);
                         mClient.OnErrorSocket("internal error");
                     }
                 }
                 catch (Exception ex)
                 {
-                    Trace(2, "{0} Unexpected Exception in EndReceive (State: {1}):\r\n{2} ", mClient.RequestId, mClient.mState, ex);
+                    Trace(CLERROR, "{0} Unexpected Exception in EndReceive (State: {1}):\r\n{2} ", mClient.RequestId, mClient.mState, ex);
                     mClient.OnErrorSocket("internal error");
                 }
             }

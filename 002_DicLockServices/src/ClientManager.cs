@@ -33,14 +33,14 @@ namespace DicLockServices
 			// block boundary still starts above every id this run can issue.
 			mInstance.mClientSerialNumber = mInstance.ReadClientIdFromFile();
 			mInstance.WriteClientIdToFile();
-			mInstance.Trace( 4, "ClientManager startup completed (starting ID at {0})", mInstance.mClientSerialNumber );
+			mInstance.Trace( CLINFO, "ClientManager startup completed (starting ID at {0})", mInstance.mClientSerialNumber );
 		}
 		
 		
 		public static void Stop()
 		{
 			SystemStatus.ShuttingDown = true;
-			mInstance.Trace( 4, "ClientManager shutdown begin" );
+			mInstance.Trace( CLINFO, "ClientManager shutdown begin" );
 			
 			lock ( mInstance.mClients )
 			{
@@ -53,7 +53,7 @@ namespace DicLockServices
 				mInstance.mClients.Clear();
 			}
 						
-			mInstance.Trace( 4, "ClientManager shutdown completed" );
+			mInstance.Trace( CLINFO, "ClientManager shutdown completed" );
 			// After Stop, Instance is null until Start is called again.
 			mInstance = null;
 		}
@@ -74,7 +74,7 @@ namespace DicLockServices
 					if ( ( mClientSerialNumber % CLIENTID_BLOCK ) == 0 )
 						WriteClientIdToFile();
 					
-					Trace( 5, "CLI-{0}: create client", id );
+					Trace( CLDEBUG, "CLI-{0}: create client", id );
 					// The Client constructor may throw TooManyHandlesException; the client is
 					// added to the list only when construction succeeds.
 					var c = new Client( id, aSocket );
@@ -83,12 +83,12 @@ namespace DicLockServices
 			}
 			catch ( EventReactor.TooManyHandlesException )
 			{
-				Trace( 2, "CLI-{0}: create failed, too many connections", id );
+				Trace( CLERROR, "CLI-{0}: create failed, too many connections", id );
 				s = "ERROR too many connections\r\n";
 			}
 			catch ( Exception e )
 			{
-				Trace( 2, "CLI-{0}: create failed, internal error, {1}", id, e );
+				Trace( CLERROR, "CLI-{0}: create failed, internal error, {1}", id, e );
 				s = "ERROR internal error\r\n";
 			}
 			finally
@@ -123,7 +123,7 @@ namespace DicLockServices
 					}
 					catch ( Exception e )
 					{
-						Trace( 2, "CLI-{0}: Exception during final send, {1}", id, e.Message );
+						Trace( CLERROR, "CLI-{0}: Exception during final send, {1}", id, e.Message );
 					}
 				
 					try
@@ -158,7 +158,7 @@ namespace DicLockServices
 					}
 					catch ( Exception e )
 					{
-						Trace( 5, "CLI-{0}: Exception during socket shutdown, {1}", id, e.Message );
+						Trace( CLDEBUG, "CLI-{0}: Exception during socket shutdown, {1}", id, e.Message );
 					}
 				
 					//
@@ -169,10 +169,10 @@ namespace DicLockServices
 					}
 					catch ( Exception e )
 					{
-						Trace( 2, "CLI-{0}: Exception during socket close, {1}", id, e.Message );
+						Trace( CLERROR, "CLI-{0}: Exception during socket close, {1}", id, e.Message );
 					}
 					
-					Trace( 5, "CLI-{0}: connection closed", id );
+					Trace( CLDEBUG, "CLI-{0}: connection closed", id );
 				}
 			}
 		}
@@ -270,7 +270,7 @@ namespace DicLockServices
 			}
 			catch ( Exception e )
 			{
-				Trace( 2, "Failed to write clientid file: " + e.ToString() );
+				Trace( CLERROR, "Failed to write clientid file: " + e.ToString() );
 			}
 		}
 		
@@ -284,7 +284,7 @@ namespace DicLockServices
 			}
 			catch ( Exception e )
 			{
-				Trace( 2, "Failed to read clientid file: {0}. Error: {1}", Configuration.Instance.ClientIdFile, e.Message );
+				Trace( CLERROR, "Failed to read clientid file: {0}. Error: {1}", Configuration.Instance.ClientIdFile, e.Message );
 				// Any read failure, an empty file, a non-number or a value of zero or less all
 				// restart numbering at 1.
 				return 1;
@@ -300,7 +300,7 @@ namespace DicLockServices
 			}
 			catch ( Exception e )
 			{
-				Trace( 2, "Failed to parse clientid \"{0}\". Error: {1}", clientIdString, e.Message );
+				Trace( CLERROR, "Failed to parse clientid \"{0}\". Error: {1}", clientIdString, e.Message );
 				return 1;
 			}
 		}

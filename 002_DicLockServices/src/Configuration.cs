@@ -579,32 +579,32 @@ namespace DicLockServices
 
         public void LogConfiguration()
         {
-            Trace(4, "Loaded: " + this.ConfigFile);
-            Trace(4, "Root Install Path            = {0}", RootInstallPath);
-            Trace(4, "Root Data Path               = {0}", RootDataPath);
-            Trace(4, "[diclock] dictionaryPath     = {0}", DictionaryRepositoryPath);
-            Trace(4, "Dictionary Backup Path       = {0}", DictionaryBackupPath);
-            Trace(4, "Dictionary Update Path       = {0}", DictionaryUpdatePath);
-            Trace(4, "Client ID File               = {0}", ClientIdFile);
-            Trace(4, "[diclock] listenIP           = {0}", ListenIP);
-            Trace(4, "[diclock] listenPort         = {0}", ListenPort);
+            Trace(CLINFO, "Loaded: " + this.ConfigFile);
+            Trace(CLINFO, "Root Install Path            = {0}", RootInstallPath);
+            Trace(CLINFO, "Root Data Path               = {0}", RootDataPath);
+            Trace(CLINFO, "[diclock] dictionaryPath     = {0}", DictionaryRepositoryPath);
+            Trace(CLINFO, "Dictionary Backup Path       = {0}", DictionaryBackupPath);
+            Trace(CLINFO, "Dictionary Update Path       = {0}", DictionaryUpdatePath);
+            Trace(CLINFO, "Client ID File               = {0}", ClientIdFile);
+            Trace(CLINFO, "[diclock] listenIP           = {0}", ListenIP);
+            Trace(CLINFO, "[diclock] listenPort         = {0}", ListenPort);
             if (!IsLinux())
             {
-                Trace(4, "[diclock] priority           = {0}", ServicePriority);
+                Trace(CLINFO, "[diclock] priority           = {0}", ServicePriority);
             }
-            Trace(4, "[timeout] hola               = {0}", DisplayTimeout(HolaTimeoutSecs));
-            Trace(4, "[timeout] tick               = {0}", DisplayTimeout(TickTimeoutSecs));
-            Trace(4, "[timeout] lock               = {0}", DisplayTimeout(LockTimeoutSecs));
-            Trace(4, "[timeout] idle               = {0}", DisplayTimeout(IdleTimeoutSecs));
-            Trace(4, "[hooks] create               = {0}", HookCmd(HookCreate));
-            Trace(4, "[hooks] update               = {0}", HookCmd(HookUpdate));
-            Trace(4, "[hooks] delete               = {0}", HookCmd(HookDelete));
+            Trace(CLINFO, "[timeout] hola               = {0}", DisplayTimeout(HolaTimeoutSecs));
+            Trace(CLINFO, "[timeout] tick               = {0}", DisplayTimeout(TickTimeoutSecs));
+            Trace(CLINFO, "[timeout] lock               = {0}", DisplayTimeout(LockTimeoutSecs));
+            Trace(CLINFO, "[timeout] idle               = {0}", DisplayTimeout(IdleTimeoutSecs));
+            Trace(CLINFO, "[hooks] create               = {0}", HookCmd(HookCreate));
+            Trace(CLINFO, "[hooks] update               = {0}", HookCmd(HookUpdate));
+            Trace(CLINFO, "[hooks] delete               = {0}", HookCmd(HookDelete));
             // LevelName is indexed by the level, so LogLevel must stay within its range.
-            Trace(4, "[logging] logLevel           = {0}", LevelName[LogLevel]);
-            Trace(4, "[logging] logFile            = {0}", LogFile);
-            Trace(4, "[logging] alwaysFlushLog     = {0}", LogAutoFlush);
-            Trace(4, "[logging] commandLogFile     = {0}", CommandLogFile);
-            Trace(4, "[logging] alwaysFlushCommandLog = {0}", CommandLogAutoFlush);
+            Trace(CLINFO, "[logging] logLevel           = {0}", LevelName[LogLevel]);
+            Trace(CLINFO, "[logging] logFile            = {0}", LogFile);
+            Trace(CLINFO, "[logging] alwaysFlushLog     = {0}", LogAutoFlush);
+            Trace(CLINFO, "[logging] commandLogFile     = {0}", CommandLogFile);
+            Trace(CLINFO, "[logging] alwaysFlushCommandLog = {0}", CommandLogAutoFlush);
         }
 
         internal void GetStats(StringBuilder sb)

@@ -152,7 +152,7 @@ namespace DicLockServices
 			// move directory
 			protected bool MoveDirectory(string aFromType, string aFromDir, string aToType, string aToDir)
 			{
-				Trace(4, "{0} MoveDirectory, DID {1}, from {2} '{3}' to {4} '{5}'", mClient.RequestId, mDID, aFromType, aFromDir, aToType, aToDir);
+				Trace(CLINFO, "{0} MoveDirectory, DID {1}, from {2} '{3}' to {4} '{5}'", mClient.RequestId, mDID, aFromType, aFromDir, aToType, aToDir);
 
 				// Only the parent is created; the target itself must not exist yet, because
 				// Directory.Move fails if it does.
@@ -165,7 +165,7 @@ namespace DicLockServices
 				catch (Exception lExc)
 				{
 					string lText = string.Format("{0} CreateDirectory failed, DID {1}, {2} parent '{3}'. {4}", mClient.RequestId, mDID, aToType, lToDir, lExc.Message);
-					Trace(2, lText);
+					Trace(CLERROR, lText);
 					DebugTraceService.WriteEventLog(DebugTrace.CLWARN, lText);
 					return false;
 				}
@@ -178,7 +178,7 @@ namespace DicLockServices
 				catch (Exception lExc)
 				{
 					string lText = string.Format("{0} MoveDirectory failed, DID {1}, from {2} '{3}' to {4} '{5}'. {6}", mClient.RequestId, mDID, aFromType, aFromDir, aToType, aToDir, lExc.Message);
-					Trace(2, lText);
+					Trace(CLERROR, lText);
 					DebugTraceService.WriteEventLog(DebugTrace.CLWARN, lText);
 					return false;
 				}
@@ -190,7 +190,7 @@ namespace DicLockServices
 			// Remove a directory
 			protected void RemoveDir(string aType, string aPath)
 			{
-				Trace(4, "{0} RemoveDir, DID {1}, {2} '{3}'", mClient.RequestId, mDID, aType, aPath);
+				Trace(CLINFO, "{0} RemoveDir, DID {1}, {2} '{3}'", mClient.RequestId, mDID, aType, aPath);
 
 				try
 				{
@@ -202,7 +202,7 @@ namespace DicLockServices
 				catch (Exception lExc)
 				{
 					string lText = string.Format("{0} RemoveDir failed, DID {1}, {2} '{3}'. {4}", mClient.RequestId, mDID, aType, aPath, lExc.Message);
-					Trace(2, lText);
+					Trace(CLERROR, lText);
 					DebugTraceService.WriteEventLog(DebugTrace.CLWARN, lText);
 				}
 			}
@@ -238,13 +238,13 @@ namespace DicLockServices
 					lArgs = lArgs.Replace("{oldpath}", aOldVersion);
 
 					// Start the process
-					Trace(5, "{0} Executing hook process. Command: {1}, Args: {2}", aClient.RequestId, aHook[0], lArgs);
+					Trace(CLDEBUG, "{0} Executing hook process. Command: {1}, Args: {2}", aClient.RequestId, aHook[0], lArgs);
 					using (var lProcess = System.Diagnostics.Process.Start(aHook[0], lArgs))
 					{
 						// Wait for the process to end
 						if (!lProcess.WaitForExit(Configuration.Instance.HookTimeoutMillis))
 						{
-							Trace(1, "{0} Killing hook process. Failed to exit within {1} milliseconds. Command: {2}, Args: {3}", aClient.RequestId, Configuration.Instance.HookTimeoutMillis, aHook[0], lArgs);
+							Trace(CLFATAL, "{0} Killing hook process. Failed to exit within {1} milliseconds. Command: {2}, Args: {3}", aClient.RequestId, Configuration.Instance.HookTimeoutMillis, aHook[0], lArgs);
 							lProcess.Kill();
 							return;
 						}
@@ -252,13 +252,13 @@ namespace DicLockServices
 						// Check the exit code
 						if (lProcess.ExitCode != 0)
 						{
-							Trace(2, "{0} Hook process failed with exit code {1}. Command: {2}, Args: {3}", aClient.RequestId, lProcess.ExitCode, aHook[0], lArgs);
+							Trace(CLERROR, "{0} Hook process failed with exit code {1}. Command: {2}, Args: {3}", aClient.RequestId, lProcess.ExitCode, aHook[0], lArgs);
 						}
 					}
 				}
 				catch (Exception lExc)
 				{
-					Trace(2, "{0} Exception during hook processing: {1}. Command: {2}, Args: {3}", aClient.RequestId, lExc.ToString(), aHook[0], aHook[1]);
+					Trace(CLERROR, "{0} Exception during hook processing: {1}. Command: {2}, Args: {3}", aClient.RequestId, lExc.ToString(), aHook[0], aHook[1]);
 				}
 			}
 		}
@@ -284,14 +284,14 @@ namespace DicLockServices
 				if (!Directory.Exists(lIncoming))
 				{
 					string lText = string.Format("incoming directory for new DID {0} does not exist. Expected: {1}", mDID, lIncoming);
-					Trace(2, "{0} {1} {2}", mClient.RequestId, mClient, lText);
+					Trace(CLERROR, "{0} {1} {2}", mClient.RequestId, mClient, lText);
 					throw new DictionaryUpdateException(lText);
 				}
 
 				if (Directory.Exists(lActual))
 				{
 					string lText = string.Format("dictionary directory for new DID {0} already exists", mDID);
-					Trace(2, "{0} {1} {2}", mClient.RequestId, mClient, lText);
+					Trace(CLERROR, "{0} {1} {2}", mClient.RequestId, mClient, lText);
 					// The incoming copy is discarded here because it can never be installed while
 					// the target exists.
 					RemoveDir("incoming", lIncoming);
@@ -311,7 +311,7 @@ namespace DicLockServices
 				if (!MoveDirectory("incoming", lIncoming, "actual", lActual))
 				{
 					aError = "disk error moving incoming directory to actual directory for DID " + mDID;
-					Trace(2, "{0} Failed to create DID {1}", mClient.RequestId, mDID);
+					Trace(CLERROR, "{0} Failed to create DID {1}", mClient.RequestId, mDID);
 
 					// better remove files
 					RemoveDir("incoming", lIncoming);
@@ -346,14 +346,14 @@ namespace DicLockServices
 				if (!Directory.Exists(lIncoming))
 				{
 					string lText = string.Format("incoming directory for updated DID {0} does not exist", mDID);
-					Trace(2, "{0} {1} {2}", mClient.RequestId, mClient, lText);
+					Trace(CLERROR, "{0} {1} {2}", mClient.RequestId, mClient, lText);
 					throw new DictionaryUpdateException(lText);
 				}
 
 				if (!Directory.Exists(lActual))
 				{
 					string lText = string.Format("dictionary directory for updated DID {0} does not exist", mDID);
-					Trace(2, "{0} {1} {2}", mClient.RequestId, mClient, lText);
+					Trace(CLERROR, "{0} {1} {2}", mClient.RequestId, mClient, lText);
 					RemoveDir("incoming", lIncoming);
 					throw new DictionaryUpdateException(lText);
 				}

@@ -18,7 +18,7 @@ namespace DicLockServices
 			// Initially set shuting down to false, it will be set to true on Stop()
 			DicLockServices.SystemStatus.ShuttingDown = false;
 			mInstance = new ListenManager();
-			mInstance.Trace(4, "ListenManager startup completed");
+			mInstance.Trace(CLINFO, "ListenManager startup completed");
 		}
 
 		public static void Stop()
@@ -28,7 +28,7 @@ namespace DicLockServices
 			lock (mLock)
 			{
 				DicLockServices.SystemStatus.ShuttingDown = true;
-				mInstance.Trace(4, "ListenManager shutdown begin");
+				mInstance.Trace(CLINFO, "ListenManager shutdown begin");
 
 				// Closing a listening socket completes its pending BeginAccept, and EndAccept then
 				// throws ObjectDisposedException, which the callback ignores.
@@ -36,7 +36,7 @@ namespace DicLockServices
 					lSocket.Close();
 
 				// No more Traces
-				mInstance.Trace(4, "ListenManager shutdown completed");
+				mInstance.Trace(CLINFO, "ListenManager shutdown completed");
 
 				mInstance = null;
 			}
@@ -64,7 +64,7 @@ namespace DicLockServices
 			lSocket = new Socket(lEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 			lSocket.Bind(lEndPoint);
 			lSocket.Listen(MAX_BACKLOG);
-			Trace(4, "Listening on {0}", lEndPoint);
+			Trace(CLINFO, "Listening on {0}", lEndPoint);
 			// The first accept is queued here; each callback queues the next through
 			// StartListening.
 			lSocket.BeginAccept(new AsyncCallback(OnAcceptCallback), lSocket);
@@ -77,11 +77,11 @@ namespace DicLockServices
 		{
 			try
 			{
-				Trace(5, "Listening is starting.");
+				Trace(CLDEBUG, "Listening is starting.");
 				
 				// Start waiting for a new client
 				listenSocket.BeginAccept(new AsyncCallback(OnAcceptCallback), listenSocket);
-				Trace(5, "Listening is started.");
+				Trace(CLDEBUG, "Listening is started.");
 			}
 			catch (System.ObjectDisposedException lExc)
 			{
@@ -90,20 +90,20 @@ namespace DicLockServices
 				if (SystemStatus.ShuttingDown)
 				{
 					// Ignore this as we are shutting down
-					Trace(5, "ObjectDisposedException is ignored. {0}", lExc.Message);
-					Trace(5, "{0}", lExc);
+					Trace(CLDEBUG, "ObjectDisposedException is ignored. {0}", lExc.Message);
+					Trace(CLDEBUG, "{0}", lExc);
 				}
 				else
 				{
-					Trace(2, "ObjectDisposedException. {0}", lExc.Message);
-					Trace(2, "{0}", lExc);
+					Trace(CLERROR, "ObjectDisposedException. {0}", lExc.Message);
+					Trace(CLERROR, "{0}", lExc);
 					DebugTraceService.LogCommandFlush();
 					throw;
 				}
 			}
 			catch (Exception lExc)
 			{
-				Trace(2, "Failed to start listening. {0}", lExc.Message);
+				Trace(CLERROR, "Failed to start listening. {0}", lExc.Message);
 				DebugTraceService.LogCommandFlush();
 				throw;
 			}
@@ -112,7 +112,7 @@ namespace DicLockServices
 
 		private void OnAcceptCallback(IAsyncResult ar)
 		{
-			Trace(5, "ListenManager OnAcceptCallback begin.");
+			Trace(CLDEBUG, "ListenManager OnAcceptCallback begin.");
 
 			lock (mLock)
 			{
@@ -130,7 +130,7 @@ namespace DicLockServices
 					// becoming a client.
 					if (SystemStatus.ShuttingDown)
 					{
-						Trace(5, "Ignoring accepted socket as in system shutdown");
+						Trace(CLDEBUG, "Ignoring accepted socket as in system shutdown");
 						lClientSocket.Close();
 						return;
 					}
@@ -138,24 +138,24 @@ namespace DicLockServices
 					// Create a new client
 					// After this call the client is considered alive until the socket is closed
 					// The client will then again be eligible for garbage collection
-					Trace(5, "Creating a new Client");
-					Trace(5, "{0}, connection from {1}", lClientSocket.LocalEndPoint, lClientSocket.RemoteEndPoint);
+					Trace(CLDEBUG, "Creating a new Client");
+					Trace(CLDEBUG, "{0}, connection from {1}", lClientSocket.LocalEndPoint, lClientSocket.RemoteEndPoint);
 					ClientManager.Instance.CreateClient(lClientSocket);
 				}
 				catch (ObjectDisposedException lExc)
 				{
-					Trace(5, "ObjectDisposedException is ignored. {0}", lExc.Message);
-					Trace(5, "{0}", lExc);
+					Trace(CLDEBUG, "ObjectDisposedException is ignored. {0}", lExc.Message);
+					Trace(CLDEBUG, "{0}", lExc);
 				}
 				catch (SocketException lExc)
 				{
-					Trace(5, "SocketException is ignored. {0}", lExc.Message);
-					Trace(5, "{0}", lExc);
+					Trace(CLDEBUG, "SocketException is ignored. {0}", lExc.Message);
+					Trace(CLDEBUG, "{0}", lExc);
 				}
 				catch (Exception lExc)
 				{
-					Trace(2, "Failed to accept a client. {0}", lExc.Message);
-					Trace(2, "{0}", lExc);
+					Trace(CLERROR, "Failed to accept a client. {0}", lExc.Message);
+					Trace(CLERROR, "{0}", lExc);
 					DebugTraceService.LogCommandFlush();
 					// Any other error is rethrown, so no further accept is queued on this socket.
 					throw;

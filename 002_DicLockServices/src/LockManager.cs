@@ -391,7 +391,7 @@ namespace DicLockServices
             catch (Exception ex)
             {
                 String msg = "Exception thrown during LockManager loop. Exiting. ";
-                Trace(1, msg + ex.Message);
+                Trace(CLFATAL, msg + ex.Message);
             }
             Trace(TRACE_DEBUG, "Lock manager exiting");
         }
