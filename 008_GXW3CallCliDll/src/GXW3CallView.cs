@@ -21,7 +21,7 @@ namespace GXW3CallCliDll
 
         private unsafe GXW3CallView()
         {
-            lpbCallID = (byte*)Module1.ix(32);
+            lpbCallID = (byte*)Module1.@new(32);
 
             Module1.CoInitialize(0);
         }

@@ -24,7 +24,7 @@ public static unsafe class Module1
         }
     }
 
-    public static void* ix(uint cb)
+    public static void* @new(uint cb)
     {
         return Marshal.AllocHGlobal((int)cb).ToPointer();
     }
