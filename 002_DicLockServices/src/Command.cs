@@ -97,8 +97,7 @@ namespace DicLockServices {
             StringBuilder sb = new StringBuilder(100);
             sb.AppendFormat("LOCK reqid({0}) {1}", RequestId, Timeout);
             foreach(LockRequest lr in Locks) {
-               // This relies on LOCKTYPE.READ having value 0.
-               sb.AppendFormat(" {0} {1}", lr.DID, (int)lr.Lock==0 ? "R" : "W");
+               sb.AppendFormat(" {0} {1}", lr.DID, lr.Lock == LOCKTYPE.READ ? "R" : "W");
             }
             return sb.ToString();
          }

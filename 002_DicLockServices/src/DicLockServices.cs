@@ -202,7 +202,7 @@ namespace DicLockServices
                     mMappedDrives.Add(new MappedDrive
                     {
                         LocalName = lFullName.ToUpper(),
-                        RemoteName = share.ToString(),
+                        RemoteName = share,
                         Disconnect = true
                     });
                 }

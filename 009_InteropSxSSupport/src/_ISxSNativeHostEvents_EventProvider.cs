@@ -20,7 +20,7 @@ namespace Interop.SxSSupport
             m_ConnectionPointContainer.FindConnectionPoint(ref g, out pCP);
             // Every sink helper created later is advised on this one connection point and tracked
             // in the list below.
-            m_ConnectionPoint = (IConnectionPoint)pCP;
+            m_ConnectionPoint = pCP;
             m_aEventSinkHelpers = new ArrayList();
         }
 

@@ -149,7 +149,7 @@ namespace Clr2SxSUiProxy.SxSProxy
             // call the remote method and wait for response.
             // type parametrized call with serialization roundtrips
             string requestType = request.GetType().AssemblyQualifiedName;
-            string requestXml = Fdt.ClrExtension.Common.Common.DataContractHelper.Serialize((object)request);
+            string requestXml = Fdt.ClrExtension.Common.Common.DataContractHelper.Serialize(request);
 
             string responseXml = _transporter.HandleRequest(requestXml, requestType);
             // The response is deserialized as the TResponse the caller expects, so each request
@@ -195,7 +195,7 @@ namespace Clr2SxSUiProxy.SxSProxy
             
             TransporterResponse response = HandleRequest(request);
 
-            string result = Fdt.ClrExtension.Common.Common.DataContractHelper.Serialize((object)response);
+            string result = Fdt.ClrExtension.Common.Common.DataContractHelper.Serialize(response);
             return result;
         }
 
