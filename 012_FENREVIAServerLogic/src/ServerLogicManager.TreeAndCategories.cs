@@ -87,7 +87,7 @@ namespace FENREVIAServerLogic
                             }
 
                             // The roots count as level 1, so their children start at level 2.
-                            returnVal = this.GetChildObjectDetailInfo(objDetail, bDelObjFlg, 2, objModelRepository, objDetail.ObjectID, out uiReturnCode);
+                            returnVal = this.GetChildObjectDetailInfo(objDetail, bDelObjFlg, (int)EGET_DEPTH.TWO, objModelRepository, objDetail.ObjectID, out uiReturnCode);
                             if (!returnVal)
                             {
                                 return false;
@@ -228,7 +228,7 @@ namespace FENREVIAServerLogic
                     objOutline.FileConfiguration = EFILECONFIG.EFILECONFIG_NORMAL;
                 }
                 //削除フラグ設定
-                if (0 != objOutlineModel.DelFlg)
+                if ((int)EDEL_FLG.OFF != objOutlineModel.DelFlg)
                 {
                     objOutline.DeletedFlg = true;
                 }
@@ -290,7 +290,7 @@ namespace FENREVIAServerLogic
             else
             {
                 objOutlineModelLists = objOutlineModelList.Where(temp =>
-                    temp.ParentObjectID == objOutline.ObjectID && temp.DelFlg == 0).ToList();
+                    temp.ParentObjectID == objOutline.ObjectID && temp.DelFlg == (int)EDEL_FLG.OFF).ToList();
             }
             if (null != objOutlineModelLists && 0 < objOutlineModelLists.Count)
             {
@@ -399,7 +399,7 @@ namespace FENREVIAServerLogic
                                     TagColorR = target.TagColor_R,
                                     TagColorG = target.TagColor_G,
                                     TagColorB = target.TagColor_B,
-                                    DelFlg = 1 == target.DelFlg
+                                    DelFlg = (int)EDEL_FLG.ON == target.DelFlg
                                 });
                         }
                         if (userDefinedTagListTemp.Count() > 0)
@@ -487,7 +487,7 @@ namespace FENREVIAServerLogic
                         //----------------------------------------
                         // 構成情報ツリー表示更新中、ほかユーザによって編集や削除されていないかの確認
                         //----------------------------------------
-                        if (1 == objectOutlineModel.DelFlg)
+                        if ((int)EDEL_FLG.ON == objectOutlineModel.DelFlg)
                         {
                             retInfo.uiReturnCode = (uint)EFUNCTION_RESULT.FUNCTION_TAGREVIEW_OBJECT_DELETED_MODIFIED;
                             return false;
@@ -534,7 +534,7 @@ namespace FENREVIAServerLogic
                             // Tag IDs not found in the table, such as the negative temporary IDs
                             // of new tags, are skipped here.
                             UserDefinedTagModel userDefined = userDefinedTagModelList.Find(temp => target.TagID == temp.TagID);
-                            if (null != userDefined && 1 == userDefined.DelFlg)
+                            if (null != userDefined && (int)EDEL_FLG.ON == userDefined.DelFlg)
                             {
                                 retInfo.uiReturnCode = (uint)EFUNCTION_RESULT.FUNCTION_TAGREVIEW_TAG_DELETED_MODIFIED;
                                 // The name of the first deleted tag is returned so that the client
@@ -559,7 +559,7 @@ namespace FENREVIAServerLogic
                         // 事前情報確認 start
                         //----------------------------------------
                         List<UserDefinedTagModel> userDefinedTagModelListActive
-                            = userDefinedTagModelList.FindAll(temp => 0 == temp.DelFlg);
+                            = userDefinedTagModelList.FindAll(temp => (int)EDEL_FLG.OFF == temp.DelFlg);
                         List<UserDefinedTag> userDefinedTagListToBeDeleted
                             = userDefinedTagList.FindAll(temp => temp.DelFlg == true);
                         List<UserDefinedTag> userDefinedTagListToBeInserted
@@ -591,7 +591,7 @@ namespace FENREVIAServerLogic
                                 retInfo.uiReturnCode = uiFunctionResult;
                                 return false;
                             }
-                            if (null != existingUserDefinedTagModel && 1 != existingUserDefinedTagModel.DelFlg)
+                            if (null != existingUserDefinedTagModel && (int)EDEL_FLG.ON != existingUserDefinedTagModel.DelFlg)
                             {
                                 returnVal = userDefinedTagModelRepository.Update(target, true, out uiFunctionResult);
                             }
@@ -630,7 +630,7 @@ namespace FENREVIAServerLogic
                                 TagColor_R = tag.TagColorR,
                                 TagColor_G = tag.TagColorG,
                                 TagColor_B = tag.TagColorB,
-                                DelFlg = ((tag.DelFlg == true) ? 1 : 0)
+                                DelFlg = tag.DelFlg ? (int)EDEL_FLG.ON : (int)EDEL_FLG.OFF
                             };
                             // The ID assigned to model by Add is then copied into the outline's
                             // assignment that carried the temporary ID.
@@ -854,7 +854,7 @@ namespace FENREVIAServerLogic
                         return false;
                     }
                     // 子のオブジェクト構成取得
-                    returnVal = this.GetChildObjectDetailInfo(objDetail, bDelObjFlg, 2, objModelRepository, lObjectID, out uiReturnCode);
+                    returnVal = this.GetChildObjectDetailInfo(objDetail, bDelObjFlg, (int)EGET_DEPTH.TWO, objModelRepository, lObjectID, out uiReturnCode);
                     if (!returnVal)
                     {
                         objDetail = null;
