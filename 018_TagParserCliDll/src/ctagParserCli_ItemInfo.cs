@@ -69,7 +69,7 @@ namespace TagParserCliDll
             {
                 ir = 0;
             }
-            else if (2 != m_pItemInfo->DataType)
+            else if (CTAGPARSER_ItemInfo.DATA_TYPE_STRUCT != m_pItemInfo->DataType)
             {
                 ir = 0;
             }
