@@ -92,6 +92,9 @@ namespace DeviceModel.Tests
             presenter.NumberSystem = NumberSystem.Binary;
             Assert.Equal(ItemState.OutOfRange, presenter.TestEngineeringValue("1 0000 0000 0000 0000"));
             Assert.Equal(ItemState.OutOfRange, presenter.TestEngineeringValue("102"));
+            presenter.NumberSystem = NumberSystem.Decimal;
+            presenter.ValueTransformer = new Tenth();
+            Assert.Equal(ItemState.OutOfRange, presenter.TestEngineeringValue("1.5 mm"));
             presenter.Parameter.Active = false;
             Assert.Equal(ItemState.Inactive, presenter.TestEngineeringValue("1"));
         }
@@ -111,6 +114,7 @@ namespace DeviceModel.Tests
             presenter.Value = "1.5";
             Assert.Equal(15UL, parameter.Value);
             Assert.Equal(ItemState.AbsoluteOutOfRange, presenter.TestEngineeringValue("-1"));
+            Assert.Equal(ItemState.AbsoluteOutOfRange, presenter.TestEngineeringValue("1.5 mm"));
 
             presenter.NumberSystem = NumberSystem.Hexadecimal;
             Assert.Equal("0Fh", presenter.Value);
@@ -149,6 +153,8 @@ namespace DeviceModel.Tests
             presenter.Value = "-2.25";
             Assert.Equal(-2.25f, parameter.Value);
             Assert.Throws<FormatException>(() => presenter.Value = "abc");
+            presenter.ValueTransformer = new Tenth();
+            Assert.Equal(ItemState.OutOfRange, presenter.TestEngineeringValue("1.5 V"));
         }
 
         [Fact]

@@ -132,13 +132,13 @@ namespace BasicComponents.BasicDeviceModel.Presentation
             // culture, so it has to go back to the raw value before the parameter can test it.
             if (HasValueTransformer())
             {
-                // Parse the displayed engineering value
-                var displayedValue = double.Parse(testValue, NumberStyles.Float, CultureInfo.CurrentCulture);
-                // Convert the value with ValueTransformer to transform the engineering-value into the raw value
-                var valueForTest = ValueTransformer.ToRawValue(displayedValue);
-                // Convert the Value to set to Int64
                 try
                 {
+                    // Parse the displayed engineering value
+                    var displayedValue = double.Parse(testValue, NumberStyles.Float, CultureInfo.CurrentCulture);
+                    // Convert the value with ValueTransformer to transform the engineering-value into the raw value
+                    var valueForTest = ValueTransformer.ToRawValue(displayedValue);
+                    // Convert the Value to set to Int64
                     // Convert.ToInt64 rounds the transformed double to the nearest integer, with
                     // midpoints to even. A double beyond the Int64 range throws and is reported as
                     // OutOfRange.

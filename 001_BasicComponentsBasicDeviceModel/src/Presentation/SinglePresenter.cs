@@ -127,13 +127,13 @@ namespace BasicComponents.BasicDeviceModel.Presentation
 
             if (HasValueTransformer())
             {
-                // Parse the displayed engineering value
-                var displayedValue = double.Parse(testValue, NumberStyles.Float, CultureInfo.CurrentCulture);
-                // Convert the value with ValueTransformer to transform the engineering-value into the raw value
-                var valueForTest = ValueTransformer.ToRawValue(displayedValue);
-                // Convert the Value to set to Single
                 try
                 {
+                    // Parse the displayed engineering value
+                    var displayedValue = double.Parse(testValue, NumberStyles.Float, CultureInfo.CurrentCulture);
+                    // Convert the value with ValueTransformer to transform the engineering-value into the raw value
+                    var valueForTest = ValueTransformer.ToRawValue(displayedValue);
+                    // Convert the Value to set to Single
                     // A double beyond the float range becomes infinity rather than an exception,
                     // so it is the parameter's TestValue that judges it.
                     value = Convert.ToSingle(valueForTest, CultureInfo.CurrentCulture);

@@ -93,13 +93,11 @@ namespace BasicComponents.BasicDeviceModel.Presentation
 
             if (HasValueTransformer())
             {
-                // double.Parse sits outside the try, so malformed engineering text throws to the
-                // caller rather than becoming AbsoluteOutOfRange.
-                double engineeringValue = double.Parse(
-                    testValue, NumberStyles.Float, CultureInfo.CurrentCulture);
-                double rawValue = ValueTransformer.ToRawValue(engineeringValue);
                 try
                 {
+                    double engineeringValue = double.Parse(
+                        testValue, NumberStyles.Float, CultureInfo.CurrentCulture);
+                    double rawValue = ValueTransformer.ToRawValue(engineeringValue);
                     // Convert.ToUInt64 rounds to the nearest integer and throws OverflowException
                     // for negative or too large raw values, which the catch maps to
                     // AbsoluteOutOfRange.
