@@ -58,7 +58,7 @@ namespace IQAPDBService
         /// <summary>
         /// DBパスワードの記載行（5行目）
         /// </summary>
-        internal const int DB_PASSWORD_LINE = 5;
+        internal const int DB_PASSWORD_LINE = 4;
 
         /// <summary>
         /// DBパスワードの長さ

@@ -102,7 +102,7 @@ namespace IQAPDBService
                 if (File.Exists(strPathPasswordFile))
                 {
                     string[] arrLines = File.ReadAllLines(strPathPasswordFile);
-                    // Takes the last DB_PASSWORD_LENGTH characters of the line at index 5. For a
+                    // Takes the last DB_PASSWORD_LENGTH characters of the line at index 4. For a
                     // 20-character line that is Substring(12, 8). A line shorter than 8
                     // characters, or a file with fewer lines, throws.
                     strPassword = arrLines[DBServiceDef.DB_PASSWORD_LINE].Substring(arrLines[DBServiceDef.DB_PASSWORD_LINE].Length - DBServiceDef.DB_PASSWORD_LENGTH, DBServiceDef.DB_PASSWORD_LENGTH);    //5行目の後ろから8バイト取得

@@ -31,7 +31,7 @@ namespace DBService.Tests
             byte[] original = File.ReadAllBytes(DatabaseFixture.PasswordFile);
             try
             {
-                File.WriteAllLines(DatabaseFixture.PasswordFile, File.ReadAllLines(DatabaseFixture.PasswordFile).Take(5).Concat(new[] { "db:Zz9yXx8w" }));
+                File.WriteAllLines(DatabaseFixture.PasswordFile, File.ReadAllLines(DatabaseFixture.PasswordFile).Take(4).Concat(new[] { "MAPUSER:Zz9yXx8w" }));
                 uint code;
                 Assert.False(new DBServiceManager().CheckDBConnection(m_db.Port, 1, out code));
                 Assert.Equal(DBCheckError, code);
