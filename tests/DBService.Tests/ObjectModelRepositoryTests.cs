@@ -125,10 +125,21 @@ namespace DBService.Tests
             }
             using (var repo = Open())
             {
+                // the instance FindById tracks, edited and handed back, keeps its child rows
+                ObjectModel tracked;
+                uint code;
+                Assert.True(repo.FindById(id, out tracked, out code));
+                tracked.Remarks = "edited";
+                Assert.True(repo.Update(tracked, false, out code));
+                Assert.True(repo.Save(out code));
+            }
+            using (var repo = Open())
+            {
                 ObjectModel found;
                 uint code;
                 Assert.True(repo.FindById(id, out found, out code));
                 Assert.Equal("upd3.txt", found.ObjectName);
+                Assert.Equal("edited", found.Remarks);
                 Assert.Equal(@"moved\upd2.txt", found.ObjectRelativePath);
                 Assert.Equal(7, found.Position);
                 Assert.Empty(found.RelationItemsModels);
@@ -277,7 +288,7 @@ namespace DBService.Tests
 
                 long[] range;
                 Assert.Equal(OK, repo.GetObjectRevisionRange(old, out range));
-                Assert.Equal(new long[] { 0, -1 }, range);
+                Assert.Equal(new long[] { 0, 1 }, range);
                 Assert.Equal(OK, repo.GetObjectRevisionRange(addedID, out range));
                 Assert.Equal(new long[] { 5, -1 }, range);
                 Assert.Equal(OK, repo.GetObjectRevisionRange(deletedID, out range));

@@ -390,6 +390,13 @@ namespace IQAPDBService.Repository
                     return false;
                 }
 
+                // The instance FindById hands out is the tracked one: its edits are tracked
+                // already, and clearing its collections below would empty the source too.
+                if (ReferenceEquals(dbData, objectModel))
+                {
+                    return breturn;
+                }
+
                 dbData.TagFileVersion = objectModel.TagFileVersion;
                 dbData.TagFileCreatedDate = objectModel.TagFileCreatedDate;
                 dbData.TagFileCreatedTime = objectModel.TagFileCreatedTime;
