@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using IQAPDBService.Migrations;
+using SVNService.Tests;
 using Xunit;
 using static DBService.Tests.PsqlRunner;
 
@@ -10,12 +11,13 @@ namespace DBService.Tests
     /// <summary>
     /// Creates db_fenrevia from the shipped script on the local PostgreSQL (psql as a superuser role of
     /// the current OS user; PGPORT picks the port), writes the password file the code reads, and migrates
-    /// the database to version 3 through MAPDBMigrator as the server does at start.
+    /// the database to version 3 through MAPDBMigrator as the server does at start, with an SVN server.
     /// </summary>
     public class DatabaseFixture
     {
         public const string Password = "Ab3dEf7h";
         public readonly uint Port = uint.Parse(Environment.GetEnvironmentVariable("PGPORT") ?? "5432");
+        public readonly uint MigrateTo2WithoutSvn;
         public readonly uint MigrateTo2;
         public readonly uint MigrateTo3;
 
@@ -45,14 +47,22 @@ namespace DBService.Tests
             Psql("-d postgres -v password=" + Password + " -f \"" + script + "\"");
 
             var migrator = new MAPDBMigrator(Port, 1);
-            MigrateTo2 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion2);
+            // the step to version 2 records the SVN repository's latest revision: it fails while no
+            // SVN server answers, and is taken once one does (revision 1 after one commit)
+            SvnServerFixture.SetServerPort(SvnServerFixture.FreePort());
+            MigrateTo2WithoutSvn = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion2);
+            using (var svn = new SvnServerFixture())
+            {
+                svn.Svn("mkdir", svn.Url() + "/trunk", "-m", "first");
+                MigrateTo2 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion2);
+            }
             MigrateTo3 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion3);
         }
 
         private static void WritePassword(string password)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(PasswordFile));
-            File.WriteAllLines(PasswordFile, new[] { "0", "1", "2", "3", "svn:" + password, "db:" + password });
+            File.WriteAllLines(PasswordFile, new[] { "0", "1", "2", "3", "MAPUSER:" + password });
         }
 
         public static string Query(string sql)

@@ -6,7 +6,7 @@ namespace DBService.Tests
     [Collection("db")]
     public class MAPDBMigratorTests
     {
-        private const uint OK = 83886091u, DBRangeUpper = 83886093u, Parameter = 83886090u;
+        private const uint OK = 83886091u, ValueNG = 83886092u, DBRangeUpper = 83886093u, Parameter = 83886090u;
         private readonly DatabaseFixture m_db;
 
         public MAPDBMigratorTests(DatabaseFixture db)
@@ -17,10 +17,11 @@ namespace DBService.Tests
         [Fact]
         public void MigrateDB_Version1To2To3_AddsTablesColumnsAndVersionRows()
         {
+            // no SVN server answered the first try, which left the database at version 1
+            Assert.Equal(ValueNG, m_db.MigrateTo2WithoutSvn);
             Assert.Equal(OK, m_db.MigrateTo2);
             Assert.Equal(OK, m_db.MigrateTo3);
-            // no SVN server answers: the revision stored is what GetLastedRevision leaves (-1)
-            Assert.Equal("DBVersion|3\nSvnRevisionBeforeStep2|-1",
+            Assert.Equal("DBVersion|3\nSvnRevisionBeforeStep2|1",
                 DatabaseFixture.Query("SELECT \"InfoName\", \"InfoValue\" FROM fenrevia.\"DBInformation\" ORDER BY \"ID\""));
             Assert.Equal("AddedRevision\nBranchParentObjectID\nBranchParentRevision\nBranchRootObjectID\nDeletedRevision\nObjectSubType",
                 DatabaseFixture.Query("SELECT column_name FROM information_schema.columns WHERE table_schema = 'fenrevia' AND table_name = 'Object' AND column_name IN ('BranchParentObjectID','BranchParentRevision','BranchRootObjectID','AddedRevision','DeletedRevision','ObjectSubType') ORDER BY column_name"));

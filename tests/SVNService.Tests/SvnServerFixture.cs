@@ -29,7 +29,8 @@ namespace SVNService.Tests
             Port = FreePort();
             StartServer(Dir, Port, false, "fenreVia", "fenreVia2");
 
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Dir, "registry"));
+            // outside Dir: Mono keeps the first registry folder for the process, and later fixtures write there too
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "svnserver-tests-registry"));
             SetServerPort(Port);
             WritePassword("Server", Password);
             WritePassword("Client", Password);
@@ -55,7 +56,7 @@ namespace SVNService.Tests
         {
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ELVIVIA\iQAppPortal\Data\" + side + @"\iQAppPortal.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllLines(file, new[] { "0", "1", "2", "3", "svn:" + password, "db:" + password });
+            File.WriteAllLines(file, new[] { "0", "1", "2", "3", "MAPUSER:" + password });
         }
 
         /// <summary>Runs svn as MAPUSER against the test server (to prepare or check repository content).</summary>

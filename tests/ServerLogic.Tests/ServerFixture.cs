@@ -7,6 +7,7 @@ using IQAPDBService.DataModel;
 using IQAPDBService.Repository;
 using TagParserCliDll;
 using System.Collections.Generic;
+using SVNService.Tests;
 using Xunit;
 using static DBService.Tests.PsqlRunner;
 
@@ -17,7 +18,7 @@ namespace ServerLogic.Tests
 {
     /// <summary>
     /// Repository 11 (or the one a derived fixture names) on the local PostgreSQL: db_fenrevia<N> made from 011's shipped script (role MAPUSER
-    /// kept if it exists), the password file the code reads, and (unless a derived fixture leaves it to the service's
+    /// kept if it exists), the password file the code reads, an SVN server serving fenreVia<N>, and (unless a derived fixture leaves it to the service's
     /// start) the migration run through ServerLogicManager.MigrateDB (three calls: to 2, to 3, nothing left).
     /// </summary>
     public class ServerFixture : IDisposable
@@ -28,6 +29,7 @@ namespace ServerLogic.Tests
         public readonly uint Port = uint.Parse(Environment.GetEnvironmentVariable("PGPORT") ?? "5432");
         public readonly uint[] Migrations;
         public readonly ServerLogicManager Logic;
+        private readonly string m_svnDir = Path.Combine(Path.GetTempPath(), "serverlogic-svn-" + Guid.NewGuid().ToString("N"));
 
         public ServerFixture() : this(Repo)
         {
@@ -41,7 +43,11 @@ namespace ServerLogic.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ELVIVIA\iQAppPortal\Data\Server\iQAppPortal.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllLines(file, new[] { "0", "1", "2", "3", "svn:" + Password, "db:" + Password });
+            File.WriteAllLines(file, new[] { "0", "1", "2", "3", "MAPUSER:" + Password });
+            // the migration to version 2 records the latest revision of the repository's SVN server
+            int svnPort = SvnServerFixture.FreePort();
+            SvnServerFixture.StartServer(m_svnDir, svnPort, false, "fenreVia" + repositoryID);
+            SvnServerFixture.SetServerPort(svnPort);
 
             Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia" + RepositoryID + " WITH (FORCE)\"");
             Psql("-d postgres -c \"DO \\$\\$BEGIN IF NOT EXISTS (SELECT FROM pg_roles WHERE rolname = 'MAPUSER') THEN CREATE ROLE \\\"MAPUSER\\\" LOGIN PASSWORD '" + Password + "'; END IF; END\\$\\$\"");
@@ -100,6 +106,8 @@ namespace ServerLogic.Tests
         {
             Logic.Dispose();
             Psql("-d postgres -c \"DROP DATABASE IF EXISTS db_fenrevia" + RepositoryID + " WITH (FORCE)\"");
+            SvnServerFixture.StopServer(m_svnDir);
+            Directory.Delete(m_svnDir, true);
         }
 
         public ObjectModelRepository Objects()

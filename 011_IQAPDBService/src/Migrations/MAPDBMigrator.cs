@@ -140,9 +140,13 @@ namespace IQAPDBService.Migrations
                                 // Create DB Information
                                 ISVNServerServices service = new SVNServerServices();
                                 long revision;
-                                // The returned status is not checked; if the call fails, the
-                                // revision stored below is whatever the out parameter holds.
-                                service.GetLastedRevision(this.RepositoryID, out revision);
+                                // Without the repository's latest revision the step fails and is
+                                // rolled back.
+                                if (!service.GetLastedRevision(this.RepositoryID, out revision))
+                                {
+                                    trans.Rollback();
+                                    return ReturnCodeValueNG;
+                                }
 
 
                                 // The fixed IDs 1 and 2 are only written here and are the first
