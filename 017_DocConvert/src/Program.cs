@@ -780,6 +780,9 @@ namespace DocConvert
                                 // the first ends at 4*20/10 = 8, and the second's end is capped at
                                 // 20.
                                 int endIdx = ((orgBeg + p.Text.Length) * text.Length / orgLength);
+                                // The original offset moves on by the portion's original length,
+                                // before the portion gets its share of the new text.
+                                orgBeg += p.Text.Length;
                                 // Each portion gets at least one character while any text remains.
                                 if (endIdx <= begIdx)
                                 {
@@ -829,7 +832,6 @@ namespace DocConvert
                                 }
 
                                 begIdx = endIdx;
-                                orgBeg += p.Text.Length;
                             }
                             else
                             {

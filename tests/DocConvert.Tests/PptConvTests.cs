@@ -57,6 +57,12 @@ namespace DocConvert.Tests
                 Assert.Equal("New Slide one notes", slide.NotesSlidePart.NotesSlide.Descendants<A.Paragraph>().First().InnerText);
                 Assert.Equal("New A comment", slide.SlideCommentsPart.CommentList.Descendants<P.Text>().First().Text);
             }
+            // a translation shorter than the original is still shared out whole over the runs
+            XDocument xml = XDocument.Load(r.P("texts.xml"));
+            xml.Root.Elements("Text").Single(t => (string)t.Element("org") == "Body text").Element("txn").Value = "Leib";
+            xml.Save(r.P("texts.xml"));
+            Assert.Equal(0, Start("--convert", "replace", "texts.xml", "in.pptx", "short.pptx"));
+            Assert.Equal("Leib", Bodies("short.pptx")[1]);
         }
 
         [Theory]
