@@ -102,8 +102,8 @@ namespace TagParserCliDll
 
                 if (0 != uiPointer)
                 {
-                    // Each read builds a new wrapper around the same parent record, and disposing
-                    // that wrapper destroys and frees the parent itself. A zero parent gives null.
+                    // Each read builds a new wrapper around the same parent record, which the
+                    // wrapper only borrows. A zero parent gives null.
                     cTmp = new CTagParserCli_TagFileInfo((CTAGPARSER_TagFileInfo*)uiPointer);
                 }
                 return cTmp;

@@ -7,17 +7,20 @@ namespace TagParserCliDll
 {
     /// <summary>
     /// Wraps one native tag file record. Dispose, Destruct and DestroyCppPointer each run Destroy
-    /// and then FreeHGlobal on the held pointer, so that pointer must come from AllocHGlobal.
+    /// and then FreeHGlobal on the held pointer, so that pointer must come from AllocHGlobal;
+    /// Dispose leaves a borrowed record (one handed to the pointer constructor) to its owner.
     /// </summary>
     public class CTagParserCli_TagFileInfo : IDisposable
     {
 
         private unsafe CTAGPARSER_TagFileInfo* m_pTagFileInfo;
 
+        private readonly bool m_bOwner;
+
 
         /// <summary>
-        /// Stores the pointer without copying it, and disposing this wrapper still destroys and
-        /// frees it.
+        /// Stores the pointer without copying it; the record stays its owner's, so disposing this
+        /// wrapper neither destroys nor frees it.
         /// </summary>
         public unsafe CTagParserCli_TagFileInfo(CTAGPARSER_TagFileInfo* pTagFileInfo)
         {
@@ -40,6 +43,7 @@ namespace TagParserCliDll
                 throw;
             }
             m_pTagFileInfo = pcTmp;
+            m_bOwner = true;
         }
 
         /// <summary>
@@ -78,6 +82,11 @@ namespace TagParserCliDll
         protected virtual unsafe void Dispose(bool t)
         {
             CTAGPARSER_TagFileInfo* pcTmp;
+
+            if (!m_bOwner)
+            {
+                return;
+            }
 
             if (t)
             {

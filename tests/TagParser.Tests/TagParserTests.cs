@@ -86,6 +86,9 @@ public class TagParserTests : IDisposable
             Assert.NotNull(info.Get("CacheSection"));
             CTagParserCli_SectionInfo section = info.Get("ObjectSection");
             Assert.Equal(2u, section.SectionType);
+            // the section's Parent only borrows the file's record: disposing it leaves the record readable
+            section.Parent.Dispose();
+            Assert.Equal(2u, info.Get("ObjectSection").SectionType);
             CTagParserCli_PartInfo part = section.Get("ObjectInformation");
             Assert.Equal("ObjectSection", part.Parent.Label);
             List<CTagParserCli_ElemInfo> elems = new List<CTagParserCli_ElemInfo>();
