@@ -87,6 +87,9 @@ namespace DocConvert.Tests
                 File.WriteAllText(r.P("in.csv"), Langs);
                 Assert.Equal(0, r.Start(Part, Exe, "--languages", "ja,en", "in.csv", "out.csv"));
                 Assert.Equal("lang:ja,lang:en\r\ninu,dog\r\nhashiru,run\r\n", Read(r, "out.csv"));
+                // a space after the comma separates as the comma does
+                Assert.Equal(0, r.Start(Part, Exe, "--languages", "ja, en", "in.csv", "out2.csv"));
+                Assert.Equal(Read(r, "out.csv"), Read(r, "out2.csv"));
             }
         }
 

@@ -390,7 +390,7 @@ namespace xlconvert
         private string[] GetLanguageList(string languages, bool requiredOnly)
         {
             char[] sep = " \t\r\n,".ToCharArray();
-            string[] all = languages.Split(sep);
+            string[] all = languages.Split(sep, StringSplitOptions.RemoveEmptyEntries);
             List<string> sel = new List<string>(all.Length);
             bool optional = false;
             foreach (string s in all)
