@@ -31,7 +31,7 @@ namespace DBService.Tests
             string registry = Path.Combine(Path.GetTempPath(), "dbservice-tests-registry");
             Directory.CreateDirectory(registry);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
-            WritePassword(Password);
+            SvnServerFixture.WritePassword("Server", Password);
 
             // The role MAPUSER is server-wide and shared with other test projects (ServerLogic.Tests uses
             // db_fenrevia11 with the same password): only the database is dropped, and the script runs
@@ -57,12 +57,6 @@ namespace DBService.Tests
                 MigrateTo2 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion2);
             }
             MigrateTo3 = migrator.MigrateDB(MAPDBMigrator.EnMigrationTargets.DBVersion3);
-        }
-
-        private static void WritePassword(string password)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(PasswordFile));
-            File.WriteAllLines(PasswordFile, new[] { "0", "1", "2", "3", "MAPUSER:" + password });
         }
 
         public static string Query(string sql)

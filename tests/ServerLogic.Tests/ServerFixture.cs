@@ -41,9 +41,7 @@ namespace ServerLogic.Tests
             string registry = Path.Combine(Path.GetTempPath(), "serverlogic-tests-registry" + repositoryID);
             Directory.CreateDirectory(registry);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
-            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ELVIVIA\iQAppPortal\Data\Server\iQAppPortal.txt");
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllLines(file, new[] { "0", "1", "2", "3", "MAPUSER:" + Password });
+            SvnServerFixture.WritePassword("Server", Password);
             // the migration to version 2 records the latest revision of the repository's SVN server
             int svnPort = SvnServerFixture.FreePort();
             SvnServerFixture.StartServer(m_svnDir, svnPort, false, "fenreVia" + repositoryID);
